@@ -1,0 +1,8 @@
+namespace ObvaVex.Commissioning.Mobile.Modbus
+{
+    public enum ModbusCommandType
+    {
+        Read,
+        Write,
+    }
+}

@@ -1,0 +1,10 @@
+namespace ObvaVex.Commissioning.Mobile.Modbus
+{
+    public enum OperationResponse
+    {
+        Ok,
+        Error,
+        Timeout,
+        Custom
+    }
+}

@@ -1,0 +1,10 @@
+namespace ObvaVex.Commissioning.Mobile.Modbus
+{
+	public class ProtocolCapabilityRequest : BootLoaderMessage
+	{
+		public ProtocolCapabilityRequest()
+		{
+			this.BuildFrame(2, 3);
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace ObvaVex.Commissioning.Mobile.Modbus
+{
+ 
+    public class RemainInBootloadRequest : BootLoaderMessage
+    {
+        public RemainInBootloadRequest()
+        {
+            this.BuildFrame(2, 0);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace ObvaVex.Commissioning.Mobile.Modbus
+{
+ 
+    public class ResetIDRequest : BootLoaderMessage
+    {
+        public ResetIDRequest()
+        {
+            BuildFrame(2, 12);
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+namespace ObvaVex.Commissioning.Mobile.Modbus
+{
+	public class SelectTheAreaRequest : BootLoaderMessage
+	{
+        protected UInt16 area;
+
+        public UInt16 Area { get { return area; } }
+
+        public SelectTheAreaRequest()
+        {
+        }
+
+
+        public SelectTheAreaRequest(UInt16 area)
+		{
+			this.BuildFrame(4, 2);
+            this.area = area;
+			this.MessageFrame[3] = Utils.BigEndianBytesConverter.GetBytes(area)[0];
+			this.MessageFrame[4] = Utils.BigEndianBytesConverter.GetBytes(area)[1];
+		}
+	}
+}

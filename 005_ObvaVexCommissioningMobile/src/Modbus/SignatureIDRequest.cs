@@ -1,0 +1,10 @@
+namespace ObvaVex.Commissioning.Mobile.Modbus
+{
+	public class SignatureIDRequest : BootLoaderMessage
+	{
+		public SignatureIDRequest()
+		{
+			BuildFrame(2, 17);
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace ObvaVex.Commissioning.Mobile.Modbus
+{
+    public enum StatusBootType
+    {
+        ExitFromBootloader,
+        EnterInBootloader,
+        unknown
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+using System.Linq;
+using ObvaVex.Targeting;
+using ObvaVex.Commissioning.ViewModels;
+using ObvaVex.Commissioning.BusinessModels;
+using ObvaVex.Commissioning.WebServices.Atvise.Services;
+
+namespace ObvaVex.Commissioning.Mobile.Services.Atvise
+{
+    /// <summary>
+    /// Service that manages edit multistate parameter requests from Atvise screen.
+    /// </summary>
+    public class EditMultistateParameterService : BaseEditMultistateParameterService
+    {
+        public EditMultistateParameterService(WorkspaceDesignerViewModel workspaceDesignerViewModel) : base(workspaceDesignerViewModel) { }
+
+
+        protected override void ShowEditMultistateParameterView(ProfileParameter profileParameter, string[] index, string[] values)
+        {
+            Utils.TaskUtils.DoAction(
+                () =>
+                {
+                    // Show edit view
+                    var newValue = IoC.Instance
+                        .Resolve<Components.Services.IDialogService>()
+                        .SelectInput(
+                            new Components.Services.DialogInputSettings(
+                                profileParameter.Name,
+                                selections: values.Where(v => !string.IsNullOrWhiteSpace(v)).ToArray()))
+                        .FirstOrDefault();
+
+                    if (!string.IsNullOrWhiteSpace(newValue))
+                    {
+                        workspaceDesignerViewModel.SelectedParameter = profileParameter;
+                        profileParameter.Value = index.Length == 1 ? index[0] + values.IndexOf(newValue) : index[values.IndexOf(newValue)];
+                        workspaceDesignerViewModel.CmdParameterChanged?.Execute("Value");
+                    }
+                },
+                nameof(ShowEditMultistateParameterView));
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace ObvaVex.Commissioning.Mobile.Services.Contracts
+{
+    public interface IIdiomService
+    {
+        String GetIdiom();
+        TargetIdiom GetTargetIdiom();
+    }
+}

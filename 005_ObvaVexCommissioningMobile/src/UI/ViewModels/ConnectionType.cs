@@ -1,0 +1,11 @@
+namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
+{
+    public enum ConnectionType
+    {
+        none,
+        nfc,
+        bluetooth,
+        wifi,
+        remote,
+    }
+}

@@ -1,0 +1,28 @@
+using ObvaVex.Commissioning.Mobile.ViewModels.BaseClasses;
+using ObvaVex.Commissioning.Properties;
+using System;
+using System.Linq;
+
+namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
+{
+    public class ManualViewModel : BaseMobileNavigableViewModel
+    {
+        #region Properties
+
+        public string CurrentManual { get; set; }
+
+        #endregion
+
+        #region Constructors
+
+        public ManualViewModel()
+        {
+            if (MobileWorkspace.Manuals.Count() == 1)
+            {
+                CurrentManual = MobileWorkspace.Manuals.First().Path;
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,10 @@
+namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
+{
+    public enum NfcRequest
+    {
+        None,
+        Auth,
+        Read,
+        Write
+    }
+}

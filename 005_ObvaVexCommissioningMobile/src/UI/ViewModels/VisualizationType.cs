@@ -1,0 +1,11 @@
+namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
+{
+    public enum VisualizationType
+    {
+        GRAPH,
+        EVENT,
+        LIVE,
+        AUTO_SEND,
+        SHARE
+    }
+}

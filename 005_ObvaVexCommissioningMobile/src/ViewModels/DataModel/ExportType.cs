@@ -1,0 +1,9 @@
+namespace ObvaVex.Commissioning.Mobile.ViewModels.DataModel
+{
+    public enum ExportType
+    {
+        SaveLocally,
+        SendEmail,
+        ShareWith
+    }
+}

@@ -1,0 +1,10 @@
+namespace ObvaVex.Commissioning.Mobile.Welsalia
+{
+    public enum DType
+    {
+        INT,
+        REAL,
+        BOOL,
+        STRING
+    }
+}

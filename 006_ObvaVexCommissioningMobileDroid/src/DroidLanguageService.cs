@@ -1,0 +1,15 @@
+using ObvaVex.Commissioning.Mobile.Services;
+using Java.Lang;
+
+
+namespace ObvaVex.Commissioning.Mobile.Droid
+{
+    public class DroidLanguageService : LanguageService
+    {
+        public override string GetSystemLanguage()
+        {
+            var locale = Java.Util.Locale.Default;
+            return locale.Language + "-" + locale.Country;
+        }
+    }
+}

@@ -1,0 +1,36 @@
+/*
+ * Code-behind for a page built from compiled XAML. The constructor only creates the markup's
+ * elements, and OnAppearing just defers to the InitContentPage base, so this class adds no logic
+ * of its own.
+ */
+using ObvaVex.Commissioning.Mobile.Core.Config;
+using ObvaVex.Commissioning.Mobile.Core.Services.BaseClasses;
+using ObvaVex.Commissioning.Mobile.Core.ViewModels;
+using ObvaVex.Commissioning.Mobile.UI.Services.DialogService;
+using ObvaVex.Commissioning.Mobile.UI.Views.BaseClasses;
+using ObvaVex.Mobile.UI.Services;
+using System.CodeDom.Compiler;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ObvaVex.Commissioning.Mobile.UI.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ForceAppUpdateView : InitContentPage
+    {
+
+
+        public ForceAppUpdateView()
+        {
+            // Creates the elements declared in the markup; nothing named there exists before this
+            // call.
+            InitializeComponent();
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+        }
+
+    }
+}

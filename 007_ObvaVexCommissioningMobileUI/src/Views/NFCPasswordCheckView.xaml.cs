@@ -1,0 +1,37 @@
+using ObvaVex.Commissioning.Mobile.UI.Resources;
+using ObvaVex.Commissioning.Mobile.UI.Views.BaseClasses;
+using ObvaVex.Mobile.API.Components;
+using ObvaVex.Mobile.Views.BaseClasses;
+using Rg.Plugins.Popup.Pages;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ObvaVex.Commissioning.Mobile.UI.Views
+{
+    /// <summary>
+    /// Especific <see cref="ContentPage"/> to check the NFC password.
+    /// </summary>
+    public partial class NFCPasswordCheckView : InitContentPage
+    {
+        /// <summary>
+        /// Public constructor.
+        /// </summary>
+        public NFCPasswordCheckView()
+        {
+            InitializeComponent();
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            passwordEntry.Focus();
+        }
+
+        protected override void OnDisappearing()
+        {
+            passwordEntry.Unfocus();
+            passwordEntry.Behaviors.Clear();
+            base.OnDisappearing();
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using ObvaVex.Commissioning.Mobile.UI.Resources;
+using ObvaVex.Commissioning.Mobile.UI.ViewModels;
+using ObvaVex.Mobile.Views.BaseClasses;
+using ObvaVex.Utils;
+
+namespace ObvaVex.Commissioning.Mobile.UI.Views
+{
+    /// <summary>
+    /// Specific <see cref="NavigableView"/>
+    /// </summary>
+    public class SetDeviceNameView : FakeNavigableView<SetDeviceNameViewModel>
+	{
+        /// <inheritdoc/>
+        protected override void OnAppear()
+        {
+            TaskUtils.DoAction(() =>
+            {
+                ViewModel.SetDeviceName();
+            }, "OnAppear");
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace ObvaVex.Commissioning.WebServices.Atvise.DataModels
+{
+    /// <summary>
+    /// Enumeration with the possible atvise CL levels (based on security of connection).
+    /// </summary>
+    public enum CertficiationLevel
+    {
+        basic=0,
+        advanced=1,
+        scada=2,
+        multipoint=3
+    }
+}

@@ -1,0 +1,4 @@
+namespace ObvaVex.Commissioning.WebServices.Atvise.DataModels.Request {
+  public abstract class AtviseRequest {
+  }
+}

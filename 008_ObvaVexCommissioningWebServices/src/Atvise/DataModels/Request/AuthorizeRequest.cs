@@ -1,0 +1,5 @@
+namespace ObvaVex.Commissioning.WebServices.Atvise.DataModels.Request {
+  public class AuthorizeRequest : AtviseRequest {
+    public string data { get; set; }
+  }
+}

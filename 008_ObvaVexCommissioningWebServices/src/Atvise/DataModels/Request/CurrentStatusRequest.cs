@@ -1,0 +1,5 @@
+namespace ObvaVex.Commissioning.WebServices.Atvise.DataModels.Request {
+  public class CurrentStatusRequest : AtviseRequest {
+    public string displayName { get; set; }
+  }
+}

@@ -1,0 +1,6 @@
+namespace ObvaVex.Commissioning.WebServices.Atvise.DataModels.Request {
+  public class ParameterInfoRequest : AtviseRequest {
+    public string paramName { get; set; }
+    public string paramInfo { get; set; }
+  }
+}

@@ -1,0 +1,5 @@
+namespace ObvaVex.Commissioning.WebServices.Atvise.DataModels.Request {
+  public class ReadRequest : AtviseRequest {
+    public string[] address { get; set; }
+  }
+}

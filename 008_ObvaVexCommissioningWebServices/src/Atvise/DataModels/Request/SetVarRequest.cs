@@ -1,0 +1,6 @@
+namespace ObvaVex.Commissioning.WebServices.Atvise.DataModels.Request {
+  public class SetVarRequest : AtviseRequest {
+    public string varName { get; set; }
+    public object varValue { get; set; }
+  }
+}

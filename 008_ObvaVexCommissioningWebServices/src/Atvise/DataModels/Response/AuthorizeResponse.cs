@@ -1,0 +1,7 @@
+namespace ObvaVex.Commissioning.WebServices.Atvise.DataModels.Response
+{
+    public class AuthorizeResponse
+    {
+        public string result { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ObvaVex.Commissioning.WebServices {
+  public enum AtviseErrors{
+    OK = 0,
+    UnknownMethod = 300,
+    AddressNotFound = 301,
+  }
+}

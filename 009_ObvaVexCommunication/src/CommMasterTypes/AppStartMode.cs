@@ -1,0 +1,9 @@
+namespace ObvaVex.Communication.CommMasterTypes
+{
+    public enum AppStartMode
+    {
+        Cold,
+        Warm,
+        Download
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace ObvaVex.Communication.CommMasterTypes
+{
+    /// <summary>
+    /// Device flags, reflects the corrisponding of 
+    /// Devince Runtime Settings
+    /// </summary>
+    [Flags]
+    public enum DevFlags : uint
+    {
+        ConnectionSecurityEnabled = (1 << 0),
+        BinarySecurityEnabled = (1 << 1),
+        ConnectionSecurityChangeDisabled = (1 << 2),
+        BinarySecurityChangeDisabled = (1 << 3)
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace ObvaVex.Communication.CommMasterTypes
+{
+    [Flags]
+    public enum DownloadFlags
+    {
+        PersistentTableOnFlash = 1
+    }
+}

@@ -1,0 +1,13 @@
+namespace ObvaVex.Communication.CommMasterTypes
+{
+    /// <summary>
+    /// Encryption algorithm
+    /// </summary>
+    public enum EncryptionType : byte
+    {
+        None = 0,
+        AES = 1,
+        RSA = 2,
+        Speck = 3
+    }
+}

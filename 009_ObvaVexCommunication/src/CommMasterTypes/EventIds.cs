@@ -1,0 +1,25 @@
+using System;
+
+namespace ObvaVex.Communication.CommMasterTypes
+{
+    /// <summary>
+    /// Device events ID to use when begining a session to
+    /// prevent concurrent access to the resource
+    /// </summary>
+    [Flags]
+    public enum EventIds : uint
+    {
+        /// <summary>
+        /// Full download operation (Loading App or System Service App)
+        /// </summary>
+        Download = 1,
+        /// <summary>
+        /// Connection 
+        /// </summary>
+        Connection = 2,
+        /// <summary>
+        /// System Configuration (TimeZone)
+        /// </summary>
+        ApplyCfg = 4
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace ObvaVex.Communication.CommMasterTypes
+{
+    [Flags]
+    public enum ExtraDataFlags : byte
+    {
+        ExtraDataForceModbusEncapsulationFlag = 1,
+        ExtraDataForceFramesEncapsulationFlag = 2,
+    }
+}

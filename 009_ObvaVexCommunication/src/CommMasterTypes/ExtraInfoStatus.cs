@@ -1,0 +1,9 @@
+namespace ObvaVex.Communication.CommMasterTypes
+{
+    public enum ExtraInfoStatus
+    {
+        Available,
+        NotAvailable,
+        NotSupported
+    }
+}

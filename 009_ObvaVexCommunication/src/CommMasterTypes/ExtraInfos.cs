@@ -1,0 +1,11 @@
+namespace ObvaVex.Communication.CommMasterTypes
+{
+    /// <summary>
+    /// List of informations that require extra downloads 
+    /// to be fetched from the device
+    /// </summary>
+	public enum ExtraInfos
+	{
+        MaxSerialSpeedSupported
+	}
+}

@@ -1,0 +1,8 @@
+namespace ObvaVex.Communication.CommMasterTypes
+{
+    public enum PasswordType
+    {
+        Binary,
+        Connection
+    }
+}

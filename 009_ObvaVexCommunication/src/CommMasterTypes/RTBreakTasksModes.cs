@@ -1,0 +1,11 @@
+using System.ComponentModel;
+
+namespace ObvaVex.Communication.CommMasterTypes
+{
+    [TypeConverter(typeof(LocalizedEnumConverter))]
+    public enum RTBreakTasksModes : byte
+    {
+        BreakOnlyInvolvedTasks,
+        BreakAllTasks,
+    }
+}

@@ -1,0 +1,7 @@
+namespace ObvaVex.Communication
+{
+    /// <summary>
+    /// Delegate called on disconnection
+    /// </summary>
+    public delegate string OnDisconnect();
+}

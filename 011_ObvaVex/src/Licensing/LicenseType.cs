@@ -1,0 +1,9 @@
+namespace ObvaVex.Licensing
+{
+    public enum LicenseType
+    {
+        NewLicense,
+        MoveLicense
+    }
+
+}

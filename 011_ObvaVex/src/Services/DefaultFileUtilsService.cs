@@ -1,0 +1,9 @@
+namespace ObvaVex.Services
+{
+    public class DefaultFileUtilsService
+    {
+        public virtual void NotifyOS(params string[] paths)
+        {
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace ObvaVex.Services
+{
+    using System.Threading;
+    using System.Threading.Tasks;
+
+    public class DefaultGeolocationService : IGeolocationService
+    {
+        public async Task<GeolocationPosition> TryGetPositionAsync(int timeout)
+        {
+            return await TryGetPositionAsync(new CancellationTokenSource(timeout).Token);
+        }
+
+        public virtual async Task<GeolocationPosition> TryGetPositionAsync(CancellationToken? token)
+        {
+            return await Task.FromResult(GeolocationPosition.Unknown);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace ObvaVex.Services
+{
+    public interface IFileSystemMonitor
+    {
+        MonitorChangeType ChangeType { get; }
+
+     
+        string FullPath { get; }
+
+      
+        void ResetChanges();
+    }
+}

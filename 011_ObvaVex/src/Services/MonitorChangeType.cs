@@ -1,0 +1,11 @@
+namespace ObvaVex.Services
+{
+    public enum MonitorChangeType
+    {
+        None,
+        Created,
+        Deleted,
+        Changed,
+        Renamed
+    }
+}

@@ -1,0 +1,9 @@
+namespace ObvaVex.Services
+{
+    public enum Parity
+    {
+        None,
+        Odd,
+        Even
+    }
+}

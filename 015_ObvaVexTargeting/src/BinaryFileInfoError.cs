@@ -1,0 +1,13 @@
+namespace ObvaVex.Targeting
+{
+    public enum BinaryFileInfoError
+    {
+        Ok = 0,
+        NotSelected,
+        FileDoesNotExist,
+        Invalid,
+        CrcMismatch,
+        HeaderInvalid,
+        SizeMismatch
+    }
+}

@@ -1,0 +1,10 @@
+namespace ObvaVex.Targeting
+{
+    public enum BinaryType
+    {
+        Unknown = 0, // unknown
+        Boot = 1,
+        OS = 2,
+        Application = 3
+    }
+}

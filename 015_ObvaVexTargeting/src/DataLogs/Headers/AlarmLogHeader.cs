@@ -1,0 +1,9 @@
+namespace ObvaVex.Targeting.DataLogs.Headers
+{
+    public class AlarmLogHeader : BaseLogHeader
+    {
+        public AlarmLogHeader() : base()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace ObvaVex.Targeting
+{
+    public enum Endianness : int
+    {
+        BigEndian,
+        BigEndianSwapped,
+        LittleEndian,
+        LittleEndianSwapped
+    }
+}

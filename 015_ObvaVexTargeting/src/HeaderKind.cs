@@ -1,0 +1,9 @@
+namespace ObvaVex.Targeting
+{
+    public enum HeaderKind
+    {
+        None,
+        Short,
+        Long
+    }
+}
