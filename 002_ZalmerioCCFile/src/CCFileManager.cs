@@ -512,7 +512,7 @@ namespace Zalmerio.CCFile
             return null;
         }
 
-        public string SaveFile(OutputType outputType)
+        public string SaveFile(OutputType outputType = OutputType.Bin)
         {
             byte[] outputfile;
 

@@ -3,6 +3,8 @@ namespace Zalmerio.CCFile
     public enum OutputType
     {
         Bin = 0,
-        Export = 1
+        Export = 1,
+        File = Bin,
+        CCF = Bin
     }
 }

@@ -4,7 +4,7 @@ using File2CFHelper.HighLevel.CT;
 
 namespace File2CFHelper.HighLevel
 {
-    public class File2CT
+    public partial class File2CT
     {
 
         private Header header = null;

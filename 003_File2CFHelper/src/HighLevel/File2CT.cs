@@ -4,23 +4,9 @@ using System.IO;
 
 namespace File2CFHelper.HighLevel
 {
-    public class File2CT
+    public partial class File2CT
     {
-        private Header header;
-        private Modification modification;
-        private Languages languagesDefinition;
-
-        public Header Header
-        {
-            get
-            {
-                return this.header;
-            }
-            set
-            {
-                this.header = value;
-            }
-        }
+        private Modification modification = new Modification();
 
         public Modification Modification
         {
@@ -32,73 +18,6 @@ namespace File2CFHelper.HighLevel
             {
                 this.modification = value;
             }
-        }
-
-        public Languages LanguagesDefinition
-        {
-            get
-            {
-                return this.languagesDefinition;
-            }
-            set
-            {
-                this.languagesDefinition = value;
-            }
-        }
-
-        public File2CT()
-        {
-            this.header = new Header();
-            this.modification = new Modification();
-            this.languagesDefinition = new Languages();
-        }
-
-        public File2CT(Languages defaultLanguages) : this()
-        {
-            this.languagesDefinition = defaultLanguages;
-        }
-
-        public bool Load(string filename)
-        {
-            bool result;
-            try
-            {
-                File2CFHelper.LowLevel.File2CT.File2CT rawtext = new File2CFHelper.LowLevel.File2CT.File2CT();
-                File2CFHelper.LowLevel.File2CT.Serialize_CT serializer = new File2CFHelper.LowLevel.File2CT.Serialize_CT();
-                DateTime now = DateTime.Now;
-                serializer.ReadFile(filename, ref rawtext);
-                TimeSpan elapsed = now.Subtract(DateTime.Now);
-                result = this.ExtractRawData(rawtext);
-            }
-            catch (Exception)
-            {
-                result = false;
-            }
-            return result;
-        }
-
-        public bool Save(string filename)
-        {
-            bool result;
-            try
-            {
-                File2CFHelper.LowLevel.File2CT.File2CT rawtext = new File2CFHelper.LowLevel.File2CT.File2CT();
-                if (this.FillRawData(rawtext))
-                {
-                    File2CFHelper.LowLevel.File2CT.Serialize_CT serializer = new File2CFHelper.LowLevel.File2CT.Serialize_CT();
-                    serializer.WriteFile(filename, rawtext);
-                    result = true;
-                }
-                else
-                {
-                    result = false;
-                }
-            }
-            catch (Exception)
-            {
-                result = false;
-            }
-            return result;
         }
 
         public bool Export2POT(string potFilename, string[,] translations, string[,] descriptions)
@@ -167,123 +86,6 @@ namespace File2CFHelper.HighLevel
                 result = false;
             }
             return result;
-        }
-
-        private bool ExtractRawData(File2CFHelper.LowLevel.File2CT.File2CT rawtext)
-        {
-            try
-            {
-                if (rawtext.Header != null)
-                {
-                    this.header.Generator = rawtext.Header.GENERATOR;
-                    this.header.Copyright = rawtext.Header.COPYRIGHT;
-                    this.header.SchemaVer = rawtext.Header.SCHEMA_VER;
-                    string generationDate = rawtext.Header.GENERATION_DATE;
-                    this.header.GeneratorDate = new DateTime(int.Parse(generationDate.Substring(0, 4)), int.Parse(generationDate.Substring(4, 2)), int.Parse(generationDate.Substring(6, 2)), int.Parse(generationDate.Substring(8, 2)), int.Parse(generationDate.Substring(10, 2)), int.Parse(generationDate.Substring(12, 2)));
-                }
-                if (rawtext.Modification != null)
-                {
-                    this.modification.Author = rawtext.Modification.AUTHOR;
-                    try
-                    {
-                        string modificationDate = rawtext.Modification.MODIFICATION_DATE;
-                        this.modification.ModificationDate = new DateTime(int.Parse(modificationDate.Substring(0, 4)), int.Parse(modificationDate.Substring(4, 2)), int.Parse(modificationDate.Substring(6, 2)), int.Parse(modificationDate.Substring(8, 2)), int.Parse(modificationDate.Substring(10, 2)), int.Parse(modificationDate.Substring(12, 2)));
-                    }
-                    catch
-                    {
-                    }
-                    this.modification.Version = rawtext.Modification.VERSION;
-                }
-                if (rawtext.Languages != null)
-                {
-                    this.languagesDefinition.DefaultISO = rawtext.Languages.DEFAULT_ISO;
-                    if (rawtext.Languages.Language != null)
-                    {
-                        File2CFHelper.LowLevel.File2CT.Language[] rawLanguages = rawtext.Languages.Language;
-                        for (int i = 0; i < rawLanguages.Length; i++)
-                        {
-                            File2CFHelper.LowLevel.File2CT.Language rawLanguage = rawLanguages[i];
-                            Language language = new Language(rawLanguage.ISO);
-                            this.languagesDefinition.Languages.Add(language.ISOName, language);
-                            if (rawLanguage.KEYS != null)
-                            {
-                                File2CFHelper.LowLevel.File2CT.Key[] rawKeys = rawLanguage.KEYS;
-                                for (int j = 0; j < rawKeys.Length; j++)
-                                {
-                                    File2CFHelper.LowLevel.File2CT.Key rawKey = rawKeys[j];
-                                    if (rawKey.TRANSLATIONS != null)
-                                    {
-                                        Key key = new Key(rawKey.NAME);
-                                        File2CFHelper.LowLevel.File2CT.Translation[] rawTranslations = rawKey.TRANSLATIONS;
-                                        for (int k = 0; k < rawTranslations.Length; k++)
-                                        {
-                                            File2CFHelper.LowLevel.File2CT.Translation rawTranslation = rawTranslations[k];
-                                            Translation translation = new Translation
-                                            {
-                                                Count = rawTranslation.COUNT,
-                                                LongDescription = rawTranslation.LONG_DESCRIPTION,
-                                                ShortDescription = rawTranslation.SHORT_DESCRIPTION,
-                                                Description = rawTranslation.TRANSLATION,
-                                                Comment = rawTranslation.COMMENT
-                                            };
-                                            key.Translations.Add(translation.Count, translation);
-                                        }
-                                        language.Keys.Add(key.Name, key);
-                                    }
-                                }
-                            }
-                        }
-                    }
-                }
-            }
-            catch (Exception)
-            {
-            }
-            return true;
-        }
-
-        private bool FillRawData(File2CFHelper.LowLevel.File2CT.File2CT rawtext)
-        {
-            rawtext.Header = new File2CFHelper.LowLevel.File2CT.Header();
-            rawtext.Header.GENERATOR = this.header.Generator;
-            rawtext.Header.COPYRIGHT = this.header.Copyright;
-            rawtext.Header.SCHEMA_VER = this.header.SchemaVer;
-            rawtext.Header.GENERATION_DATE = this.header.GeneratorDate.ToString("yyyyMMddHHmmss");
-            rawtext.Modification = new File2CFHelper.LowLevel.File2CT.Modification();
-            rawtext.Modification.AUTHOR = this.modification.Author;
-            rawtext.Modification.MODIFICATION_DATE = this.modification.ModificationDate.ToString("yyyyMMddHHmmss");
-            rawtext.Modification.VERSION = this.modification.Version;
-            rawtext.Languages = new File2CFHelper.LowLevel.File2CT.Languages();
-            rawtext.Languages.DEFAULT_ISO = this.languagesDefinition.DefaultISO;
-            rawtext.Languages.Language = new File2CFHelper.LowLevel.File2CT.Language[this.languagesDefinition.Languages.Count];
-            int languageIndex = 0;
-            foreach (Language language in this.languagesDefinition.Languages.Values)
-            {
-                rawtext.Languages.Language[languageIndex] = new File2CFHelper.LowLevel.File2CT.Language();
-                rawtext.Languages.Language[languageIndex].ISO = language.ISOName;
-                rawtext.Languages.Language[languageIndex].KEYS = new File2CFHelper.LowLevel.File2CT.Key[language.Keys.Count];
-                int keyIndex = 0;
-                foreach (Key key in language.Keys.Values)
-                {
-                    rawtext.Languages.Language[languageIndex].KEYS[keyIndex] = new File2CFHelper.LowLevel.File2CT.Key();
-                    rawtext.Languages.Language[languageIndex].KEYS[keyIndex].NAME = key.Name;
-                    rawtext.Languages.Language[languageIndex].KEYS[keyIndex].TRANSLATIONS = new File2CFHelper.LowLevel.File2CT.Translation[key.Translations.Count];
-                    int translationIndex = 0;
-                    foreach (Translation translation in key.Translations.Values)
-                    {
-                        rawtext.Languages.Language[languageIndex].KEYS[keyIndex].TRANSLATIONS[translationIndex] = new File2CFHelper.LowLevel.File2CT.Translation();
-                        rawtext.Languages.Language[languageIndex].KEYS[keyIndex].TRANSLATIONS[translationIndex].COMMENT = translation.Comment;
-                        rawtext.Languages.Language[languageIndex].KEYS[keyIndex].TRANSLATIONS[translationIndex].COUNT = translation.Count;
-                        rawtext.Languages.Language[languageIndex].KEYS[keyIndex].TRANSLATIONS[translationIndex].LONG_DESCRIPTION = translation.LongDescription;
-                        rawtext.Languages.Language[languageIndex].KEYS[keyIndex].TRANSLATIONS[translationIndex].SHORT_DESCRIPTION = translation.ShortDescription;
-                        rawtext.Languages.Language[languageIndex].KEYS[keyIndex].TRANSLATIONS[translationIndex].TRANSLATION = translation.Description;
-                        translationIndex++;
-                    }
-                    keyIndex++;
-                }
-                languageIndex++;
-            }
-            return true;
         }
 
         private string Quote(string str)

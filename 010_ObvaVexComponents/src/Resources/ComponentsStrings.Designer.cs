@@ -476,6 +476,15 @@ namespace ObvaVex.Components.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to All supported files.
+        /// </summary>
+        public static string FilterAllSupportedFiles {
+            get {
+                return ResourceManager.GetString("FilterAllSupportedFiles", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to FW version.
         /// </summary>
         public static string FWVersion {

@@ -5,7 +5,7 @@ namespace ObvaVex.Components.Services
 	/// <summary>
 	/// Provides data for the <see cref="IPlatformService.ConnectionStatusChanged"/> event
 	/// </summary>
-	public class ConnectionStatusEventArgs : EventArgs
+	public partial class ConnectionStatusEventArgs : EventArgs
 	{
 		/// <summary>
 		/// Gets a value indicating whether the service is connected to a network

@@ -34,5 +34,37 @@ namespace ObvaVex.Components.Services
         /// Yes, Yes to All and No buttons.
         /// </summary>
         YesNoAll = 5,
+        /// <summary>
+        /// Same as <see cref="OK"/>.
+        /// </summary>
+        Ok = OK,
+        /// <summary>
+        /// Same as <see cref="OKCancel"/>.
+        /// </summary>
+        OkCancel = OKCancel,
+        /// <summary>
+        /// Same as <see cref="YesNoCancel"/>.
+        /// </summary>
+        yesNoCancel = YesNoCancel,
+        /// <summary>
+        /// Only Cancel button.
+        /// </summary>
+        Cancel = 6,
+        /// <summary>
+        /// Only Yes button.
+        /// </summary>
+        Yes = 7,
+        /// <summary>
+        /// Yes, Yes to All, No, No to All and Cancel buttons.
+        /// </summary>
+        YesNoAllCancel = 8,
+        /// <summary>
+        /// Yes, No and a neutral button.
+        /// </summary>
+        YesNoNeutral = 9,
+        /// <summary>
+        /// Ignore and Abort buttons.
+        /// </summary>
+        ignoreAbort = 10,
     }
 }

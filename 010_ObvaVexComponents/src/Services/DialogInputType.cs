@@ -29,5 +29,21 @@ namespace ObvaVex.Components.Services
         /// Password input only with numbers.
         /// </summary>
         NumericPassword,
+        /// <summary>
+        /// Text input, not hidden.
+        /// </summary>
+        NoPasswordHidden,
+        /// <summary>
+        /// Password input only with numbers.
+        /// </summary>
+        PasswordNumeric,
+        /// <summary>
+        /// Text input.
+        /// </summary>
+        Text,
+        /// <summary>
+        /// Hidden input.
+        /// </summary>
+        hidden,
     }
 }

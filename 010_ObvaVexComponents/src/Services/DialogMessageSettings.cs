@@ -58,6 +58,14 @@ namespace ObvaVex.Components.Services
 		/// <summary>
 		/// Initializes a new instance of the <see cref="DialogMessageSettings"/> class
 		/// </summary>
+		public DialogMessageSettings(string message, DialogMessageType messageType = DialogMessageType.Information, DialogButton options = DialogButton.OK)
+			: this(message, messageType, options, null)
+		{
+		}
+
+		/// <summary>
+		/// Initializes a new instance of the <see cref="DialogMessageSettings"/> class
+		/// </summary>
 		public DialogMessageSettings(string message, string title, DialogMessageType type = DialogMessageType.Information, DialogButton buttons = DialogButton.OK, CancellationToken? token = null, params string[] buttonsTexts)
 			: base(message, title)
 		{

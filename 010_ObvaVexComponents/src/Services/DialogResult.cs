@@ -33,5 +33,37 @@ namespace ObvaVex.Components.Services
         /// Dialog ended with No to All.
         /// </summary>
         NoAll = 6,
+        /// <summary>
+        /// Same as <see cref="OK"/>.
+        /// </summary>
+        Ok = OK,
+        /// <summary>
+        /// Same as <see cref="OK"/>.
+        /// </summary>
+        ok = OK,
+        /// <summary>
+        /// Same as <see cref="Yes"/>.
+        /// </summary>
+        yes = Yes,
+        /// <summary>
+        /// Same as <see cref="OK"/>: the action button.
+        /// </summary>
+        ActionButton = OK,
+        /// <summary>
+        /// Same as <see cref="OK"/>: the positive button.
+        /// </summary>
+        Positive = OK,
+        /// <summary>
+        /// Same as <see cref="Yes"/>.
+        /// </summary>
+        Y = Yes,
+        /// <summary>
+        /// Dialog ended with Abort.
+        /// </summary>
+        abort = 7,
+        /// <summary>
+        /// Dialog ended with Ignore.
+        /// </summary>
+        ignore = 8,
     }
 }

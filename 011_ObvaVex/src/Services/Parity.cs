@@ -4,6 +4,7 @@ namespace ObvaVex.Services
     {
         None,
         Odd,
-        Even
+        Even,
+        No = None
     }
 }

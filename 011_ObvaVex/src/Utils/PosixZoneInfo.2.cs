@@ -1,15 +1,7 @@
 namespace ObvaVex.Utils
 {
-    public struct PosixZoneInfo
+    public partial class PosixZoneInfo
     {
-        public string Zone { get; set; }
-
-        public string Posix { get; set; }
-
-        public PosixZoneInfo(string zone, string posix)
-        {
-            Zone = zone;
-            Posix = posix;
-        }
+        public string Zone { get { return DisplayName; } set { DisplayName = value; } }
     }
 }

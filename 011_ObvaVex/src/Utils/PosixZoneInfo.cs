@@ -5,7 +5,7 @@ namespace ObvaVex.Utils
     /// <summary>
     /// Posix Zone Info
     /// </summary>
-    public class PosixZoneInfo
+    public partial class PosixZoneInfo
     {
         /// <summary>
         /// Display name

@@ -19,6 +19,12 @@ namespace File2CFHelper.HighLevel.CF
         /// La variabile è visibile solo in lettura.
         /// </summary>
         VisF = 2,
+
+        Hided = Mask,
+
+        Visible = VisC,
+
+        ReadOnly = VisF,
     }
 
     /// <summary>
@@ -118,6 +124,8 @@ namespace File2CFHelper.HighLevel.CF
         /// La variabile è visibile.
         /// </summary>
         VisibilityOnly = 3,
+
+        NonAccessible = ReadOnly,
     }
 
     /// <summary>
@@ -139,6 +147,8 @@ namespace File2CFHelper.HighLevel.CF
         /// La variabile è legata all'IO diretto in scrittura.
         /// </summary>
         Output = 2,
+
+        NonAccessible = None,
     }
 
     /// <summary>
@@ -155,5 +165,9 @@ namespace File2CFHelper.HighLevel.CF
         /// Variabile di lavoro.
         /// </summary>
         Working = 1,
+
+        File = Machine,
+
+        UserGroups = Working,
     }
 }

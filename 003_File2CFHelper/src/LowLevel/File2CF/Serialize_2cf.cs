@@ -149,7 +149,7 @@ namespace File2CFHelper.LowLevel.File2CF
 			{
 				if(r.NAME == function_name)
 				{
-					foreach(RULE_PARAMS rp in r.RULE_PARAMS)
+					foreach(RULE_PARAM rp in r.RULE_PARAMS)
 					{
 						num++;
 					}
@@ -166,7 +166,7 @@ namespace File2CFHelper.LowLevel.File2CF
 				{
 					int i=0;
 
-					foreach(RULE_PARAMS rp in r.RULE_PARAMS)
+					foreach(RULE_PARAM rp in r.RULE_PARAMS)
 					{
 						param_type[i] = rp.TYPE;
 						i++;

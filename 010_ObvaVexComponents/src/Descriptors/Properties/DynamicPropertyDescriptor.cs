@@ -18,6 +18,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
+using ObvaVex.Utils;
 
 namespace ObvaVex.Components.Descriptors.Properties
 {
