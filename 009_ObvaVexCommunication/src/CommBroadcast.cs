@@ -1,9 +1,8 @@
 using ObvaVex.Communication;
-using ObvaVex.Communication.Exceptions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static ObvaVex.Communication.CommMasterTypes;
+using ObvaVex.Communication.CommMasterTypes;
 using static ObvaVex.Communication.CommScanner;
 
 namespace ObvaVex.Communication

@@ -1,4 +1,3 @@
-using ObvaVex.Communication.Exceptions;
 using System;
 using System.Linq;
 

@@ -15,7 +15,6 @@ using ObvaVex.Utils;
 using System.IO;
 using System.Text;
 using System.Timers;
-using ObvaVex.Componenti.Properties;
 namespace ObvaVex.Communication
 {
     /// <summary>

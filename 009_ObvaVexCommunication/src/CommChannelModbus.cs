@@ -7,9 +7,7 @@ using ObvaVex;
 using System.Reactive.Linq;
 using System.Reactive.Concurrency;
 using System.Collections.Concurrent;
-using COMPONENTS.LIB.Utils;
 using ObvaVex.Utils;
-using ObvaVex.Exceptions;
 
 namespace ObvaVex.Communication
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Net.Sockets;
-using ObvaVex.Exceptions;
+using ObvaVex.Utils;
 using System.IO;
 using System.Text;
 

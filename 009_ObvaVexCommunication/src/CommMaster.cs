@@ -1297,11 +1297,11 @@ namespace ObvaVex.Communication
                 }
 
                 //Prepares entry
-                Buffer.BlockCopy(BitConverter.GetBytes((SByte)section.Mask), 0, reqBuffer, reqSize + 4, 1);
+                Buffer.BlockCopy(BitConverter.GetBytes((short)(SByte)section.Mask), 0, reqBuffer, reqSize + 4, 1);
                 Buffer.BlockCopy(BitConverter.GetBytes(section.Address), 0, reqBuffer, reqSize, 4);
                 reqSize += 4;
                 reqSize++;
-                Buffer.BlockCopy(BitConverter.GetBytes((SByte)Encrypt(section.Data, section.Size, SessionID)[0]), 0, reqBuffer, reqSize, 1);
+                Buffer.BlockCopy(BitConverter.GetBytes((short)(SByte)Encrypt(section.Data, section.Size, SessionID)[0]), 0, reqBuffer, reqSize, 1);
                 reqSize++;
                 nOfSections++;
             }
@@ -2592,9 +2592,10 @@ namespace ObvaVex.Communication
             //Handles request splittage
             int reqSize = 2 + ((breakpointIndexes != null) ? breakpointIndexes.Length * sizeof(UInt16) : 0);
             int totalRespSize = 2 + ((breakpointIndexes != null) ? (breakpointIndexes.Length * 2 * sizeof(UInt16)) : 0);
+            string err;
             if (reqSize > 8 || totalRespSize > 16)
             {
-                string err = CommErr.GetErrDescr(Err.Ok);
+                err = CommErr.GetErrDescr(Err.Ok);
                 var maxIdxs = GetMaxSendSize(sizeof(UInt16));
                 var maxChunks = (int)Math.Floor(maxIdxs / (double)sizeof(UInt16));
                 var maxRespIdxs = GetMaxReceiveSize(sizeof(UInt16));
@@ -2634,7 +2635,7 @@ namespace ObvaVex.Communication
                 Buffer.BlockCopy(BitConverter.GetBytes(breakpointIndexes[i]), 0, commandReq, 2 + (i * 2), sizeof(UInt16));
 
             //Executes the command
-            var err = ExecuteCommand(Commands.GetBreakpointHitCounter, commandReq, true, commandResp, ref commandRespSize, GetTimeout());
+            err = ExecuteCommand(Commands.GetBreakpointHitCounter, commandReq, true, commandResp, ref commandRespSize, GetTimeout());
             if (!String.IsNullOrEmpty(err))
                 return err;
 
@@ -3068,16 +3069,16 @@ namespace ObvaVex.Communication
                     }
                 case EncryptionType.AES:
                     {
-                        var err = CommSecurity.AES.Encode(filecontent, 0, filecontent.Length, password, out filecontentEncrypted);
-                        if (err != Err.Ok)
-                            return CommErr.GetErrDescr(err);
+                        var encodeErr = CommSecurity.AES.Encode(filecontent, 0, filecontent.Length, password, out filecontentEncrypted);
+                        if (encodeErr != Err.Ok)
+                            return CommErr.GetErrDescr(encodeErr);
                         break;
                     }
                 case EncryptionType.Speck:
                     {
-                        var err = CommSecurity.Speck.Encode(filecontent, 0, filecontent.Length, password, out filecontentEncrypted);
-                        if (err != Err.Ok)
-                            return CommErr.GetErrDescr(err);
+                        var encodeErr = CommSecurity.Speck.Encode(filecontent, 0, filecontent.Length, password, out filecontentEncrypted);
+                        if (encodeErr != Err.Ok)
+                            return CommErr.GetErrDescr(encodeErr);
                         break;
                     }
                 default:
@@ -3708,6 +3709,7 @@ namespace ObvaVex.Communication
                 //No fails, sends the rest
                 if (err == Err.Ok)
                 {
+                    int nSize;
                     do
                     {
                         //The extra info for each transfer
@@ -3724,7 +3726,7 @@ namespace ObvaVex.Communication
                             wrMax = data.Length - currentByte;
                         }
 
-                        int nSize = 0;
+                        nSize = 0;
                         header = new byte[sizeof(UInt16) + sizeof(UInt32) + sizeof(UInt32) + wrMax];
 
                         //Calls the OnlinechangeTransfer

@@ -1,8 +1,5 @@
 namespace ObvaVex.Communication
 {
-    using ObvaVex.CommonDrivers;
-    using ObvaVex.CommonDrivers.Transport;
-    using ObvaVex.CommonDrivers.WirelessTransport;
     using ObvaVex.Communication.CommMasterTypes;
     using System;
     using System.Collections.Generic;

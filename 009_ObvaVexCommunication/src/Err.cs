@@ -6,6 +6,7 @@ namespace ObvaVex.Communication
     public enum Err
     {
         Ok = 0,
+        NoError = Ok,
         UnknownError,
 
         Ser485_NotConnected,

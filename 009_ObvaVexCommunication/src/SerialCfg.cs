@@ -1,7 +1,7 @@
 using ObvaVex.Communication;
 using ObvaVex.Services;
 using System;
-using static ObvaVex.Communication.CommMasterTypes;
+using ObvaVex.Communication.CommMasterTypes;
 
 namespace ObvaVex.Communication
 {

@@ -5,6 +5,10 @@ namespace ObvaVex.Targeting
         Unknown = 0, // unknown
         Boot = 1,
         OS = 2,
-        Application = 3
+        Application = 3,
+
+        // Other names of the types above
+        BootLoader = Boot,
+        Main = OS
     }
 }

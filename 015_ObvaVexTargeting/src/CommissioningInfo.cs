@@ -115,7 +115,7 @@ namespace ObvaVex.Targeting
         /// <param name="filePath"></param>
         public void Save(string filePath)
         {
-            XmlUtils.ToXml(this, filePath, false, false, indent: true);
+            XmlUtils.ToXml(this, filePath, true, false, false);
         }
 
         /// <summary>

@@ -8,6 +8,13 @@ namespace ObvaVex.Targeting
         Modbus = 2,
         Pribero = 3,
         Log = 4,
-        AlarmLog = 5
+        AlarmLog = 5,
+        Menu = 6,
+        Single = 7,
+
+        // Other names of the types above
+        LastValidation = Nfc,
+        ModbusRTU = Modbus,
+        LogManagement = Log
     }
 }

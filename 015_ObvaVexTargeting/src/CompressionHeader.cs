@@ -34,6 +34,13 @@ namespace ObvaVex.Targeting
             ConfigurationBinaryArray = 7,   // 0x07 - B500 set configuration files.
             ConfigurationText = 8,          // 0x08 - B530 device configuration file.
             ConfigurationTextArray = 9,     // 0x09 - B500 set of configuration files.
+
+            // Other names of the types above
+            Commissioning = CommissioningInfo,
+            IECC_FILE = CommissioningInfo,              // Legacy commissioning file (.stc)
+            IECC_ARCHIVE = Descriptions,                // Legacy descriptions archive (.tar)
+            Configuration_V3 = ConfigurationBinary,
+            ConfigurationSet_V3 = ConfigurationBinaryArray,
         }
 
         #endregion

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using ObvaVex.Targeting.Resources;
+using ObvaVex.Utils;
 
 namespace ObvaVex.Targeting
 {

@@ -20,6 +20,16 @@ namespace ObvaVex.Targeting
         Ram             = 0x0D,
         Rom             = 0x0E,
         Nfc             = 0x0F,
-        Log             = 0x10
+        Log             = 0x10,
+        EEPROM          = 0x11,
+        Constants       = 0x12,
+        NVRAM           = 0x13,
+        Stack           = 0x14,
+        Temporal        = 0x15,
+        ProgIn          = 0x16,
+        ProgOut         = 0x17,
+        InAddress       = 0x18,
+        OutAddress      = 0x19,
+        Code            = 0x1A
     }
 }

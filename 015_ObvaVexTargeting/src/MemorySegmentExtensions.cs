@@ -4,6 +4,7 @@
  * table, so inserting or reordering entries changes the codes of the segments that follow.
  */
 using System.Linq;
+using ObvaVex.Utils;
 
 namespace ObvaVex.Targeting
 {

@@ -10,6 +10,12 @@ namespace ObvaVex.Targeting
         Input = 2,
         Output = 3,
         Memory = 4,
-        Constant = 5
+        Constant = 5,
+        Ram = 6,
+        Nonvolatile = 7,
+
+        // Other names of the kinds above
+        Retentive = Retain,
+        VM = Memory
     }
 }

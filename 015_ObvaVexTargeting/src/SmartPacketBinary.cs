@@ -8,6 +8,9 @@ namespace ObvaVex.Targeting
         None        = 0x00,
         Boot         = 0x01,
         Firmware    = 0x02,
-        Application = 0x04
+        Application = 0x04,
+
+        // Other names of the binaries above
+        Bootloader  = Boot
     }
 }

@@ -4,9 +4,6 @@ using System.ComponentModel;
 using System.Xml.Serialization;
 using System.Linq;
 
-using CC.Binary;
-
-using ObvaVex.Common;
 using System.Xml;
 
 namespace ObvaVex.Targeting

@@ -10,7 +10,7 @@ namespace ObvaVex.Targeting
   using System;
   using System.Runtime.InteropServices;
   using System.Globalization;
-  using CC.IO;
+  using ObvaVex.Utils;
 
   /// <summary>
   /// Writing any offset-0 field changes what every other offset-0 field reads; ULINT spans all 8 of

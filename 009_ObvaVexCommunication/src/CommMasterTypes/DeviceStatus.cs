@@ -13,7 +13,8 @@ namespace ObvaVex.Communication.CommMasterTypes
 			CodeCoverageEnabled = 0x08,
 			BreakPointsPresent = 0x10,
 			RestartNeeded = 0x20,
-			DisconnectNeed = 0x40
+			DisconnectNeed = 0x40,
+			DoWarmStart = 0x80
         } ;
 
 		public ushort SessionID;

@@ -4,6 +4,7 @@ namespace ObvaVex.Communication.CommMasterTypes
     {
         Available,
         NotAvailable,
-        NotSupported
+        NotSupported,
+        Ok = Available
     }
 }

@@ -18,6 +18,10 @@ namespace ObvaVex.Communication.CommMasterTypes
         /// An action has been denied an error has occured or the semaphore has been
         /// freed
         /// </summary>
-        Denied
+        Denied,
+        /// <summary>
+        /// No other action holds the semaphore: the action can move on
+        /// </summary>
+        Clear
     }
 }

@@ -22,6 +22,11 @@ namespace ObvaVex.Compression
         /// <summary>
         /// The method of compression, that uses LZMA algorithm.
         /// </summary>
-        LZMA
+        LZMA,
+
+        /// <summary>
+        /// The raw file stream, stored as it is (same as <see cref="None"/>)
+        /// </summary>
+        Raw = None
     }
 }

@@ -1,6 +1,6 @@
 namespace ObvaVex.Licensing
 {
-    using ObvaVex.Utils.Security;
+    using static ObvaVex.Utils.Security;
     using System.Linq;
 
     internal class LicenseDecryptor

@@ -5,6 +5,7 @@
  * non-null returned string is an error, and in that case Datas keeps its previous value.
  */
 using ObvaVex.Targeting.DataLogs.Headers;
+using ObvaVex.Utils;
 using Newtonsoft.Json;
 using System;
 using System.Linq;

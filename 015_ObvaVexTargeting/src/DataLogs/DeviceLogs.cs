@@ -409,7 +409,7 @@ namespace ObvaVex.Targeting.DataLogs
 
             // Move offset and read whole header
             offset += 12;
-            error = readDataFunc.Invoke(offset, headerInfo.Length - 12, out var headerBytes);
+            error = readDataFunc.Invoke(offset, (uint)(headerInfo.Length - 12), out var headerBytes);
             if (!string.IsNullOrEmpty(error))
                 return error;
 

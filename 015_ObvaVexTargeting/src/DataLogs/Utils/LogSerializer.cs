@@ -4,6 +4,7 @@ using ObvaVex.Targeting.DataLogs;
 using CsvHelper;
 using ObvaVex.Utils;
 using System.IO;
+using System.Globalization;
 using Newtonsoft.Json;
 using ObvaVex.Services;
 
@@ -16,7 +17,7 @@ namespace ObvaVex.Targeting.DataLogs.Utils
             var csvContent = new StringBuilder();
             using( StringWriter stringWriter = new StringWriter( csvContent ) )
             {
-                using( CsvWriter csvWriter = new CsvWriter( stringWriter ) )
+                using( CsvWriter csvWriter = new CsvWriter( stringWriter, CultureInfo.CurrentCulture ) )
                 {
                     csvWriter.WriteField( "DeviceTime" );
                     csvWriter.WriteField( deviceLogs.DeviceTimeUTC );
