@@ -1,0 +1,38 @@
+using System;
+using ObvaVex.Communication.CommMasterTypes;
+using Xunit;
+
+namespace ObvaVex.Tests
+{
+    public class CommunicationTests
+    {
+        [Fact]
+        public void OemInfoFrameIsBuiltParsedAndRefusedWhenDamaged()
+        {
+            var info = new OemInfo(new byte[OemInfo.OemInfoSize])
+            {
+                HeaderVersion = OemInfo.HeaderVersionSupported,
+                OemId = Guid.NewGuid(),
+                MachineCode = "MC-01",
+                OV_OemID = Guid.NewGuid(),
+                OV_MachineCode = "OV-02",
+                ProductionDate = new DateTime(2024, 5, 6, 7, 8, 9),
+                OemField1 = "one",
+                OemField2 = "two",
+                OemField3 = "three",
+                SpareBytes = new byte[OemInfo.SpareBytesLen]
+            };
+
+            var bytes = info.GetBytes();
+            var parsed = new OemInfo(bytes);
+
+            Assert.Equal(OemInfo.OemInfoSize, bytes.Length);
+            Assert.True(parsed.IsValid);
+            Assert.Equal(info, parsed);
+            Assert.Equal(new DateTime(2024, 5, 6, 7, 8, 9), parsed.ProductionDate);
+
+            bytes[20] ^= 0x01;
+            Assert.False(new OemInfo(bytes).IsValid);
+        }
+    }
+}
