@@ -3,6 +3,7 @@ using Xunit;
 
 namespace ObvaVex.Tests
 {
+    [Collection("IoC")]
     public class IoCTests
     {
         public interface IClock { }
