@@ -1,6 +1,4 @@
 using Pribero.Compiler.DataModel;
-using CCFile.BAF;
-using ObvaVex.Data;
 using ObvaVex.Targeting;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,0 +1,26 @@
+using System;
+using System.Xml.Serialization;
+
+namespace Pribero.Compiler.DataModel
+{
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlIncludeAttribute(typeof(ISAI_SnmpAgentDeviceFileItemT))]
+    [System.Xml.Serialization.XmlIncludeAttribute(typeof(ISAI_OpcuaSlaveDeviceFileItemT))]
+    [System.Xml.Serialization.XmlIncludeAttribute(typeof(ISAI_MoplSlaveDeviceFileItemT))]
+    [System.Xml.Serialization.XmlIncludeAttribute(typeof(ISAI_BacnetServerDeviceFileItemT))]
+    [System.Xml.Serialization.XmlIncludeAttribute(typeof(ISAI_GenericMasterDeviceFileItemT))]
+    [System.Xml.Serialization.XmlIncludeAttribute(typeof(ISAI_SnmpRecipientDeviceFileItemT))]
+    [System.Xml.Serialization.XmlIncludeAttribute(typeof(ISAI_GenericSnmpRecipientDeviceFileItemT))]
+    [System.Xml.Serialization.XmlIncludeAttribute(typeof(ISAI_MasterDeviceFileItemT))]
+    [System.Xml.Serialization.XmlIncludeAttribute(typeof(ISAI_PriberoMasterDeviceFileItemT))]
+    [System.Xml.Serialization.XmlIncludeAttribute(typeof(ISAI_DynamicModbusMasterDeviceFileItemT))]
+    [System.Xml.Serialization.XmlIncludeAttribute(typeof(ISAI_ModbusMasterDeviceFileItemT))]
+    [System.Xml.Serialization.XmlIncludeAttribute(typeof(ISAI_BacnetClientDeviceFileItemT))]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.pribero.com/pco_os/isai/ixml")]
+    public abstract class ISAI_DeviceFileItemT
+    {
+    }
+}

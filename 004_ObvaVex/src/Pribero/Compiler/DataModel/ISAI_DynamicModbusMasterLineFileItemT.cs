@@ -1,0 +1,29 @@
+using System;
+using System.Xml.Serialization;
+
+namespace Pribero.Compiler.DataModel
+{
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.pribero.com/pco_os/isai/ixml")]
+    public class ISAI_DynamicModbusMasterLineFileItemT : ISAI_MasterLineFileItemT
+    {
+
+        private ISAI_DynamicModbusMasterDeviceFileItemT[] devField;
+
+        [System.Xml.Serialization.XmlElementAttribute("dev", Form=System.Xml.Schema.XmlSchemaForm.Unqualified)]
+        public ISAI_DynamicModbusMasterDeviceFileItemT[] dev
+        {
+            get
+            {
+                return this.devField;
+            }
+            set
+            {
+                this.devField = value;
+            }
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Xml.Serialization;
+
+namespace Pribero.Compiler.DataModel
+{
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.pribero.com/pco_os/isai/ixml")]
+    public class ISAI_EXT
+    {
+
+        private ISAI_ExtFileItemT[] eField;
+
+        [System.Xml.Serialization.XmlElementAttribute("e", Form=System.Xml.Schema.XmlSchemaForm.Unqualified)]
+        public ISAI_ExtFileItemT[] e
+        {
+            get
+            {
+                return this.eField;
+            }
+            set
+            {
+                this.eField = value;
+            }
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using System;
+using System.Xml.Serialization;
+
+namespace Pribero.Compiler.DataModel
+{
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.pribero.com/pco_os/isai/ixml")]
+    public enum ISAI_PointModbusTypeT
+    {
+        Coil,
+
+        DiscreteInput,
+
+        HoldingRegister,
+
+        InputRegister,
+
+        HoldingRegisterInt,
+
+        HoldingRegisterFloat,
+
+        InputRegisterInt,
+
+        InputRegisterFloat,
+    }
+}

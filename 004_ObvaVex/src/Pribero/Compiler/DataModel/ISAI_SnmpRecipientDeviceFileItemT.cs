@@ -1,0 +1,15 @@
+using System;
+using System.Xml.Serialization;
+
+namespace Pribero.Compiler.DataModel
+{
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlIncludeAttribute(typeof(ISAI_GenericSnmpRecipientDeviceFileItemT))]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.pribero.com/pco_os/isai/ixml")]
+    public class ISAI_SnmpRecipientDeviceFileItemT : ISAI_GenericMasterDeviceFileItemT
+    {
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Xml.Serialization;
+
+namespace Pribero.Compiler.DataModel
+{
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.pribero.com/pco_os/isai/ixml")]
+    public class ISAI_SupFileGenCfgUomZoneT
+    {
+
+        private ISAI_UoMZoneIndexT idField;
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public ISAI_UoMZoneIndexT id
+        {
+            get
+            {
+                return this.idField;
+            }
+            set
+            {
+                this.idField = value;
+            }
+        }
+    }
+}

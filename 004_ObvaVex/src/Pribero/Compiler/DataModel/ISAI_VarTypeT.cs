@@ -1,0 +1,53 @@
+using System;
+using System.Xml.Serialization;
+
+namespace Pribero.Compiler.DataModel
+{
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.pribero.com/pco_os/isai/ixml")]
+    public enum ISAI_VarTypeT
+    {
+        Bool,
+
+        SInt,
+
+        Int,
+
+        DInt,
+
+        LInt,
+
+        USInt,
+
+        UInt,
+
+        UDInt,
+
+        ULInt,
+
+        Byte,
+
+        Word,
+
+        DWord,
+
+        LWord,
+
+        Real,
+
+        LReal,
+
+        Time,
+
+        Date,
+
+        TimeOfDay,
+
+        DateAndTime,
+
+        String,
+
+        WString,
+    }
+}

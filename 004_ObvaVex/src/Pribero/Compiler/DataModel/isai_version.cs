@@ -1,0 +1,14 @@
+using System;
+using System.Xml.Serialization;
+
+namespace Pribero.Compiler.DataModel
+{
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.pribero.com/pco_os/isai/ixml")]
+    public enum isai_version
+    {
+        [System.Xml.Serialization.XmlEnumAttribute("1")]
+        Item1,
+    }
+}
