@@ -202,6 +202,9 @@ namespace ObvaVex.Communication
         SnapShot_UnsupportedVersion,
         SnapShot_GenericError,
 
-        Special_SysErrFreezeEnabled
+        Special_SysErrFreezeEnabled,
+
+        BUSYTARGETj4,
+        E_SIMULATION_CHECK
     }
 }

@@ -22,6 +22,9 @@ namespace ObvaVex.Communication.CommMasterTypes
         [System.ComponentModel.Description("2400")]
         Baud_2400 = 2400,
         [System.ComponentModel.Description("1200")]
-        Baud_1200 = 1200
+        Baud_1200 = 1200,
+
+        // Other names of the rates above
+        RATE_115200 = Baud_115200
     }
 }

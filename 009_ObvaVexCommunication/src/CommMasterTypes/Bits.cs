@@ -8,7 +8,10 @@ namespace ObvaVex.Communication.CommMasterTypes
         [System.ComponentModel.Description("7")]
         Bits_7 = 7,
         [System.ComponentModel.Description("8")]
-        Bits_8 = 8
+        Bits_8 = 8,
+
+        // Other names of the lengths above
+        BITS_8 = Bits_8
     }
 
     public static class CommMasterTypesExtensions

@@ -18,6 +18,15 @@ namespace ObvaVex.Communication.CommMasterTypes
         /// <summary>
         /// NO ENCAPSULATION
         /// </summary>
-        None = 3
+        None = 3,
+        /// <summary>
+        /// THE DEFAULT ENCAPSULATION OF THE COMMUNICATION TYPE
+        /// </summary>
+        UseMasterSetting = 4,
+
+        // Other names of the encapsulations above
+        Sscp = Frames,
+        SSCPWithoutTCP = Frames,
+        UseModbusRTUOverMaster = Modbus
     }
 }

@@ -10,5 +10,12 @@ namespace ObvaVex.Communication.CommMasterTypes
         Bluetooth,
         Snapshot,
         GatewayModbus,
+        BluetoothLeModbus,
+
+        // Other names of the types above
+        SSCP = TcpIp,
+        SerialModbus = Serial,
+        BluetoothLe = Bluetooth,
+        LocalSnapshot = Snapshot,
     }
 }

@@ -12,6 +12,11 @@ namespace ObvaVex.Communication.CommMasterTypes
 			TextConfigs = 0x0004,
 			Descriptions = 0x0008,
 			Stc = 0x0010,
+
+			// Other names of the CRCs above
+			BinaryParameters = BinConfigs,
+			TextParameters = TextConfigs,
+			Liveview = Stc,
 		}
 
 		public CrcTypes Status;

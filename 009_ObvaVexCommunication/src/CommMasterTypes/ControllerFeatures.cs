@@ -26,6 +26,11 @@ namespace ObvaVex.Communication.CommMasterTypes
         SToneIDE = ControllerIsGod,
         SToneMobile = ControllerIsCommissioning | ControllerCanDownload,
         Spark = SToneMobile,
-        ApplicaDesktop = ControllerIsCommissioning
+        ApplicaDesktop = ControllerIsCommissioning,
+        RuntimeAttachment = 0x0400,
+        TargetDumpSupport = 0x0800,
+        CustomSnapshotSupport = 0x1000,
+        CurrentInstancesDowload = 0x2000,
+        MatrixInfoRetrieval = 0x4000
     }
 }

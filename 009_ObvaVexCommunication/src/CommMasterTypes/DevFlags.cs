@@ -12,6 +12,10 @@ namespace ObvaVex.Communication.CommMasterTypes
         ConnectionSecurityEnabled = (1 << 0),
         BinarySecurityEnabled = (1 << 1),
         ConnectionSecurityChangeDisabled = (1 << 2),
-        BinarySecurityChangeDisabled = (1 << 3)
+        BinarySecurityChangeDisabled = (1 << 3),
+
+        // Other names of the flags above
+        FTIF_PASSWORD_INSERTED = ConnectionSecurityEnabled,
+        FTIF_DEVICE_ACTIVE_SECURITY = BinarySecurityEnabled
     }
 }

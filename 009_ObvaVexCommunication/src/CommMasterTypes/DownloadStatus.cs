@@ -23,6 +23,24 @@ namespace ObvaVex.Communication.CommMasterTypes
         FinalOperations,
         Abort,
         CurrentOperation,
-        Error
+        Error,
+        Disconnecting,
+
+        // Other names of the states above
+        TotalSize = BinaryLoaded,
+        ElectionRequested = WaitingForDownloadPermission,
+        ElectionRequestedWait = WaitingForDownloadPermissionBypass,
+        ElectionAccepted = WaitingForDownloadPermissionAllowed,
+        ElectionRefused = WaitingForDownloadPermissionDenied,
+        Create = DownloadStarted,
+        Erasing = DownloadStarted,
+        Write = DownloadProgress,
+        WritingDataBlock = DownloadProgress,
+        Finalize = DownloadCompleted,
+        Disconnected = DownloadEnded,
+        ShutdownCompleted = FinalOperations,
+        Cancelled = Abort,
+        Labels = CurrentOperation,
+        Failed = Error
     }
 }

@@ -8,6 +8,9 @@ namespace ObvaVex.Communication.CommMasterTypes
         None = 0,
         AES = 1,
         RSA = 2,
-        Speck = 3
+        Speck = 3,
+
+        // Other names of the algorithms above
+        Plain = None
     }
 }

@@ -4,6 +4,10 @@ namespace ObvaVex.Communication.CommMasterTypes
     {
         App = 1,
         Snapshot = 2,
-        AppBlock = 3
+        AppBlock = 3,
+
+        // Other names of the types above
+        Application = App,
+        BlockDataCompressed = AppBlock
     }
 }

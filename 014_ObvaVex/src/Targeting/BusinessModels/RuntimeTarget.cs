@@ -26,6 +26,7 @@ using ObvaVex.Components.Commands;
 using Zalmerio.CCFile;
 using Plugin.BluetoothLE;
 using ObvaVex.Targeting.Resources;
+using ObvaVex.Targeting.DataLogs;
 
 namespace ObvaVex.Targeting.BusinessModels
 {
@@ -1212,6 +1213,33 @@ namespace ObvaVex.Targeting.BusinessModels
             return Master.FullUpload(CommMasterTypes.UploadTypes.Snapshot, out content, () => { return operation.IsCanceled; }, (progress, total) => { operation.UpdateProgress(progress, total); }, id, 0);
         }
 
+        /// <summary>
+        /// Reads the device time and then the data logs the commissioning info describes, from the
+        /// start of the device's log memory. deviceLogs is null whenever an error is returned.
+        /// </summary>
+        /// <param name="commissioningInfo">Commissioning info of the application in the device</param>
+        /// <param name="cacheTimeStamp">Whether the logs cache the time stamp of their last record</param>
+        /// <param name="timeStamp">If not 0, only records after this time stamp are read</param>
+        /// <param name="operation">Operation showing the progress, or null</param>
+        /// <param name="deviceLogs">The logs read</param>
+        /// <returns>Error message, null or empty on success</returns>
+        public string RetrieveLogs(CommissioningInfo commissioningInfo, bool cacheTimeStamp, uint timeStamp, LoadingOperation operation, out DeviceLogs deviceLogs)
+        {
+            deviceLogs = null;
+
+            string error = Master.GetRTOption(CommMasterTypes.RTOptions.TimeUTC, out object deviceTime);
+            if (!string.IsNullOrEmpty(error))
+                return error;
+
+            DeviceLogs logs = new DeviceLogs(commissioningInfo, (DateTime)deviceTime);
+            error = logs.RetrieveLogs(Master.GetDataLog, 0, cacheTimeStamp, timeStamp, operation);
+            if (!string.IsNullOrEmpty(error))
+                return error;
+
+            deviceLogs = logs;
+            return null;
+        }
+
         #endregion
 
         #region Target Service Methods
@@ -1230,7 +1258,7 @@ namespace ObvaVex.Targeting.BusinessModels
         /// <param name="channel">COMMSOCK</param>
         /// <param name="password">Connection Password</param>
         /// <returns>True if connected, otherwise False</returns>
-        public bool Connect(ICommChannel channel = null, string password = "")
+        public override bool Connect(ICommChannel channel = null, string password = "")
         {
             return ConnectToRuntime(channel, password);
         }
@@ -1495,7 +1523,7 @@ namespace ObvaVex.Targeting.BusinessModels
 
             // The first try always uses an empty password. The password parameter is only used for
             // the retry after the device signals FTIF_PASSWORD_INSERTED.
-            string conn_error = Master.Connect(out error, string.Empty, maxDataTransmissionBufferLength: this.MaxTransmissionBufferSize);
+            string conn_error = Master.Connect(out error, string.Empty, maxTransmissionBufferSize: this.MaxTransmissionBufferSize);
             ConnectionError = conn_error;
             ConnectionWarning = error;
             if (!string.IsNullOrEmpty(conn_error))
@@ -1526,7 +1554,7 @@ namespace ObvaVex.Targeting.BusinessModels
 
                     PasswordConnection = password;
 
-                    conn_error = Master.Connect(out error, password, maxDataTransmissionBufferLength: this.MaxTransmissionBufferSize);
+                    conn_error = Master.Connect(out error, password, maxTransmissionBufferSize: this.MaxTransmissionBufferSize);
                     ConnectionError = conn_error;
                     ConnectionWarning = error;
                 }
@@ -1813,7 +1841,7 @@ namespace ObvaVex.Targeting.BusinessModels
 
             IList<string> detectedDevices = null;
 
-            var operation = new LoadingOperation(TargetingStrings.ScanningAvailableDevices, TargetingStrings.DetectingPleaseWait, time: 1000, loopCount: -1);
+            var operation = new LoadingOperation(TargetingStrings.ScanningAvailableDevices, TargetingStrings.DetectingPleaseWait, delay: 1000, timeout: -1);
 
             await this.LoadingService.ExecuteOperationAsync(operation, () =>
             {
