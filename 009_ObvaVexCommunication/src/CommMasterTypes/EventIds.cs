@@ -20,6 +20,10 @@ namespace ObvaVex.Communication.CommMasterTypes
         /// <summary>
         /// System Configuration (TimeZone)
         /// </summary>
-        ApplyCfg = 4
+        ApplyCfg = 4,
+        /// <summary>
+        /// Same as <see cref="ApplyCfg"/>: writing values to the master
+        /// </summary>
+        WriteToMaster = ApplyCfg
     }
 }

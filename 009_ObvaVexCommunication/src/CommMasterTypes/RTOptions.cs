@@ -14,6 +14,10 @@ namespace ObvaVex.Communication.CommMasterTypes
         ContainerInfo,
         LastErrorInfo,
         SnapShotNumber,
-        Signature
+        Signature,
+
+        // Other names of the options above
+        DEVICE_SNAPSHOTINFO = SnapShotNumber,
+        SYSTEM_ERROR_IN_HOLD = LastErrorInfo
     }
 }

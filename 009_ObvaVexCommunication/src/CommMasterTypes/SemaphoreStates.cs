@@ -22,6 +22,14 @@ namespace ObvaVex.Communication.CommMasterTypes
         /// <summary>
         /// No other action holds the semaphore: the action can move on
         /// </summary>
-        Clear
+        Clear,
+        /// <summary>
+        /// Same as <see cref="Denied"/>: the semaphore has been freed
+        /// </summary>
+        Free = Denied,
+        /// <summary>
+        /// Same as <see cref="Wait"/>
+        /// </summary>
+        Busy = Wait
     }
 }

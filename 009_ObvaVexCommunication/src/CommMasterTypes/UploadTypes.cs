@@ -8,6 +8,7 @@ namespace ObvaVex.Communication.CommMasterTypes
 
         // Other names of the types above
         Application = App,
-        BlockDataCompressed = AppBlock
+        BlockDataCompressed = AppBlock,
+        Etc = AppBlock
     }
 }

@@ -14,7 +14,13 @@ namespace ObvaVex.InternalErrors
         CommissioningWorkspaceLoadDuplicatedParameters = 50331649,
         CommissioningWorkspaceLoadInvalidLanguageFile = 50331650,
         CommissioningWorkspaceDataInvalid = 50331651,
+        PriberoParserFail = 50331652,
 
-        CommissioningGenericWarning = 58720256
+        CommissioningGenericWarning = 58720256,
+
+        // Other names of the results above
+        ErrNone = Ok,
+        ErrPrInvalidWorkspaceData = CommissioningWorkspaceLoadDuplicatedParameters,
+        ErrInvalidPRjData = CommissioningWorkspaceLoadInvalidLanguageFile
     }
 }

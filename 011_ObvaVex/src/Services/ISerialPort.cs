@@ -19,6 +19,11 @@ namespace ObvaVex.Services
 
         int BytesToRead { get; }
 
+        /// <summary>
+        /// Gets or sets the break signal state: while true the line is held in break
+        /// </summary>
+        bool BreakState { get; set; }
+
         Stream BaseStream { get; }
 
         void Open();

@@ -28,9 +28,9 @@ namespace ObvaVex.Commissioning.BusinessModels
 
         public void Export(ParameterLayoutInfo[] layoutPars, string filename)
         {
-            Configuration c = CsvUtils.GetDefaultConfiguration();
+            CsvConfiguration c = CsvUtils.GetDefaultConfiguration();
             c.HasHeaderRecord = false;
-            c.ShouldQuote = (a, b) => string.IsNullOrWhiteSpace(a);
+            c.ShouldQuote = args => string.IsNullOrWhiteSpace(args.Field);
             c.Encoding = StringEncoding;
 
             List<object> records = new List<object>();

@@ -475,7 +475,11 @@ namespace ObvaVex.Commissioning.BusinessModels
             ConfigurationNotAppliedSuccessfully,
             BeginApplyingCloneConfig,
             DownloadingPack,
-            DownloadedPack
+            DownloadedPack,
+            Start = BeginApplyingConfig,
+            End = ConfigurationAppliedSuccessfully,
+            Abort = DownloadedPack + 1,
+            Error = ConfigurationNotAppliedSuccessfully
         }
 
         public enum BinTypes

@@ -16,7 +16,9 @@ namespace ObvaVex.Commissioning.BusinessModels
         {
             Unknown,
             Excel,
-            I18N
+            I18N,
+            Xlsx = Excel,
+            I18n = I18N
         }
 
         // Excel consts

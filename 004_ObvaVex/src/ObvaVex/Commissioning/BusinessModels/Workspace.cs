@@ -7,6 +7,7 @@ using ObvaVex.Components.Collections;
 using ObvaVex.Commissioning.DataModels;
 using ObvaVex.InternalErrors;
 using ObvaVex.Targeting;
+using ObvaVex.Utils;
 
 namespace ObvaVex.Commissioning.BusinessModels
 {
@@ -21,7 +22,8 @@ namespace ObvaVex.Commissioning.BusinessModels
         {
             LeaveUnchanged,
             Encrypted,
-            Unencryptes
+            Unencryptes,
+            Unencrypted = Unencryptes
         }
 
         private bool unencrypted = false;
@@ -55,14 +57,14 @@ namespace ObvaVex.Commissioning.BusinessModels
 
         public bool IsOpen { get { return info != null; } }
 
-        private readonly IList<Language> languages = new ConcurrentObservableCollection<Language>();
-        public IList<Language> Languages { get { return languages; } }
+        private readonly ConcurrentObservableCollection<Language> languages = new ConcurrentObservableCollection<Language>();
+        public ConcurrentObservableCollection<Language> Languages { get { return languages; } }
 
         public CommissioningLayoutInfo[] Layouts { get; private set; }
         public ModbusCommandsInfo ModbusCommandsInfo { get; private set; }
 
-        private readonly IList<Profile> profiles = new ConcurrentObservableCollection<Profile>();
-        public IList<Profile> Profiles { get { return profiles; } }
+        private readonly ConcurrentObservableCollection<Profile> profiles = new ConcurrentObservableCollection<Profile>();
+        public ConcurrentObservableCollection<Profile> Profiles { get { return profiles; } }
 
         private readonly IList<string> alarms = new ConcurrentObservableCollection<string>();
         public IList<string> Alarms { get { return alarms; } }

@@ -22,5 +22,7 @@ namespace ObvaVex.Commissioning.DataModels
 		}
 
 		public ChartsUserOptionsData Charts = new ChartsUserOptionsData();
+
+		public System.Xml.Linq.XElement ToXml() => XmlUtils.ToXml(this);
 	}
 }

@@ -289,7 +289,7 @@ namespace ObvaVex.Commissioning.ViewModels
 
         protected override void LoadTags()
         {
-            this.GetOrAddTag(this.NoneText);
+            this.GetOrAddTag(NoneText);
 
             var commonTagsMap = new Dictionary<string, HashSet<string>>();
 
@@ -603,6 +603,30 @@ namespace ObvaVex.Commissioning.ViewModels
         }
 
         /// <summary>
+        /// Exports the alarm logs of the device, saved locally, sent by mail to the given receivers or shared.
+        /// The designer keeps no alarm logs to export; the platforms that keep them override it.
+        /// </summary>
+        public virtual void ExportAlarmLogs(Mobile.ViewModels.DataModel.ExportType exportType, string receiverMails)
+        {
+        }
+
+        /// <summary>
+        /// Exports the logs and the information of the device as CSV files.
+        /// The designer keeps no logs to export; the platforms that keep them override it.
+        /// </summary>
+        public virtual void ExportLogsAndInfoCSV()
+        {
+        }
+
+        /// <summary>
+        /// Loads the active alarms from the logs cached from the cloud.
+        /// The designer caches no cloud logs; the platforms that cache them override it.
+        /// </summary>
+        public virtual void LoadActiveAlarmsCloud()
+        {
+        }
+
+        /// <summary>
         /// Generates a default configuration name.
         /// </summary>
         /// <returns></returns>
@@ -862,8 +886,17 @@ namespace ObvaVex.Commissioning.ViewModels
         protected virtual void LoadWorkspaceFromTargetAsync(RuntimeTarget target)
         {
             // Initiate the loading of the workspace.
-            var operation = new LoadingOperation(CommissioningStrings.RetrieveDevInfo, string.Format(CommissioningStrings.LoadWorkspaceTitle, 1, 4), 0, -1);
-            this.LoadingService.ExecuteOperationAsync(operation, delegate
+            var operation = new ControlProgressWorkspace(CommissioningStrings.RetrieveDevInfo, string.Format(CommissioningStrings.LoadWorkspaceTitle, 1, 4), 0, -1);
+            this.LoadingService.ExecuteOperationAsync(operation, () => this.Workspace_Load(target, new EventArgs<ControlProgressWorkspace>(operation)));
+        }
+
+        /// <summary>
+        /// Loads the workspace of the connected target (sender), reporting the progress on the operation carried by the event.
+        /// </summary>
+        protected virtual void Workspace_Load(object sender, EventArgs<ControlProgressWorkspace> e)
+        {
+            var target = (RuntimeTarget)sender;
+            var operation = e.Value;
             {
                 var cts = new CancellationTokenSource();
 
@@ -921,7 +954,7 @@ namespace ObvaVex.Commissioning.ViewModels
                     this.PersonalPaths.SetProductPath(projectOemId, this.CurrentCommissioningInfo.Info.Guid, this.CurrentCommissioningInfo.Info.Version, machineCode);
 
                     // Download all books, docs and assets concerning to the parameters defines in the workspace, retrieving them from the API and creating the necessary folders.
-                    err = WorkspacePackageProvider.EnsureWorkspacePackage(this.Paths, operation, forceDownload: false, idiom: this.GetDeviceIdiom(), category: this.GetCategoryTargetToDownload(), categories: this.GetCategoriesToDownload(), languages: this.GetLanguagesToDownload(), env: this.GetEnvironment(), tenant: this.GetTenant(), token: this.GetToken());
+                    err = WorkspacePackageProvider.EnsureWorkspacePackage(this.Paths, operation, update: false, idiom: this.GetDeviceIdiom(), target: this.GetCategoryTargetToDownload(), categories: this.GetCategoriesToDownload(), languages: this.GetLanguagesToDownload(), environment: this.GetEnvironment(), tenant: this.GetTenant(), token: this.GetToken());
                     if (!string.IsNullOrEmpty(err))
                     {
                         DebugLogsUtils.WriteLine($"[{DateTime.UtcNow}] {CommissioningStrings.Error}:{err}");
@@ -1129,7 +1162,7 @@ namespace ObvaVex.Commissioning.ViewModels
                     target.Master.OnConnectionClose -= onDisconnectHandler;
                     target.Master.OnConnectionLost -= onDisconnectHandler;
                 }
-            });
+            }
         }
 
         private void OnVisibilityParameterChanged(object sender, Targeting.BusinessModels.WatchValue e)
@@ -1297,7 +1330,7 @@ namespace ObvaVex.Commissioning.ViewModels
             if (string.IsNullOrWhiteSpace(err) && deviceLogs != null)
             {
                 deviceLogs.Geolocation = GeolocationPosition.Unknown;
-                deviceLogs.CacheCloudLogsInfo(this.CurrentCommissioningInfo, this.CurrentWorkspaceData.Languages, serialNumber: this.currentTarget.Name); // serial number will be added during download if possible
+                deviceLogs.CacheCloudLogsInfo(this.CurrentCommissioningInfo, this.CurrentWorkspaceData.Languages, name: this.currentTarget.Name); // serial number will be added during download if possible
 
                 this.StorePeriodicLogsOnLocalCache(this.CurrentCommissioningInfo, deviceLogs, this.currentTarget?.Master?.DeviceID.ID ?? 0);
             }            

@@ -14,7 +14,6 @@ using ObvaVex.Components.ViewModels;
 using ObvaVex.InternalErrors;
 using ObvaVex.Targeting;
 using ObvaVex.Targeting.BusinessModels;
-using ObvaVex.Targeting.Controllers;
 using ObvaVex.Utils;
 using System;
 using System.Collections.Generic;
@@ -43,7 +42,6 @@ namespace ObvaVex.Commissioning.ViewModels
     using ObvaVex.Components.Services;
     using ObvaVex.Components.ViewModels;
     using ObvaVex.Targeting;
-    using ObvaVex.Targeting.Controllers;
 
     /// <summary>
     /// A view model to manage a parameter work space.

@@ -2,7 +2,6 @@ using CsvHelper;
 using CsvHelper.Configuration;
 using ObvaVex.Commissioning.BusinessModels;
 using ObvaVex.Commissioning.DataModels;
-using ObvaVex.Commissioning.Properties;
 using ObvaVex.Commissioning.Resources;
 using ObvaVex.Commissioning.Utils;
 using ObvaVex.Communication;
@@ -12,6 +11,7 @@ using ObvaVex.Components.Collections;
 using ObvaVex.Components.Commands;
 using ObvaVex.Components.Entities;
 using ObvaVex.Components.Input;
+using ObvaVex.Components.Resources;
 using ObvaVex.Components.Services;
 using ObvaVex.Components.Utils;
 using ObvaVex.Components.ViewModels;
@@ -21,6 +21,7 @@ using ObvaVex.Services;
 using ObvaVex.Targeting;
 using ObvaVex.Targeting.BusinessModels;
 using ObvaVex.Targeting.Messages;
+using ObvaVex.Targeting.Resources;
 using ObvaVex.Targeting.Services;
 using ObvaVex.Utils;
 using System;
@@ -344,18 +345,50 @@ namespace ObvaVex.Commissioning.ViewModels
         }
 
         /// <summary>Apply configuration to devide.</summary>
+        /// <param name="clear">False to keep the diagnostics of the previous apply ahead of the new ones.</param>
+        /// <param name="throwOnUnknown">True to throw, before writing anything, if a parameter is unknown to the device (it has no watch).</param>
         /// <returns>True if the configuration was applied, false otherwise.</returns>
-        protected virtual bool ApplyConfiguration(Configuration configuration, out DiagnosticsContainer diagnostics, bool verify = false, int verifyDelay = 0, bool stopOnError = false, bool smartApply = false, Action<int, int> onProgress = null)
+        protected virtual bool ApplyConfiguration(Configuration configuration, out DiagnosticsContainer diagnostics, bool verify = false, int verifyDelay = 0, bool stopOnError = false, bool smartApply = false, Action<int, int> updateProgress = null, bool clear = true, bool throwOnUnknown = false)
         {
+            var unknownParameter = throwOnUnknown ? configuration.Parameters.FirstOrDefault(parameter => parameter.Parameter.Watch == null) : null;
+            if (unknownParameter != null)
+            {
+                throw new InvalidOperationException(string.Format(CommissioningStrings.UnableToSetParameter_0, unknownParameter.Name));
+            }
+
+            var previousDiagnostics = clear ? null : ConfigurationManager.Diagnostics;
+
             bool ok = false;
             DoActionSuspendingMonitoring(() =>
             {
                 ConfigurationManager.Init(verify, verifyDelay, stopOnError, smartApply);
-                ok = ConfigurationManager.ApplyConfiguration(configuration, onProgress);
+                ok = ConfigurationManager.ApplyConfiguration(configuration, updateProgress);
             });
 
             // Get diagnostics
             diagnostics = ConfigurationManager.Diagnostics;
+
+            // Append them to the previous ones
+            if (previousDiagnostics != null)
+            {
+                foreach (var diagnostic in diagnostics)
+                {
+                    switch (diagnostic.Type)
+                    {
+                        case DiagnosticType.Error:
+                            previousDiagnostics.AddError(diagnostic.Description, diagnostic.ParameterName, diagnostic.OldValue, diagnostic.NewValue);
+                            break;
+                        case DiagnosticType.Warning:
+                            previousDiagnostics.AddWarning(diagnostic.Description, diagnostic.ParameterName, diagnostic.OldValue, diagnostic.NewValue);
+                            break;
+                        default:
+                            previousDiagnostics.AddMessage(diagnostic.Description, diagnostic.ParameterName, diagnostic.OldValue, diagnostic.NewValue);
+                            break;
+                    }
+                }
+
+                diagnostics = previousDiagnostics;
+            }
 
             return ok;
         }
@@ -1341,7 +1374,7 @@ namespace ObvaVex.Commissioning.ViewModels
                         VisibleParameters.ForEach(p => p.SetPropertyError("ConfigurationValue", null));
                     }
 
-                    VisibleParameters.Update(visibleParameters);
+                    BindingListUtils.Update(VisibleParameters, visibleParameters);
                     VisibleParameters.RaiseListChangedEvents = true;
                     DispatcherService.ExecuteOnUiThread(VisibleParameters.ResetBindings);
 
@@ -1573,7 +1606,8 @@ namespace ObvaVex.Commissioning.ViewModels
                         }
 
                         // Check writeToMaster and getplc perms (commissioning)
-                        if (!semaphoreStates.TryGetValue((int)EventIds.WriteToMaster, out permission))
+                        permission = semaphoreStates.ElementAtOrDefault((int)EventIds.WriteToMaster);
+                        if (semaphoreStates.Length <= (int)EventIds.WriteToMaster)
                         {
                             break;
                         }
@@ -1837,6 +1871,12 @@ namespace ObvaVex.Commissioning.ViewModels
             settings.AppearDialog();
         }
 
+        /// <summary>The conversion zone changed: the charted values, converted to the previous units, are cleared.</summary>
+        private void Settings_OnUomChanged(object sender, EventArgs e)
+        {
+            Monitoring.ClearWatchesDataAsync();
+        }
+
         /// <summary>Add a new local configuration.</summary>
         private void AddConfiguration()
         {
@@ -1924,7 +1964,7 @@ namespace ObvaVex.Commissioning.ViewModels
             // Ask for config file
             string fileName = DialogService.BrowseFile(new DialogFileSettings(
                 operationName,
-                extension: fileExtension,
+                defaultExtension: fileExtension,
                 extensionDescription: ext))?.FirstOrDefault();
 
             if (string.IsNullOrEmpty(fileName))
@@ -2097,7 +2137,7 @@ namespace ObvaVex.Commissioning.ViewModels
             string filePath = DialogService.SaveFile(new DialogFileSettings(
                 CommissioningStrings.ExportConfiguration,
                 configuration.Name,
-                extension: configuration.Type == ConfigurationType.Cloned ? ".stclone" : ".stconfiguration",
+                defaultExtension: configuration.Type == ConfigurationType.Cloned ? ".stclone" : ".stconfiguration",
                 extensionDescription: CommissioningStrings.ConfigurationExtensionDescription));
 
             // Check file
@@ -2124,7 +2164,7 @@ namespace ObvaVex.Commissioning.ViewModels
             string filePath = DialogService.SaveFile(new DialogFileSettings(
                 CommissioningStrings.ExportValuesLog,
                 Workspace.Name + "-" + DateTime.Now.ToString("yyyyMMdd-HHmmss") + ".csv",
-                extension: ".csv"));
+                defaultExtension: ".csv"));
 
             // Check file
             if (string.IsNullOrEmpty(filePath))
@@ -2540,7 +2580,7 @@ namespace ObvaVex.Commissioning.ViewModels
                     {
                         this.ProcessParametersOperation(() =>
                         {
-                            this.ComparedItems.Update(comparer.ResultMasterA);
+                            BindingListUtils.Update(this.ComparedItems, comparer.ResultMasterA);
                         });
                     }
                 });
