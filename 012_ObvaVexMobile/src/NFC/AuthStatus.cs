@@ -11,6 +11,20 @@ namespace ObvaVex.Mobile.NFC
         Protected_W,
         Protected_RW,
         Protected_W_SRAM,
-        Protected_RW_SRAM
+        Protected_RW_SRAM,
+        None,
+        NotProtected,
+        NotProtectedButCanSet,
+        ProtectedCanAuth,
+        ProtectedCanDeauth,
+        ProtectedCanAccess,
+        ProtectedCanNotAccess,
+        SetPwdRequired,
+        SetNotRequired,
+        ProtAutoDataMemFrom4,
+        ProtFullDataMemFrom4,
+        ProtAutoAllMem,
+        ProtFullAllMem,
+        UnprotAll
     }
 }

@@ -52,5 +52,21 @@ namespace ObvaVex.Utils
                 return writer.ToString();
             }
         }
+
+        /// <summary>
+        /// Writes the records as CSV to a stream (left open), one row per record and one column per public property of the record's own type
+        /// </summary>
+        /// <param name="records">Records</param>
+        /// <param name="stream">Stream, written in the configuration's encoding</param>
+        /// <param name="configuration">CSV configuration; null for the default one</param>
+        public static void ToCsv<T>(this IEnumerable<T> records, Stream stream, CsvConfiguration configuration)
+        {
+            configuration = configuration ?? GetDefaultConfiguration();
+            using (var writer = new StreamWriter(stream, configuration.Encoding, 1024, true))
+            using (var csv = new CsvWriter(writer, configuration))
+            {
+                csv.WriteRecords((IEnumerable)records);
+            }
+        }
     }
 }

@@ -7,7 +7,6 @@ using ObvaVex.Commissioning.WebServices.Atvise.DataAccessLayer.Converters;
 using ObvaVex.Commissioning.WebServices.Atvise.DataAccessLayer.Request;
 using ObvaVex.Commissioning.WebServices.Atvise.DataModels;
 using ObvaVex.Commissioning.WebServices.Atvise.DataModels.Request;
-using ObvaVex.Commissioning.WebServices.Atvise.DataModels.Request.Write;
 using ObvaVex.Commissioning.WebServices.Atvise.DataModels.Response;
 using ObvaVex.Targeting;
 

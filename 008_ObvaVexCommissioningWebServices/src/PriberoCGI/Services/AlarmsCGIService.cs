@@ -53,7 +53,7 @@ namespace ObvaVex.Commissioning.WebServices.PriberoCGI.Services
         {
             StringBuilder sb = new StringBuilder();
 
-            Configuration csvConfig = CsvUtils.GetDefaultConfiguration();
+            CsvConfiguration csvConfig = CsvUtils.GetDefaultConfiguration();
             csvConfig.HasHeaderRecord = true;
 
             if(responseActive != null)

@@ -8,5 +8,7 @@ namespace ObvaVex.Commissioning.WebServices.Atvise.DataModels.Response
     {
         executed = 0,
         notExcecuted = 1,
+        Fail = 2,
+        Success = 3,
     }
 }
