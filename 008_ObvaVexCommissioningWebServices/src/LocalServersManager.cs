@@ -232,8 +232,8 @@ namespace ObvaVex.Commissioning.WebServices
 			}
 			finally
 			{
-				context?.Response?.OutputStream?.Close();
-				context?.Response?.Close();
+				// A handler (or TryServeFile) may have closed the response already: keep listening anyway
+				try { context?.Response?.OutputStream?.Close(); context?.Response?.Close(); } catch (ObjectDisposedException) { }
 
 				if (IsActive)
 				{

@@ -18,7 +18,8 @@ namespace ObvaVex.Utils
         /// </summary>
         public static CsvConfiguration GetDefaultConfiguration()
         {
-            return new CsvConfiguration(CultureInfo.InvariantCulture);
+            // Records are mapped by their properties, never through constructor parameters (the CGI results take a Parameter)
+            return new CsvConfiguration(CultureInfo.InvariantCulture) { ShouldUseConstructorParameters = args => false };
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace ObvaVex.Commissioning.BusinessModels
         /// <remarks>
         /// This <see langword="string"/> is also used to store the parameter current value when it has not been still queried from the device.
         /// </remarks>
-        public override string Value { get => Parameter.Value; set => Parameter.Value = value; }
+        public override string Value { get => Parameter.Value; set { Parameter.Value = value; SetPropertyError(nameof(Value), ((ValidationEntity)Parameter).GetPropertyError(nameof(Value))); } }
 
         /// <summary>
         /// Gets or sets the parameter current value.
