@@ -7,6 +7,7 @@ namespace ObvaVex.Communication
     {
         Ok = 0,
         NoError = Ok,
+        OK = Ok,
         UnknownError,
 
         Ser485_NotConnected,

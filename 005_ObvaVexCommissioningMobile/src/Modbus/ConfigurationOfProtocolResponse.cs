@@ -11,7 +11,7 @@ namespace ObvaVex.Commissioning.Mobile.Modbus
         protected override void FillResponse()
         {
             base.FillResponse();
-            newBaud = Utils.BigEndianBytesConverter.ToUInt16(MessageFrame, 3);
+            newBaud = BigEndianBytesConverter.ToUInt16(MessageFrame, 3);
             newDataLength = MessageFrame[5];
             newParity = MessageFrame[6];
             newNStopBit = MessageFrame[7];

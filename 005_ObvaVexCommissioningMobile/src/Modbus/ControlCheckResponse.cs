@@ -12,7 +12,7 @@ namespace ObvaVex.Commissioning.Mobile.Modbus
         protected override void FillResponse()
         {
             base.FillResponse();
-             time = Utils.BigEndianBytesConverter.ToUInt16(MessageFrame, 3);
+             time = BigEndianBytesConverter.ToUInt16(MessageFrame, 3);
         }
     }
 }

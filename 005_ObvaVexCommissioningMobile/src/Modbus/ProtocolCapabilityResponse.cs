@@ -40,11 +40,11 @@ namespace ObvaVex.Commissioning.Mobile.Modbus
         protected override void FillResponse()
         {
             base.FillResponse();
-            this.Baudrate = Utils.BigEndianBytesConverter.ToUInt16(this.MessageFrame, 3);
+            this.Baudrate = BigEndianBytesConverter.ToUInt16(this.MessageFrame, 3);
             this.NewDataLength = this.MessageFrame[5];
             this.NewParity = this.MessageFrame[6];
             this.RebootAtTheEnd = this.MessageFrame[7];
-            this.MaxNByteInRX = Utils.BigEndianBytesConverter.ToUInt16(this.MessageFrame, 8);
+            this.MaxNByteInRX = BigEndianBytesConverter.ToUInt16(this.MessageFrame, 8);
         }
     }
 }

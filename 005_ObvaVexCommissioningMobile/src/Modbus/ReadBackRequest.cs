@@ -11,9 +11,9 @@ namespace ObvaVex.Commissioning.Mobile.Modbus
         {
             this.BuildFrame(8, 8);
             this.startingAddress = startingAddress;
-            Array.Copy(Utils.BigEndianBytesConverter.GetBytes(startingAddress), 0, this.MessageFrame, 3, 4);
+            Array.Copy(BigEndianBytesConverter.GetBytes(startingAddress), 0, this.MessageFrame, 3, 4);
             this.nOfByte = nOfByte;
-            Array.Copy(Utils.BigEndianBytesConverter.GetBytes(nOfByte), 0, this.MessageFrame, 7, 2);
+            Array.Copy(BigEndianBytesConverter.GetBytes(nOfByte), 0, this.MessageFrame, 7, 2);
 
         }
     }

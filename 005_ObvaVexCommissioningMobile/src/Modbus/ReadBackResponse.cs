@@ -18,8 +18,8 @@ namespace ObvaVex.Commissioning.Mobile.Modbus
         {
             base.FillResponse();
 
-            startingAddress = Utils.BigEndianBytesConverter.ToUInt32(MessageFrame, 3);
-            nOfByte = Utils.BigEndianBytesConverter.ToUInt16(MessageFrame, 7);
+            startingAddress = BigEndianBytesConverter.ToUInt32(MessageFrame, 3);
+            nOfByte = BigEndianBytesConverter.ToUInt16(MessageFrame, 7);
             data = new byte[nOfByte];
             Array.Copy(MessageFrame, 9, data, 0, nOfByte);
         }

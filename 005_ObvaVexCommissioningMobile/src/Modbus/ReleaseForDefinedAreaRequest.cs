@@ -17,8 +17,8 @@ namespace ObvaVex.Commissioning.Mobile.Modbus
 		{
 			this.BuildFrame(4, 11);
             this.area = area;
-			this.MessageFrame[3] = Utils.BigEndianBytesConverter.GetBytes(area)[0];
-			this.MessageFrame[4] = Utils.BigEndianBytesConverter.GetBytes(area)[1];
+			this.MessageFrame[3] = BigEndianBytesConverter.GetBytes(area)[0];
+			this.MessageFrame[4] = BigEndianBytesConverter.GetBytes(area)[1];
 		}
 	}
 }

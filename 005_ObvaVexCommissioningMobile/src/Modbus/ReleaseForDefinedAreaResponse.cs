@@ -16,8 +16,8 @@ namespace ObvaVex.Commissioning.Mobile.Modbus
         protected override void FillResponse()
         {
             base.FillResponse();
-            this.area = Utils.BigEndianBytesConverter.ToUInt16(MessageFrame, 3);
-            this.release = Utils.BigEndianBytesConverter.ToUInt32(MessageFrame, 5);
+            this.area = BigEndianBytesConverter.ToUInt16(MessageFrame, 3);
+            this.release = BigEndianBytesConverter.ToUInt32(MessageFrame, 5);
         }
     }
 }

@@ -14,7 +14,7 @@ namespace ObvaVex.Commissioning.Mobile.Modbus
         protected override void FillResponse()
         {
             base.FillResponse();
-            this.Time = Utils.BigEndianBytesConverter.ToUInt32(MessageFrame, 3);
+            this.Time = BigEndianBytesConverter.ToUInt32(MessageFrame, 3);
         }
     }
 }

@@ -11,7 +11,7 @@ namespace ObvaVex.Commissioning.Mobile.Modbus
         protected override void FillResponse()
         {
             base.FillResponse();
-            this.area = Utils.BigEndianBytesConverter.ToUInt16(MessageFrame, 3);
+            this.area = BigEndianBytesConverter.ToUInt16(MessageFrame, 3);
         }
     }
 }

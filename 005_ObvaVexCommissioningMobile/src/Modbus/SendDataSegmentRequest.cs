@@ -33,7 +33,7 @@ namespace ObvaVex.Commissioning.Mobile.Modbus
 			}
 			BuildFrame(7 + length, 6);
 			this.startingAddress = startingAddress;
-			Array.Copy(Utils.BigEndianBytesConverter.GetBytes(startingAddress), 0, MessageFrame, 3, 4);
+			Array.Copy(BigEndianBytesConverter.GetBytes(startingAddress), 0, MessageFrame, 3, 4);
 			nOfByte = (byte)length;
 			MessageFrame[7] = nOfByte;
 			this.data = new byte[length];

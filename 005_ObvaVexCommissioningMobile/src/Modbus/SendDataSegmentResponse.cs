@@ -32,9 +32,9 @@ namespace ObvaVex.Commissioning.Mobile.Modbus
 			{
 				throw WrongFrameExp;
 			}
-			this.StartingAddress = Utils.BigEndianBytesConverter.ToUInt32(this.MessageFrame, 3);
+			this.StartingAddress = BigEndianBytesConverter.ToUInt32(this.MessageFrame, 3);
 			this.NOfByte = this.MessageFrame[7];
-			this.Time = Utils.BigEndianBytesConverter.ToUInt32(this.MessageFrame, 8);
+			this.Time = BigEndianBytesConverter.ToUInt32(this.MessageFrame, 8);
 		}
 	}
 }

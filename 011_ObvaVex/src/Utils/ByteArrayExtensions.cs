@@ -1,4 +1,5 @@
 using System;
+using System.Buffers.Binary;
 
 namespace ObvaVex.Utils
 {
@@ -42,6 +43,38 @@ namespace ObvaVex.Utils
             Buffer.BlockCopy(source, 0, result, 0, source.Length);
             Buffer.BlockCopy(other, 0, result, source.Length, other.Length);
             return result;
+        }
+
+        /// <summary>
+        /// Reads a big-endian unsigned 16-bit value at <paramref name="index"/>
+        /// </summary>
+        public static ushort ToUInt16(this byte[] source, int index)
+        {
+            return BinaryPrimitives.ReadUInt16BigEndian(source.AsSpan(index));
+        }
+
+        /// <summary>
+        /// Reads a big-endian signed 16-bit value at <paramref name="index"/>
+        /// </summary>
+        public static short ToInt16(this byte[] source, int index)
+        {
+            return BinaryPrimitives.ReadInt16BigEndian(source.AsSpan(index));
+        }
+
+        /// <summary>
+        /// Reads a big-endian signed 32-bit value at <paramref name="index"/>
+        /// </summary>
+        public static int ToInt32(this byte[] source, int index)
+        {
+            return BinaryPrimitives.ReadInt32BigEndian(source.AsSpan(index));
+        }
+
+        /// <summary>
+        /// Reads a big-endian unsigned 64-bit value at <paramref name="index"/>
+        /// </summary>
+        public static ulong ToUInt64(this byte[] source, int index)
+        {
+            return BinaryPrimitives.ReadUInt64BigEndian(source.AsSpan(index));
         }
     }
 }
