@@ -1,4 +1,5 @@
 using ObvaVex.Commissioning.Mobile.Http;
+using ObvaVex.Utils;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
