@@ -39,9 +39,7 @@ namespace ObvaVex.Commissioning
         /// <param name="data">Data bytes</param>
         public static uint GetCrc(byte[] data)
         {
-            var crc32 = new Crc32();
-            crc32.Update(data);
-            return crc32.Value;
+            return ObvaVex.Utils.ChecksumExtensions.GetCrc(data);
         }
     }
 }
