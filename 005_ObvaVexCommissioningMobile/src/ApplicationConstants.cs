@@ -153,6 +153,26 @@ namespace ObvaVex.Commissioning.Mobile
         public static bool EventSupport = false;
 
         /// <summary>
+        /// Gets or sets the FactoryType: the device family the app is built for
+        /// </summary>
+        public static ApplicationType FactoryType = ApplicationType.None;
+
+        /// <summary>
+        /// Gets or sets the ProfilesLibrary the app's machine profiles come from
+        /// </summary>
+        public static ProfilesLibrary ProfilesLibrary = ProfilesLibrary.None;
+
+        /// <summary>
+        /// Gets or sets the serial number reported for a BCU instead of the device's own (0: use the device's)
+        /// </summary>
+        public static ulong GlycolForceReportSerialNumber = 0;
+
+        /// <summary>
+        /// Gets or sets a value indicating whether the reader password must be set before connecting
+        /// </summary>
+        public static bool ShowReaderPassword = false;
+
+        /// <summary>
         /// Gets or sets the PageLogo
         /// </summary>
         public static string PageLogo = null;

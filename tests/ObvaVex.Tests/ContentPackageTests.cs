@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using Newtonsoft.Json;
 using ObvaVex.CloudServices;
@@ -42,9 +43,7 @@ namespace ObvaVex.Tests
 
         private static string StartService()
         {
-            var root = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "ObvaVex.sln")))
-                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+            var root = Path.Combine(Path.GetDirectoryName(SourcePath()), "..", "..");
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -57,6 +56,8 @@ namespace ObvaVex.Tests
                 Thread.Sleep(100);
             return uploads;
         }
+
+        private static string SourcePath([CallerFilePath] string path = null) => path;
 
         public ContentPackageTests()
         {

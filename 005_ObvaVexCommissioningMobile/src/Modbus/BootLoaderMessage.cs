@@ -18,6 +18,8 @@ namespace ObvaVex.Commissioning.Mobile.Modbus
         /// </summary>
         protected int responseLength;
 
+        public int ResponseLength => responseLength;
+
         /// <summary>
         /// The slave address, the function code, the command and its data
         /// </summary>

@@ -29,7 +29,8 @@ namespace ObvaVex.Commissioning.Mobile.Modbus
             this.cryptKey = new byte[cryptKey.Length];
             Array.Copy(cryptKey, this.cryptKey, cryptKey.Length);
             cryptKey = cryptKey.Reverse().ToArray();
-            Array.Copy(cryptKey, 0, this.MessageFrame, 5, cryptKey.Length);
+            MessageFrame[3] = nByte;
+            Array.Copy(cryptKey, 0, this.MessageFrame, 4, cryptKey.Length);
         }
     }
 }

@@ -5,6 +5,9 @@ namespace ObvaVex.Commissioning.Mobile.Modbus
         Ok,
         Error,
         Timeout,
-        Custom
+        Custom,
+        Request,
+        UnhandledException,
+        ModbusError
     }
 }

@@ -21,7 +21,7 @@ namespace ObvaVex.Commissioning.Mobile.Modbus
 		}
         public SendDataSegmentResponse()
         {
-            responseLength = 12;
+            responseLength = 11;
         }
 
 

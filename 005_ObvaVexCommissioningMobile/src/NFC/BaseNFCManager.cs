@@ -77,6 +77,9 @@ namespace ObvaVex.Commissioning.Mobile.NFC
             get { return pendingRequest; }
         }
 
+        // decryptor of the NFC data of the loaded product
+        public Decryptor Decryptor { get; set; }
+
         // defines if the NFC manager is enabled
         public virtual bool IsNfcEnabled { get; }
 

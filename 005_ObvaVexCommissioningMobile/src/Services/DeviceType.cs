@@ -11,6 +11,12 @@ namespace ObvaVex.Commissioning.Mobile.Services
         CPCO,
         CPCO_WEB_API,
         PCO,
-        PGDX
+        PGDX,
+        TR3x300,
+        TR3x500,
+        TR3x700,
+        TR30GW,
+        PCOnano,
+        PCOmidi
     }
 }

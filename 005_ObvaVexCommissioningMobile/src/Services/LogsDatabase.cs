@@ -13,12 +13,11 @@ using System.IO;
 using System.Threading.Tasks;
 using SQLite;
 using Pribero.Compiler.DataModel;
-using ObvaVex.Commissioning.WebServices.Services.Contracts;
 using ObvaVex.Services;
 using ObvaVex.Mobile.Services.Contracts;
 using ObvaVex.Commissioning.Services;
 using ObvaVex.Targeting;
-using ObvaVex.Targeting.Targets;
+using ObvaVex.Utils;
 
 namespace ObvaVex.Commissioning.Mobile.Services
 {

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ObvaVex.Commissioning.Mobile.Services;
 using GDS.XLSX;
+using ObvaVex.Utils;
 
 namespace ObvaVex.Commissioning.Mobile.Utils
 {

@@ -1,3 +1,4 @@
+using ObvaVex.Utils;
 using System;
 
 namespace ObvaVex.Commissioning.Mobile.DataModels.NFC

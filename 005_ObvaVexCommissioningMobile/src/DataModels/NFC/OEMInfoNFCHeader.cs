@@ -1,3 +1,4 @@
+using ObvaVex.Utils;
 using System;
 using System.Text;
 
@@ -16,6 +17,16 @@ namespace ObvaVex.Commissioning.Mobile.DataModels.NFC
         public static int Size { get { return 128; } }
 
         public Guid OEMId { get; set; }
+
+        /// <summary>
+        /// Gets the OEM id as the text that names its folder in the product paths.
+        /// </summary>
+        public string OEMIdString => OEMId.ToString();
+
+        /// <summary>
+        /// Gets the OEM id as the id object the NFC data decryptor is made with.
+        /// </summary>
+        public Guid OemIDObject => OEMId;
 
         public string MachineCode { get; set; }
 

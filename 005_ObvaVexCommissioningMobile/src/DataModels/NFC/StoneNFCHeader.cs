@@ -1,4 +1,5 @@
 using ObvaVex.Commissioning.Mobile.Utils;
+using ObvaVex.Utils;
 using System;
 
 namespace ObvaVex.Commissioning.Mobile.DataModels.NFC
@@ -12,6 +13,11 @@ namespace ObvaVex.Commissioning.Mobile.DataModels.NFC
         public static int Size { get { return 32; } }
 
         public Guid ProjectGuid { get; private set; }
+
+        /// <summary>
+        /// Gets the project GUID as the text that names the product folder in the product paths.
+        /// </summary>
+        public string ProductDefinitionGUIDString => ProjectGuid.ToString();
 
         public string ProjectVersion { get; private set; }
 

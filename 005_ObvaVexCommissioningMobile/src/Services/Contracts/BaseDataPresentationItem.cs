@@ -1,9 +1,7 @@
 using System;
 using ObvaVex.Commissioning.Services;
-using ObvaVex.Commissioning.Services.Contracts;
 using ObvaVex.Targeting;
 using Pribero.Compiler.DataModel;
-using ObvaVex.Commissioning.Mobile.Extensions;
 using ObvaVex.Mobile;
 
 namespace ObvaVex.Commissioning.Mobile.Services.Contracts
