@@ -1,6 +1,6 @@
 // Stand-in for the controller's bootloader, written from the frames of 005 Modbus/*Request.cs and
 // *Response.cs: [function code][command][data], answered with the same function code and command.
-// The function code is not fixed by the app's code (BootLoaderManager is missing), so in boot mode every
+// The function code is fixed by BootLoaderManager alone, so in boot mode every
 // function code but 17 is taken as a bootloader frame; command 0 (remain in bootload) enters boot mode,
 // command 12 (reset) leaves it. Data segments are kept per selected area (unsent bytes read as 0xFF), and
 // the read-back and CRC commands work on what was received.
@@ -80,8 +80,8 @@ namespace Controller
                     reply.AddRange(Enumerable.Range(0, BigEndianBytesConverter.ToUInt16(pdu, 6))
                         .Select(i => address + i - start < image.Length ? image[address + i - start] : (byte)0xFF));
                     break;
-                case 9:     // crypt key, sent reversed from byte 4 on and answered the same way
-                    cryptKey = pdu.Skip(4).ToArray();
+                case 9:     // crypt key: its length, then the key reversed, answered the same way
+                    cryptKey = pdu.Skip(3).Take(pdu[2]).ToArray();
                     reply.Add((byte)cryptKey.Length);
                     reply.AddRange(cryptKey);
                     break;
