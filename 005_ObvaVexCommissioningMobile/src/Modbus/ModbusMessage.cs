@@ -7,7 +7,7 @@ namespace ObvaVex.Modbus.Message
     /// </summary>
     public class ModbusMessage : IModbusMessage
     {
-        public byte[] MessageFrame { get; private set; }
+        public byte[] MessageFrame { get; protected set; }
 
         public byte SlaveAddress
         {
@@ -37,7 +37,7 @@ namespace ObvaVex.Modbus.Message
             MessageFrame = new[] { slaveAddress }.Concat(protocolDataUnit).ToArray();
         }
 
-        public void Initialize(byte[] frame)
+        public virtual void Initialize(byte[] frame)
         {
             if (frame == null || frame.Length < 2)
             {

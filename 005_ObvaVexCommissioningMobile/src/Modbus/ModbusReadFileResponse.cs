@@ -6,32 +6,14 @@ namespace ObvaVex.Commissioning.Mobile.Modbus
     /// <summary>
     /// The response to FC 20 (read file record): [slave][20][byte count], then per sub-request [length][reference type 6][data]
     /// </summary>
-    public class ModbusReadFileResponse : IModbusMessage
+    public class ModbusReadFileResponse : ModbusMessage
     {
-        public byte[] MessageFrame { get; private set; }
-
-        public byte SlaveAddress
-        {
-            get { return MessageFrame[0]; }
-            set { MessageFrame[0] = value; }
-        }
-
-        public byte FunctionCode
-        {
-            get { return MessageFrame[1]; }
-            set { MessageFrame[1] = value; }
-        }
-
-        public ushort TransactionId { get; set; }
-
-        public byte[] ProtocolDataUnit => MessageFrame.Skip(1).ToArray();
-
         /// <summary>
         /// The record data of the first sub-response
         /// </summary>
         public byte[] FirstSubResponseData { get; private set; }
 
-        public void Initialize(byte[] frame)
+        public override void Initialize(byte[] frame)
         {
             // The first sub-response length counts its reference type byte
             if (frame == null || frame.Length < 5 || frame[2] != frame.Length - 3 || frame[3] < 1 || frame[3] > frame[2] - 1 || frame[4] != 6)
