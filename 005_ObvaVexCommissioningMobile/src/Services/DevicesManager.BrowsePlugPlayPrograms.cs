@@ -5,14 +5,10 @@
  * entry, flagged by whether its two companion files could also be read.
  */
 using File2CFHelper.HighLevel.CF;
-using ObvaVex.Commissioning.Communication.ConnectionStrings;
 using ObvaVex.Commissioning.DataModels;
-using ObvaVex.Commissioning.Framework;
 using ObvaVex.Commissioning.Mobile.Modbus;
 using ObvaVex.Commissioning.Mobile.UI.ViewModels;
 using ObvaVex.Utils;
-using Modbus.Data;
-using Modbus.Device;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -2,42 +2,22 @@ using Pribero.Compiler.DataModel;
 using CsvHelper;
 using CsvHelper.Configuration;
 using File2CFHelper;
-using File2CFHelper.CSV;
-using File2CFHelper.File2CFParser;
-using File2CFHelper.File2CFParser.Generic;
-using File2CFHelper.FileIncludeHelper;
-using ObvaVex.Commissioning.CloudServices;
-using ObvaVex.Commissioning.CloudServices.Extensions;
 using ObvaVex.Commissioning.Mobile.Cpco;
-using ObvaVex.Commissioning.Mobile.Extensions;
-using ObvaVex.Commissioning.Mobile.Helper;
 using ObvaVex.Commissioning.Mobile.Modbus;
 using ObvaVex.Commissioning.ViewModels;
 using ObvaVex.Commissioning.WebServices.Atvise.Services;
-using ObvaVex.Commissioning.WebServices.CRTemplates.Models;
-using ObvaVex.Commissioning.WebServices.CRTemplates.Services;
-using ObvaVex.Commissioning.WebServices.EVUtility;
-using ObvaVex.Commissioning.WebServices.License.Models;
-using ObvaVex.Commissioning.WebServices.License.Services;
 using ObvaVex.Targeting;
 using ICSharpCode.SharpZipLib.Zip;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ObvaVex.Utils;
 using System.Net.Http;
 using ObvaVex.Commissioning.Services;
-using ObvaVex.Commissioning.Mobile.Cellular;
-using ObvaVex.Mobile.Extensions;
-using ObvaVex.Mobile.Helpers.Base;
 using Newtonsoft.Json;
 using System.Security.Cryptography.X509Certificates;
 using Newtonsoft.Json.Linq;
-using ObvaVex.Commissioning.Mobile.Services.Cellular;
 using System.Reactive.Subjects;
-using ObvaVex.Commissioning.CloudServices.Services;
-using ObvaVex.Commissioning.Deployers;
-using ObvaVex.Commissioning.Deployers.Atvise;
-using ObvaVex.Commissioning.Atvise.Services;
 
 namespace ObvaVex.Commissioning.Mobile.Services
 {
@@ -100,7 +80,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
 				}
 				else if (!string.IsNullOrWhiteSpace(cfieldVar.minVIEEE))
 				{
-					parameter.Min = BitConverter.ToSingle(HexStringToByteArray(cfieldVar.minVIEEE), 0).ToString();
+					parameter.Min = BitConverter.ToSingle(hexStringToByteArray(cfieldVar.minVIEEE), 0).ToString();
 				}
 
 				if (!string.IsNullOrWhiteSpace(cfieldVar.maxV))
@@ -113,7 +93,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
 				}
 				else if (!string.IsNullOrWhiteSpace(cfieldVar.maxVIEEE))
 				{
-					parameter.Max = BitConverter.ToSingle(HexStringToByteArray(cfieldVar.maxVIEEE), 0).ToString();
+					parameter.Max = BitConverter.ToSingle(hexStringToByteArray(cfieldVar.maxVIEEE), 0).ToString();
 				}
 
 				parameter.TagsString = string.Join($"{','}", categories);

@@ -2,52 +2,31 @@ using GalaSoft.MvvmLight.Ioc;
 using ObvaVex.Communication;
 using ObvaVex.Components;
 using ObvaVex.Components.Services;
-using ObvaVex.Core;
 using ObvaVex.Services;
 using ObvaVex.Targeting;
 using ObvaVex.Targeting.DataLogs;
 using ObvaVex.Utils;
 using ObvaVex.Commissioning.BusinessModels;
-using ObvaVex.Commissioning.Components.Services;
 using ObvaVex.Commissioning.Extensions;
-using ObvaVex.Commissioning.Helpers;
-using ObvaVex.Commissioning.Models;
-using ObvaVex.Commissioning.Mobile.BusinessModels;
-using ObvaVex.Commissioning.Mobile.Core.BusinessModels;
 using ObvaVex.Commissioning.Mobile.Http;
-using ObvaVex.Commissioning.Mobile.Health;
 using ObvaVex.Commissioning.Mobile.Legacy;
-using ObvaVex.Commissioning.Mobile.Models;
 using ObvaVex.Commissioning.Mobile.Modbus;
 using ObvaVex.Commissioning.Mobile.Resources;
 using ObvaVex.Commissioning.Mobile.Services.Contracts;
 using ObvaVex.Commissioning.Mobile.Utils;
 using ObvaVex.Commissioning.Mobile.ViewModels.DataModel;
 using ObvaVex.Commissioning.Mobile.UI.ViewModels;
-using ObvaVex.Commissioning.Models;
 using ObvaVex.Commissioning.Resources;
 using ObvaVex.Commissioning.Services;
-using ObvaVex.Commissioning.Services.File2CFHelpers;
-using ObvaVex.Commissioning.Services.Reports;
 using ObvaVex.Commissioning.Utils;
 using ObvaVex.Commissioning.ViewModels;
-using ObvaVex.Commissioning.ViewModels.About;
-using ObvaVex.Commissioning.ViewModels.Loading;
-using ObvaVex.Commissioning.ViewModels.Setup;
-using ObvaVex.Commissioning.ViewModels.Setup.CanBus;
 using ObvaVex.Commissioning.WebServices;
-using ObvaVex.Commissioning.WebServices.Clients.EngProject;
-using ObvaVex.Commissioning.WebServices.Clients.File2CF;
-using ObvaVex.Commissioning.WebServices.Clients.FileUpdate;
-using ObvaVex.Commissioning.WebServices.Extensions;
 using CsvHelper;
 using CsvHelper.Configuration;
 using ICSharpCode.SharpZipLib.Zip;
 using ObvaVex.CloudServices;
-using ObvaVex.Commissioning.Mobile.Core.Services;
 using Plugin.Permissions;
 using SQLite;
-using Tmds.MDns;
 using GDS.XLSX;
 using System;
 using System.Collections.Concurrent;
@@ -65,7 +44,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
 {
     public partial class MobileWorkspace : WorkspaceDesignerViewModel
     {
-        public void LoadWorkspaceHttp(string oemID, string projectGUID, string version, string machineCode, ObvaVex.Targeting.ParameterInfo[] parametersInfo, ObvaVex.Targeting.LanguageData[] metricsLanguages, Func<ObvaVex.Targeting.ParameterInfo, BaseHttpWatch> createWatch, string[] filterNames)
+        public void LoadWorkspaceHttp(string oemID, string projectGUID, string version, string machineCode, ObvaVex.Targeting.ParameterInfo[] parametersInfo, ObvaVex.Targeting.LanguageData[] metricsLanguages, Func<ObvaVex.Targeting.ParameterInfo, BaseHttpWatch> createWatch, string[] filterNames = null)
         {
             HttpManager.ConnectionLost += HttpManager_ConnectionLost;
 
@@ -139,7 +118,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
                             return false;
 
                         var compressionHeader = CompressionHeader.Parse(headerData);
-                        if (compressionHeader == null || compressionHeader.CompressionType != ObvaVex.Targeting.CompressionType.None)
+                        if (compressionHeader == null || compressionHeader.CompressionType != (ushort)ObvaVex.Compression.CompressionType.None)
                         {
                             return false;
                         }
@@ -217,7 +196,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
                         return;
 
                     var compressionHeader = CompressionHeader.Parse(headerData);
-                    if (compressionHeader == null || compressionHeader.CompressionType != ObvaVex.Targeting.CompressionType.None)
+                    if (compressionHeader == null || compressionHeader.CompressionType != (ushort)ObvaVex.Compression.CompressionType.None)
                     {
                         return;
                     }
@@ -302,7 +281,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
                     Dictionary<string, string> paramNameDescriptionDict = Workspace.Parameters
                         .Where(param => excelValues.First().AssociatedLogs.Select(l => l.VarName).Contains(param.Name))
                         .Select(param => new Tuple<string, string>(param.Name, param.Description))
-                        .OrderBy(t => excelValues.First().AssociatedLogs.Select(l => l.VarName).IndexOf(t.Item1))
+                        .OrderBy(t => excelValues.First().AssociatedLogs.Select(l => l.VarName).ToList().IndexOf(t.Item1))
                         .ToDictionary(t => t.Item1, t => t.Item2);
 
                     ExcelUtils.WriteTwoWayTable(filePath, excelValues, paramNameDescriptionDict);
@@ -395,7 +374,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
                         Dictionary<string, string> paramNameDescriptionDict = Workspace.Parameters
                             .Where(param => excelValues.First().AssociatedLogs.Select(l => l.VarName).Contains(param.Name))
                             .Select(param => new Tuple<string, string>(param.Name, param.Description))
-                            .OrderBy(t => excelValues.First().AssociatedLogs.Select(l => l.VarName).IndexOf(t.Item1))
+                            .OrderBy(t => excelValues.First().AssociatedLogs.Select(l => l.VarName).ToList().IndexOf(t.Item1))
                             .ToDictionary(t => t.Item1, t => t.Item2);
 
                         ExcelUtils.WriteTwoWayTable(filePath, excelValues, paramNameDescriptionDict);

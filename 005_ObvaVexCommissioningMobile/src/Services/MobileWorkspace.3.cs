@@ -6,7 +6,6 @@ using GalaSoft.MvvmLight.Views;
 
 using ObvaVex.Commissioning.BusinessModels;
 using ObvaVex.Commissioning.DataModels;
-using ObvaVex.Commissioning.Device;
 using ObvaVex.Commissioning.Mobile.Legacy;
 using ObvaVex.Commissioning.Mobile.Resources;
 using ObvaVex.Commissioning.Mobile.Services.Contracts;
@@ -16,8 +15,6 @@ using ObvaVex.Commissioning.Mobile.ViewModels.DataModel;
 using ObvaVex.Commissioning.Resources;
 using ObvaVex.Commissioning.Utils;
 using ObvaVex.Commissioning.ViewModels;
-using ObvaVex.Communication.Modbus.RTU;
-using ObvaVex.Communication.Modbus.TCP;
 using ObvaVex.Components;
 using ObvaVex.Components.Resources;
 using ObvaVex.Components.Services;
@@ -35,6 +32,7 @@ using System.Timers;
 
 using Xamarin.Essentials;
 using TimersTimer = System.Timers.Timer;
+using Configuration = ObvaVex.Commissioning.BusinessModels.Configuration;
 
 namespace ObvaVex.Commissioning.Mobile.Services
 {
@@ -95,7 +93,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
                         Parameters = master.Variables.Select(p => ConvertData(p.Value, pcoOptionalSection.ProtocolKind, pcoOptionalSection.SupervisorExtension)).ToArray()
                     }
                 },
-                Parameters = master.Variables.Select(p => ConvertParameterInfo(p.Value)).ToArray()
+                Parameters = master.Variables.Select(p => ToParameterInfo(p.Value)).ToArray()
             };
 
             return info;
@@ -496,7 +494,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
 
             if (strTarget.Count > 0)
             {
-                await IoC.Instance.Resolve<IPopupService>().ConfirmChanges(ApplicaStrings.CloneMismatchingVersion, ApplicaStrings.Before, ApplicaStrings.After, strTarget, strCfg);
+                await IoC.Instance.Resolve<IPopupService>().ConfirmChanges(ApplicaStrings.CloneMismatchingVersion, ApplicaStrings.Before, ApplicaStrings.After, strTarget, strCfg, DialogButton.OK);
                 return false;
             }
             

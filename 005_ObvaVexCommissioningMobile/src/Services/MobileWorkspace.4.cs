@@ -7,33 +7,20 @@
  * failure signal.
  */
 using ObvaVex.Commissioning.BusinessModels;
-using ObvaVex.Commissioning.CommonDictionaries;
 using ObvaVex.Commissioning.DataModels;
-using ObvaVex.Commissioning.Exceptions;
-using ObvaVex.Commissioning.Framework;
 using ObvaVex.Commissioning.ViewModels;
-using ObvaVex.Core.Services;
 using System;
 using System.Linq;
 using ObvaVex.Targeting;
-using ObvaVex.Commissioning.Properties;
 using ObvaVex.Utils;
 using File2CFHelper.HighLevel.CF;
 using File2CFHelper.HighLevel.CT;
-using Pribero.Compiler.CTF;
 using ObvaVex.Commissioning.Mobile.DataModels;
 using ObvaVex.Commissioning.Mobile.Modbus;
-using ObvaVex.Commissioning.DataModels.DataLogs;
-using ObvaVex.Commissioning.DataModels.Alarms;
-using ObvaVex.Commissioning.Mobile.Properties;
-using ObvaVex.Commissioning.Mobile.Framework;
 using ObvaVex.Commissioning.Mobile.UI.ViewModels;
 using Pribero.Compiler.DataModel;
 using ObvaVex.Commissioning.Mobile.ViewModels.DataModel;
-using ObvaVex.Commissioning.Framework.ViewModels;
-using File2CFHelper.HighLevel.XML;
 using File2CFHelper.HighLevel;
-using ObvaVex.Commissioning.Communication;
 
 
 namespace ObvaVex.Commissioning.Mobile.Services

@@ -17,6 +17,7 @@ using ObvaVex.Components;
 using ObvaVex.Components.Services;
 using ObvaVex.InternalErrors;
 using ObvaVex.Targeting;
+using ObvaVex.Utils;
 using ObvaVex.Targeting.BusinessModels;
 using Newtonsoft.Json;
 using File2CFHelper.HighLevel;
@@ -438,7 +439,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
                     }
                 }
 
-                LegacyManager.ModbusManager.FirstMonitoringCompleted += ModbusManager_FirstMonitoringCompleted;
+                LegacyManager.ModbusManager.FirstMonitoringCompleted += LegacyManager_ModbusManager_FirstMonitoringCompleted;
 
                 var profileNames = Workspace.Profiles?.Select(p => p.Name)?.ToArray();
                 if (profileNames == null || profileNames.Length == 0)
@@ -457,6 +458,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
                     return;
                 }
 
+                InitializeAlarms();
                 OnLoadCompleted();
 
                 LegacyManager.ModbusMaster.Transport.WriteExecuted -= Transport_WriteExecuted;

@@ -174,9 +174,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
                 {
                     using (StreamReader reader = File.OpenText(filterCsvFile))
                     {
-                        CsvReader csvReader = new CsvReader(reader);
-                        csvReader.Configuration.HasHeaderRecord = true;
-                        csvReader.Configuration.Delimiter = ";";
+                        CsvReader csvReader = new CsvReader(reader, new CsvHelper.Configuration.CsvConfiguration(System.Globalization.CultureInfo.InvariantCulture) { HasHeaderRecord = true, Delimiter = ";" });
 
                         List<FilterRow> records = csvReader.GetRecords<FilterRow>().ToList();
 

@@ -33,8 +33,8 @@ namespace ObvaVex.Commissioning.Mobile.Services
         public override void ExportAlarmLogs(ExportType exportType, string receiverMails)
         {
             DateTime date = DateTime.Now;
-            string partialFilePath = RendareltionUtils.RemoveInvalidCharacters(PersonalPaths.ReportsFolder.Combine(
-                $"{BleDeviceName} - {TargetOemInfo?.OV_MachineCode ?? "OEM NAME"} - {Workspace.Info?.Version} - {date.ToString(DateUtils.DateTimeFormat)}"));
+            string partialFilePath = ApplicationUtils.RemoveInvalidCharacters(PathUtils.Combine(PersonalPaths.ReportsFolder, 
+                $"{BleDeviceName} - {TargetOemInfo.OV_MachineCode ?? "OEM NAME"} - {Workspace.Info?.Version} - {date.ToString(DateUtils.DateTimeFormat)}"));
             string deviceName = BleDeviceName;
             VisualizationType visualizationType = CurrentVisualizationType;
 
@@ -44,7 +44,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
             {
                 try
                 {
-                    string filePath = $"{partialFilePath} - {deviceName} - {(visualizationType == VisualizationType.LIVE ? RendarelStrings.LogFeatureLiveTrend : group.Key)} - {RendareltionUtils.RemoveInvalidCharacters(DateTime.Now.ToString(DateUtils.DateTimeFormat)).Replace(":", ".")}.xlsx";
+                    string filePath = $"{partialFilePath} - {deviceName} - {(visualizationType == VisualizationType.LIVE ? RendarelStrings.LogFeatureLiveTrend : group.Key)} - {ApplicationUtils.RemoveInvalidCharacters(DateTime.Now.ToString(DateUtils.DateTimeFormat)).Replace(":", ".")}.xlsx";
 
                     List<LogsForTimestamp> dataModel = group
                         .GroupBy(log => log.Date)
@@ -106,7 +106,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
             string zipFilePath = null;
             Task.Run(async () =>
             {
-                string date = RendareltionUtils.RemoveInvalidCharacters(DateTime.Now.ToString(DateUtils.DateTimeFormat));
+                string date = ApplicationUtils.RemoveInvalidCharacters(DateTime.Now.ToString(DateUtils.DateTimeFormat));
                 List<string> results = new List<string>();
                 string deviceName = string.IsNullOrEmpty(BleDeviceName) ? "no_name" : BleDeviceName;
 

@@ -1,36 +1,28 @@
 using ObvaVex.Commissioning.Services;
 using ObvaVex.Commissioning.ViewModels;
 using ObvaVex.Components.ViewModels;
-using ObvaVex.Core;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
-using ObvaVex.Commissioning.ViewModels.Commands;
 using Pribero.Compiler.DataModel;
 using ObvaVex.Targeting;
 using ObvaVex.Commissioning.Utils;
 using ObvaVex.Components.Services;
-using ObvaVex.Commissioning.WorkspaceExport;
-using ObvaVex.Mobile.Core.Utils;
 using System.Reflection;
 using ObvaVex.Utils;
-using ObvaVex.Targeting.WorkspaceData.Serialization;
 using System.Diagnostics.CodeAnalysis;
 using ObvaVex.Commissioning.Mobile.Resources;
-using ObvaVex.Commissioning.Logs;
+using ObvaVex.Commissioning.Mobile.Cpco;
 using ObvaVex.Commissioning.Mobile.Modbus;
 using ObvaVex.Commissioning.Mobile.Services.Contracts;
-using ObvaVex.Commissioning.Mobile.Cpco;
-using ObvaVex.Commissioning.Mobile.Utils.Extensions;
-using ObvaVex.Commissioning.Mobile.Services.Navigation;
 using ObvaVex.Commissioning.Mobile.Utils;
 using ObvaVex.Commissioning.Mobile.ViewModels.DataModel;
-using ObvaVex.Commissioning.Mobile.Views;
 using Newtonsoft.Json;
 using ObvaVex.Commissioning.Mobile.ViewModels;
 using System.Security.Cryptography;
+using ParameterInfo = ObvaVex.Targeting.ParameterInfo;
 
 namespace ObvaVex.Commissioning.Mobile.Services
 {
@@ -100,7 +92,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
                             AssociatedLogs = timestampGroup.OrderBy(log => log.VarName).ToList()
                         }).ToList();
 
-                    Dictionary<string, string> metadata = twoWayTable.FirstOrDefault()?.AssociatedLogs?.Select(l => new { Name = l.VarName, Description = l.VarDescription, UomSymbol = l.UomSymbol })
+                    Dictionary<string, string> metadata = twoWayTable.FirstOrDefault()?.AssociatedLogs?.Select(l => new { Name = l.VarName, Description = l.Label, UomSymbol = l.UomSymbol })
                             .ToDictionary(l => l.Name, l => String.IsNullOrWhiteSpace(l.UomSymbol) ? l.Description : l.Description + " [" + l.UomSymbol + "]");
 
                     //Export var sheet
@@ -209,14 +201,14 @@ namespace ObvaVex.Commissioning.Mobile.Services
                 else if (!string.IsNullOrWhiteSpace(cfieldVar.minId))
                     parameter.Min = FindExtendedName(tmpResult, cfieldVar.minId);
                 else if (!string.IsNullOrWhiteSpace(cfieldVar.minVIEEE))
-                    parameter.Min = BitConverter.ToSingle(HexStringToByteArray(cfieldVar.minVIEEE), 0).ToString();
+                    parameter.Min = BitConverter.ToSingle(hexStringToByteArray(cfieldVar.minVIEEE), 0).ToString();
 
                 if (!string.IsNullOrWhiteSpace(cfieldVar.maxV))
                     parameter.Max = cfieldVar.maxV;
                 else if (!string.IsNullOrWhiteSpace(cfieldVar.maxId))
                     parameter.Max = FindExtendedName(tmpResult, cfieldVar.maxId);
                 else if (!string.IsNullOrWhiteSpace(cfieldVar.maxVIEEE))
-                    parameter.Max = BitConverter.ToSingle(HexStringToByteArray(cfieldVar.maxVIEEE), 0).ToString();
+                    parameter.Max = BitConverter.ToSingle(hexStringToByteArray(cfieldVar.maxVIEEE), 0).ToString();
 
                 parameter.TagsString = string.Join(",", categories);
             }

@@ -1,13 +1,9 @@
 using ObvaVex.Components.Services;
-using ObvaVex.Commissioning.Codebase;
 using ObvaVex.Commissioning.DataModels;
-using ObvaVex.Commissioning.Helpers;
-using ObvaVex.Commissioning.Legacy;
 using ObvaVex.Commissioning.Mobile.Welsalia;
 using ObvaVex.Commissioning.Mobile.CpcoWeb;
 using ObvaVex.Commissioning.Mobile.DataModels;
 using ObvaVex.Commissioning.Mobile.DataModels.NFC;
-using ObvaVex.Commissioning.Mobile.Devices;
 using ObvaVex.Commissioning.Mobile.Http;
 using ObvaVex.Commissioning.Mobile.Legacy;
 using ObvaVex.Commissioning.Mobile.Modbus;
@@ -22,7 +18,6 @@ using ObvaVex.Commissioning.Services;
 using ObvaVex.Commissioning.Utils;
 using ObvaVex.Communication;
 using ObvaVex.Communication.CommMasterTypes;
-using ObvaVex.IoC;
 using ObvaVex.Modbus.IO;
 using ObvaVex.Targeting;
 using ObvaVex.Targeting.BusinessModels;
@@ -34,13 +29,11 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using ObvaVex.Mobile.Components.Services;
 using System.Threading;
-using ObvaVex.Commissioning.Exceptions;
+using System.Diagnostics;
 
 using GalaSoft.MvvmLight.Ioc;
 using ObvaVex.Commissioning.Mobile;
-using ObvaVex.Commissioning.Mobile.UI.Pages;
 using ObvaVex.Commissioning.Mobile.Services;
 using ObvaVex.Commissioning.ViewModels;
 using System.Net.Http;
@@ -103,7 +96,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
 
             do
             {
-                password = DialogService.RequestInput(new DialogInputSettings(Resources.ApplicaStrings.InsertBluetoothPasswordRequest, Resources.ApplicaStrings.Bluetooth));
+                password = DialogService.RequestInput(new DialogInputSettings(Resources.ApplicaStrings.InsertBluetoothPasswordRequest, Resources.ApplicaStrings.Bluetooth, DialogInputType.Default));
 
                 if (password is null)
                 {
@@ -238,7 +231,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
                      "OemField3 = " + nfcHeader.OEMInfoHeader.OEMField3,
                      $"OemId = {nfcHeader.OEMInfoHeader.OEMId}",
                      $"OV_OemID = {(nfcHeader.OEMInfoHeader.OvOEMId.IsValid() ? nfcHeader.OEMInfoHeader.OvOEMId : nfcHeader.OEMInfoHeader.OEMId)}",
-                     $"ProductionDate = {nfcHeader.OEMInfoHeader.OEMProductionDate.FromDeviceTime()}",
+                     $"ProductionDate = {ObvaVex.Communication.CommUtils.FromDeviceTime(nfcHeader.OEMInfoHeader.OEMProductionDate)}",
                      $"FirmwareVersion = {CommMasterTypes.DevVer.Format(nfcHeader.DeviceInfoNfcHeader.FirmwareVersion)}",
                      $"BootloaderVersion = {CommMasterTypes.DevVer.Format(nfcHeader.DeviceInfoNfcHeader.BootloaderVersion)}",
                      "SerialNumber = " + $"{nfcHeader.DeviceInfoNfcHeader.SerialNumber:X16}",
@@ -481,7 +474,8 @@ namespace ObvaVex.Commissioning.Mobile.Services
             }
 
             Channel = channel;
-            CancellationTokenSource cts = new CancellationTokenSource();
+            this.useDefaultProfile = useDefaultProfile; this.useDelay = useDelay; this.useCustomModbus = useCustomModbus;
+            cts = new CancellationTokenSource();
 
             if (Channel != null)
             {
@@ -489,8 +483,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
                 {
                     switch (status)
                     {
-                        case ConnectionStatus.DISCONNECTED:
-                        case ConnectionStatus.FAILED:
+                        case ConnectionStatus.Disconnected:
                             cts.Cancel();
                             Close().ConfigureAwait(false);
                             break;
@@ -507,8 +500,8 @@ namespace ObvaVex.Commissioning.Mobile.Services
                 try
                 {
                     ModbusReportSlaveResponse tempSlaveResponse = slaveIDResponse == null
-                                                                 ? (slaveIDResponse = GetReportSlaveID(channel, 0))
-                                                                 : (slaveIDResponse = GetReportSlaveID(0XF1));
+                                                                 ? (this.slaveIDResponse = slaveIDResponse = GetReportSlaveID(channel, 0))
+                                                                 : (this.slaveIDResponse = slaveIDResponse = GetReportSlaveID(channel, 0XF1));
 
 
                     if (ApplicationConstants.FactoryType == ApplicationType.Rextroller && tempSlaveResponse == null)
@@ -567,7 +560,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
                             appCode = useCustomModbus ? ApplicationCode.ACU101 : ApplicationCode.App_ACU;
                             hwCode = useCustomModbus ? HardwareCode.ACU101 : HardwareCode.ACU;
 
-                            CurrentSerialNumber = Converter.ToUInt64(slaveIDResponse.SerialNumber, 16);
+                            CurrentSerialNumber = Convert.ToUInt64(slaveIDResponse.SerialNumber, 16);
 
 
 
@@ -578,7 +571,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
                             hwCode = useCustomModbus ? HardwareCode.BCU100 : HardwareCode.BCU;
 
                             CurrentSerialNumber = ApplicationConstants.GlycolForceReportSerialNumber > 0 ?
-                                ApplicationConstants.GlycolForceReportSerialNumber : Converter.ToUInt64(slaveIDResponse != null && !string.IsNullOrWhiteSpace(slaveIDResponse.SerialNumber) ? slaveIDResponse?.SerialNumber : slaveIDResponse?.Data.APMFamilyCode + slaveIDResponse?.Data.APMProgKey, 16);
+                                ApplicationConstants.GlycolForceReportSerialNumber : Convert.ToUInt64(slaveIDResponse != null && !string.IsNullOrWhiteSpace(slaveIDResponse.SerialNumber) ? slaveIDResponse?.SerialNumber : slaveIDResponse?.Data.APMFamilyCode + slaveIDResponse?.Data.APMProgKey, 16);
                         }
 
                         throw new DeviceConfigNotFoundException
@@ -615,17 +608,17 @@ namespace ObvaVex.Commissioning.Mobile.Services
                         switch (this.ConnectedDeviceType)
                         {
                             case DeviceType.ACU:
-                                this.CurrentSerialNumber = Converter.ToUInt64(slaveIDResponse.Data.APMFamilyCode + slaveIDResponse.Data.APMProgKey, 16);
+                                this.CurrentSerialNumber = Convert.ToUInt64(slaveIDResponse.Data.APMFamilyCode + slaveIDResponse.Data.APMProgKey, 16);
                                 break;
                             case DeviceType.BCU:
                                 this.CurrentSerialNumber = ApplicationConstants.GlycolForceReportSerialNumber > 0 ? ApplicationConstants.GlycolForceReportSerialNumber
-                                                                 : Converter.ToUInt64(slaveIDResponse != null && !string.IsNullOrWhiteSpace(slaveIDResponse.SerialNumber)
+                                                                 : Convert.ToUInt64(slaveIDResponse != null && !string.IsNullOrWhiteSpace(slaveIDResponse.SerialNumber)
                                                                    ? slaveIDResponse.SerialNumber
                                                                    : slaveIDResponse?.Data.APMFamilyCode + slaveIDResponse?.Data.APMProgKey, 16);
                                 const int modbusError = 0x85F;
                                 if (slaveIDResponse.Data.HWCode < 0x20D || (slaveIDResponse.Data.HWCode == modbusError && slaveIDResponse.Data.FWRelease < 2))
                                 {
-                                    this.CurrentSerialNumber = Converter.ToUInt64(slaveIDResponse.Data.APMFamilyCode + slaveIDResponse.Data.APMProgKey, 16);
+                                    this.CurrentSerialNumber = Convert.ToUInt64(slaveIDResponse.Data.APMFamilyCode + slaveIDResponse.Data.APMProgKey, 16);
                                 }
                                 break;
                         }
@@ -692,14 +685,14 @@ namespace ObvaVex.Commissioning.Mobile.Services
 
             var header = CompressionHeader.Parse(headerBuffer);
 
-            if (header == null || header.CompressionType != CommTypeDefinition.CompressionType.NONE)
+            if (header == null || header.CompressionType != (ushort)ObvaVex.Compression.CompressionType.None)
             {
                 return null;
             }
             else
             {
                 offset += 40;
-                logs.RetrieveLogs(HandleReadLegacyAlarmsLogData, offset);
+                logs.RetrieveLogs(HandleReadLegacyAlarmsLogData, offset, false, 0, null);
                 StartMonitoring();
 
                 return logs?.Logs?.FirstOrDefault(x => x is AlarmDataLog) as AlarmDataLog;

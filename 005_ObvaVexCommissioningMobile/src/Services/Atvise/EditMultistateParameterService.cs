@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using ObvaVex.Targeting;
+using ObvaVex.Utils;
 using ObvaVex.Commissioning.ViewModels;
 using ObvaVex.Commissioning.BusinessModels;
 using ObvaVex.Commissioning.WebServices.Atvise.Services;
@@ -17,7 +18,7 @@ namespace ObvaVex.Commissioning.Mobile.Services.Atvise
 
         protected override void ShowEditMultistateParameterView(ProfileParameter profileParameter, string[] index, string[] values)
         {
-            Utils.TaskUtils.DoAction(
+            TaskUtils.DoAction(
                 () =>
                 {
                     // Show edit view
@@ -26,7 +27,8 @@ namespace ObvaVex.Commissioning.Mobile.Services.Atvise
                         .SelectInput(
                             new Components.Services.DialogInputSettings(
                                 profileParameter.Name,
-                                selections: values.Where(v => !string.IsNullOrWhiteSpace(v)).ToArray()))
+                                null,
+                                values: values.Where(v => !string.IsNullOrWhiteSpace(v)).ToArray()))
                         .FirstOrDefault();
 
                     if (!string.IsNullOrWhiteSpace(newValue))

@@ -139,11 +139,11 @@ namespace ObvaVex.Commissioning.Mobile.Services.Atvise
             IoC.Instance.Resolve<IMailSender>().ShowDraft(
                 subject: $"Alarm log {projectInfo.Name} v{projectInfo.Version}",
                 body: $"Attached file “{Path.GetFileName(logCsvFilePath)}” contains the export of alarms of application {projectInfo.Name} version {projectInfo.Version}.",
-                isHtml: false,
+                html: false,
                 new string[0],
                 new string[0],
                 new string[0],
-                attachmentArray: attachmentArray);
+                attachments: attachmentArray);
         }
 
 

@@ -2,17 +2,13 @@ using System.Linq;
 using ObvaVex.Targeting;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using ObvaVex.Commissioning.Mobile.UI.Templates;
-using ObvaVex.Commissioning.Mobile.UI.Pages;
 using ObvaVex.Commissioning.Mobile.Resources;
 using ObvaVex.Commissioning.Mobile.UI.ViewModels;
 using ObvaVex.Commissioning.WebServices.Atvise.Services;
 using ObvaVex.Commissioning.WebServices.Atvise.DataModels.Request;
-using ObvaVex.Mobile.UI.Templates;
 using ObvaVex.Components.ViewModels;
 using ICSharpCode.SharpZipLib.Zip;
 using Xamarin.Forms.Internals;
-using ObvaVex.Commissioning.Mobile.UI.Common;
 using ObvaVex.Mobile.Services;
 using ObvaVex.Commissioning.BusinessModels;
 

@@ -11,7 +11,7 @@ using ObvaVex.Commissioning.WebServices.Atvise.Services;
 using ObvaVex.Commissioning.WebServices.Atvise.DataModels.Request;
 using ObvaVex.Commissioning.Mobile.Services.Contracts;
 using ObvaVex.Commissioning.Mobile.UI.ViewModels;
-using ObvaVex.Commissioning.DataModels.WorkspacePackageProvider;
+using static ObvaVex.Commissioning.DataModels.WorkspacePackageProvider;
 using System.Collections.Generic;
 
 namespace ObvaVex.Commissioning.Mobile.Services.Atvise

@@ -1,5 +1,4 @@
 using ObvaVex.Commissioning.Mobile.ViewModels.BaseClasses;
-using ObvaVex.Commissioning.Mobile.ViewModels.Connections;
 using ObvaVex.Utils;
 using System;
 
@@ -17,7 +16,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
         /// </summary>
         public ChangeDeviceViewModel()
         {
-            RemotePlantsViewModel.Init(canRefresh: true, showAutocloseMessages: true);
+            RemotePlantsViewModel.Init(isChanging: true, isAsync: true);
         }
 
         /// <summary>

@@ -3,22 +3,12 @@ using System.IO;
 using ObvaVex.Commissioning.Mobile.ViewModels.BaseClasses;
 using ObvaVex.Commissioning.Resources;
 using ObvaVex.Commissioning.WebServices;
-using ObvaVex.Components.Extensions;
 using ObvaVex.Components.Services;
-using ObvaVex.IoC;
-using ObvaVex.Mobile.Controls.DeviceDisplaySettings;
-using ObvaVex.Mobile.Controls.MasterDetailPageContent;
 using ObvaVex.Mobile.Resources;
 using ObvaVex.Utils;
 using ObvaVex.Commissioning.Mobile.Resources;
 using ObvaVex.Commissioning.ViewModels;
-using ObvaVex.Mobile.ViewModels.BaseClasses.Services;
-using ObvaVex.Mobile.ViewModels.Services.CloudServices;
-using ObvaVex.Mobile.ViewModels.Services;
-using ObvaVex.Mobile.ViewModels.BaseClasses;
 using ObvaVex.Targeting.ViewModels;
-using ObvaVex.Commissioning.Mobile.Extensions;
-using ObvaVex.Commissioning.Helpers;
 using ObvaVex.Commissioning.Extensions;
 
 namespace ObvaVex.Commissioning.Mobile.UI.ViewModels

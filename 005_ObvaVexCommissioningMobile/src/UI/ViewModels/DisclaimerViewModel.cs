@@ -1,14 +1,13 @@
 using ObvaVex.Commissioning.Mobile.ViewModels.BaseClasses;
 using ObvaVex.Components.Commands;
 using ObvaVex.Components.Services;
-using ObvaVex.IoC;
 using System.Windows.Input;
 
 namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
 {
     public class DisclaimerViewModel : BaseMobileNavigableViewModel
     {
-        private readonly IRegistryService registryService = Instance.Resolve<IRegistryService>();
+        private readonly IRegistryService registryService = IoC.Instance.Resolve<IRegistryService>();
 
 
         private bool isAccepted;

@@ -1,7 +1,5 @@
 using ObvaVex.Commissioning.BusinessModels;
 using ObvaVex.Commissioning.Mobile.ViewModels.BaseClasses;
-using ObvaVex.Commissioning.Mobile.ViewModels.Diagnostics;
-using ObvaVex.Commissioning.Mobile.ViewModels.Enums;
 using ObvaVex.Commissioning.ViewModels;
 using ObvaVex.Components.Commands;
 using ObvaVex.Components.Entities;

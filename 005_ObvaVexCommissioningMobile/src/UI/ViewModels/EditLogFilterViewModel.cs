@@ -1,9 +1,7 @@
 using ObvaVex.Commissioning.BusinessModels;
-using ObvaVex.Commissioning.Mobile.BusinessModels;
 using ObvaVex.Commissioning.Mobile.Resources;
 using ObvaVex.Commissioning.Mobile.Services;
 using ObvaVex.Commissioning.Mobile.Services.Contracts;
-using ObvaVex.Commissioning.Mobile.Services.Cross;
 using ObvaVex.Commissioning.Mobile.UI.ViewModels;
 using ObvaVex.Commissioning.Mobile.ViewModels.BaseClasses;
 using ObvaVex.Commissioning.Resources;
@@ -224,7 +222,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
           ApplicaStrings.AreYouSure)) != DialogResult.Yes)
           return;
 
-        MobileWorkspace.ResetLogPresets(SelectedDataFilter.FilterKey);
+        MobileWorkspace.ResetLogPresets(new[] { SelectedDataFilter.FilterKey });
 
         IoC.Instance.Resolve<IDialogService>().ShowMessageAsync(new DialogMessageSettings(
          ApplicaStrings.OperationComplete,

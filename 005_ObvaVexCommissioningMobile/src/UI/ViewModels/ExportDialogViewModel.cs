@@ -95,10 +95,10 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
 
             if (request.PeriodLimit != null)
             {
-                MinDate = request.PeriodLimit.Value.MinTimePeriod.Date;
-                MaxDate = request.PeriodLimit.Value.MaxTimePeriod.Date;
-                Start = (request.DefaultStart ?? request.PeriodLimit.Value.MinTimePeriod).Date;
-                End = request.PeriodLimit.Value.MaxTimePeriod.Date;
+                MinDate = request.PeriodLimit.Value.minDate.Date;
+                MaxDate = request.PeriodLimit.Value.maxDate.Date;
+                Start = (request.DefaultStart ?? request.PeriodLimit.Value.minDate).Date;
+                End = request.PeriodLimit.Value.maxDate.Date;
             }
 
             foreach (ExportType val in Enum.GetValues(typeof(ExportType)))

@@ -1,4 +1,3 @@
-using ObvaVex.Commissioning.Mobile.Models;
 using ObvaVex.Commissioning.Mobile.Resources;
 using ObvaVex.Commissioning.Mobile.ViewModels.BaseClasses;
 using ObvaVex.Components.Services;

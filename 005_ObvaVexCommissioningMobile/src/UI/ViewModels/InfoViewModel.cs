@@ -1,4 +1,3 @@
-using ObvaVex.Commissioning.Entities;
 using ObvaVex.Commissioning.Mobile.Modbus;
 using ObvaVex.Commissioning.Mobile.Resources;
 using ObvaVex.Commissioning.Mobile.Services;

@@ -1,5 +1,4 @@
 using ObvaVex.Commissioning.Mobile.ViewModels.BaseClasses;
-using ObvaVex.Commissioning.Properties;
 using System;
 using System.Linq;
 

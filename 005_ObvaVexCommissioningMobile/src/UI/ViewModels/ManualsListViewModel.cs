@@ -1,7 +1,6 @@
 using ObvaVex.Commissioning.DataModels;
 using ObvaVex.Commissioning.Mobile.Services.Contracts;
 using ObvaVex.Commissioning.Mobile.ViewModels.BaseClasses;
-using ObvaVex.Commissioning.Properties;
 using ObvaVex.Components.Services;
 using ObvaVex.Components.ViewModels;
 using ObvaVex.Utils;

@@ -376,12 +376,12 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
             this.OnPropertyChanged(nameof(MasterPageItems));
         }
 
-        private void MobileWorkspace_TitleChanged(Object sender, EventArgs e)
+        private void MobileWorkspace_TitleChanged(object sender, string e)
         {
             this.OnPropertyChanged(nameof(Title));
         }
 
-        private void MobileWorkspace_SubTitleChanged(object sender, EventArgs e)
+        private void MobileWorkspace_SubTitleChanged(object sender, string e)
         {
             this.OnPropertyChanged(nameof(Subtitle));
         }

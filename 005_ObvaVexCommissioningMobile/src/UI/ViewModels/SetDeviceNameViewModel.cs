@@ -14,8 +14,8 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
             if (!(MobileWorkspace.Channel is CommChannelBluetoothLE bleChannel)) { return; }
 
             string name = DialogService.RequestInput(new DialogInputSettings(RendarelStrings.NewDeviceNameRequest,
-                                                                            placeholder: RendarelStrings.Name,
-                                                                            validationCallback: Validate));
+                                                                            placeHolder: RendarelStrings.Name,
+                                                                            validate: Validate));
             if (name == null) { return; }
 
             LoadingService.ExecuteOperationAsync(

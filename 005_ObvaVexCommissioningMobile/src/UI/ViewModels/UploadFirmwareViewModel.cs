@@ -1,12 +1,9 @@
-using ObvaVex.Commissioning.Communication;
-using ObvaVex.Commissioning.Core;
 using ObvaVex.Commissioning.Mobile.Resources;
 using ObvaVex.Commissioning.Mobile.Services.Contracts;
 using ObvaVex.Commissioning.Mobile.ViewModels.BaseClasses;
 using ObvaVex.Commissioning.Utils;
 using ObvaVex.Communication;
 using ObvaVex.Components.Services;
-using ObvaVex.Core;
 using ObvaVex.Mobile.Contracts;
 using ObvaVex.Targeting;
 using ObvaVex.Targeting.Resources;
@@ -74,7 +71,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
 			if (file == null)
 			{
 				Stream stream = (DialogService as IMobileDialogService)?.BrowseFile(TargetingStrings.Firmware, null, "*.pack", out string fileName);
-				file = stream?.ReadAllBytes();
+				if (stream != null) { var memory = new MemoryStream(); stream.CopyTo(memory); file = memory.ToArray(); }
 			}
 
 			if (file == null)
@@ -97,14 +94,14 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
 					pack.TryGetCommissioningInfo();
 					if (pack.ContainsBoot)
 					{
-						string newBootloaderVer = CommMasterTypes.DevVer.Format(pack.TryGetBinaryInfo(SmartPacketBinary.Bootloader).Version);
+						string newBootloaderVer = CommMasterTypes.DevVer.Format((uint)pack.TryGetBinaryInfo(SmartPacketBinary.Bootloader).Version);
 						string deviceBootloaderVer = MobileWorkspace.DeviceInfo?.BootloaderVersion ?? "----";
 						after.Add(ApplicaStrings.Bootloader + ": " + newBootloaderVer);
 						before.Add(ApplicaStrings.Bootloader + ": " + deviceBootloaderVer);
 					}
 					if (pack.ContainsFirmware)
 					{
-						string newFirmwareVer = CommMasterTypes.DevVer.Format(pack.TryGetBinaryInfo(SmartPacketBinary.Firmware).Version);
+						string newFirmwareVer = CommMasterTypes.DevVer.Format((uint)pack.TryGetBinaryInfo(SmartPacketBinary.Firmware).Version);
 						string deviceFirmwareVer = MobileWorkspace.DeviceInfo?.FirmwareVersion ?? "----";
 						after.Add(ApplicaStrings.FirmwareA + ": " + newFirmwareVer);
 						before.Add(ApplicaStrings.FirmwareA + ": " + deviceFirmwareVer);

@@ -38,6 +38,18 @@ namespace ObvaVex.Commissioning.Mobile.ViewModels.BaseClasses
            
         }
 
+        ~BaseMobileNavigableViewModel()
+        {
+            OnFinalize();
+        }
+
+        /// <summary>
+        /// Called when the view model is collected.
+        /// </summary>
+        protected virtual void OnFinalize()
+        {
+        }
+
         #region ViewModelDesigner Base
 
         public BaseMobileNavigableViewModel Parent { get; set; }

@@ -5,11 +5,9 @@ using ObvaVex.Commissioning.Mobile.NFC.Events;
 using ObvaVex.Components.Commands;
 using ObvaVex.Components.Services;
 using ObvaVex.Utils;
-using System.Windows.Input;using ObvaVex.Commissioning.ViewModels;using ObvaVex.Commissioning.Resources;using ObvaVex.Commissioning.CrossCutting;using ObvaVex.Commissioning.Services.ImportExport;using ObvaVex.Targeting.Core;using ObvaVex.Commissioning.Services.Layouts;using GDS.XLSX.Entities;using GDS.XLSX;using ObvaVex.Commissioning.Business.Service;
-using ObvaVex.Mobile.Core;
+using System.Windows.Input;using ObvaVex.Commissioning.ViewModels;using ObvaVex.Commissioning.Resources;using GDS.XLSX;
 using ObvaVex.Commissioning.Mobile.Resources;
 using ObvaVex.Commissioning.Mobile.UI.ViewModels;
-using ObvaVex.Commissioning.Mobile.UI.Views;
 
 namespace ObvaVex.Commissioning.Mobile.ViewModels.BaseClasses
 {
@@ -62,32 +60,18 @@ namespace ObvaVex.Commissioning.Mobile.ViewModels.BaseClasses
             {
                 if (!MobileWorkspace.FirstMonitoringCompleted)
                 {
-                    DialogService.ShowMessage(config => {
-                        config.Message = ApplicaStrings.InitializingParameters;
-                        config.MessageType = DialogMessageType.Wait;
-                        config.Button = DialogButton.OK;
-                    });
+                    DialogService.ShowMessage(new DialogMessageSettings(ApplicaStrings.InitializingParameters, DialogMessageType.Wait, DialogButton.OK));
                     return;
                 }
-                string configName = DialogService.RequestInput(config => {
-                    var defaultName = IoC.Instance.Resolve<WorkspaceDesignerViewModel>().GenerateDefaultConfigurationName();
-                    config.DefaultValue = defaultName;
-                    config.IsTextSelected = true;
-                    config.Title = string.Format(ApplicaStrings.InsertConfigurationName, CommissioningStrings.Configuration.ToLower());
-                    config.Description = string.Format(ApplicaStrings.SaveConfiguration, CommissioningStrings.Configuration.ToLower());
-                    config.InputType = DialogInputType.Text;
-                    config.TextFieldLabel = ApplicaStrings.Name;
-                });
+                var defaultName = IoC.Instance.Resolve<WorkspaceDesignerViewModel>().GenerateDefaultConfigurationName();
+                string configName = DialogService.RequestInput(new DialogInputSettings(string.Format(ApplicaStrings.SaveConfiguration, CommissioningStrings.Configuration.ToLower()),
+                    string.Format(ApplicaStrings.InsertConfigurationName, CommissioningStrings.Configuration.ToLower()), defaultName));
                 if (!string.IsNullOrWhiteSpace(configName))
                 {
                     if(configName != Path.GetFileNameWithoutExtension(configName) || string.IsNullOrWhiteSpace(configName))
                     {
-                        DialogService.ShowMessageAsync(config =>
-                        {
-                            config.Message = string.Format(ApplicaStrings.InvalidConfigurationName, CommissioningStrings.Configuration.ToLower());
-                            config.MessageType = DialogMessageType.Validation;
-                            config.Button = DialogButton.OK;
-                        }, 2000);
+                        DialogService.ShowMessageAsync(new DialogMessageSettings(string.Format(ApplicaStrings.InvalidConfigurationName, CommissioningStrings.Configuration.ToLower()),
+                            DialogMessageType.Validation, DialogButton.OK), 2000);
                         return;
                     }
                     MobileWorkspace.SaveCloudConfigurationRequest(configName);
@@ -99,12 +83,7 @@ namespace ObvaVex.Commissioning.Mobile.ViewModels.BaseClasses
         private void NfcService_ProjectChanged(object sender, NFCHeaderEventArg e)
         {
             NFCManager.ProjectChanged -= NfcService_ProjectChanged;
-            if (DialogService.ShowMessage(cfg =>
-            {
-                cfg.MessageType = DialogMessageType.Wait;
-                cfg.Button = DialogButton.OK;
-                cfg.Message = ApplicaStrings.ProjectChanged;
-            }) == DialogResult.Yes)
+            if (DialogService.ShowMessage(new DialogMessageSettings(ApplicaStrings.ProjectChanged, DialogMessageType.Wait, DialogButton.OK)) == DialogResult.Yes)
             {
                 MobileWorkspace.Close(true).ConfigureAwait(false);
             }
