@@ -34,7 +34,7 @@ namespace ObvaVex.Commissioning.Mobile.Services.Atvise
                     if (!string.IsNullOrWhiteSpace(newValue))
                     {
                         workspaceDesignerViewModel.SelectedParameter = profileParameter;
-                        profileParameter.Value = index.Length == 1 ? index[0] + values.IndexOf(newValue) : index[values.IndexOf(newValue)];
+                        profileParameter.Value = index.Length == 1 ? (int.Parse(index[0]) + values.IndexOf(newValue)).ToString() : index[values.IndexOf(newValue)];
                         workspaceDesignerViewModel.CmdParameterChanged?.Execute("Value");
                     }
                 },
