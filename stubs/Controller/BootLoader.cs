@@ -122,6 +122,23 @@ namespace Controller
         /// <summary>
         /// Checksum or CRC of the kind asked, big-endian
         /// </summary>
+        /// <summary>
+        /// CRC-16/DNP: reflected polynomial 0xA6BC, start 0, result inverted
+        /// </summary>
+        private static ushort Crc16Dnp(byte[] data)
+        {
+            ushort crc = 0;
+            foreach (byte item in data)
+            {
+                crc ^= item;
+                for (int bit = 0; bit < 8; bit++)
+                {
+                    crc = (crc & 1) != 0 ? (ushort)((crc >> 1) ^ 0xA6BC) : (ushort)(crc >> 1);
+                }
+            }
+            return (ushort)~crc;
+        }
+
         private static byte[] Checksum(CRCAreaType type, byte[] data)
         {
             long sum = data.Sum(item => (long)item);
@@ -134,11 +151,11 @@ namespace Controller
                 case CRCAreaType.Checksum32:
                     return BigEndianBytesConverter.GetBytes((uint)sum);
                 case CRCAreaType.CRC16Modbus:
-                    return BigEndianBytesConverter.GetBytes(ModbusSlave.Crc16(data, data.Length));
+                    return BigEndianBytesConverter.GetBytes(CommUtils.Crc16Modbus.Crc16(data.Length, data));
                 case CRCAreaType.CRC16CCITT:
                     return BigEndianBytesConverter.GetBytes(Crc16_CCITT.Crc16(data.Length, data));
                 case CRCAreaType.CRC16DNP:
-                    return BigEndianBytesConverter.GetBytes((ushort)~ModbusSlave.Crc16(data, data.Length, 0xA6BC, 0));
+                    return BigEndianBytesConverter.GetBytes(Crc16Dnp(data));
                 default:
                     return BigEndianBytesConverter.GetBytes(data.GetCrc());
             }

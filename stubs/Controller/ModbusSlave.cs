@@ -145,22 +145,6 @@ namespace Controller
         }
 
         /// <summary>
-        /// Reflected CRC-16; by default the Modbus one (polynomial 0xA001, start 0xFFFF)
-        /// </summary>
-        public static ushort Crc16(byte[] data, int count, ushort polynomial = 0xA001, ushort crc = 0xFFFF)
-        {
-            for (int i = 0; i < count; i++)
-            {
-                crc ^= data[i];
-                for (int bit = 0; bit < 8; bit++)
-                {
-                    crc = (crc & 1) != 0 ? (ushort)((crc >> 1) ^ polynomial) : (ushort)(crc >> 1);
-                }
-            }
-            return crc;
-        }
-
-        /// <summary>
         /// Value of a parameter: its registers (high word first) times the layout factor; 0 if not in the layout
         /// </summary>
         public double GetValue(string name)

@@ -10,6 +10,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using ObvaVex.Communication;
 
 namespace Controller
 {
@@ -96,13 +97,13 @@ namespace Controller
             {
                 frame.AddRange(buffer.Take(count));
                 var bytes = frame.ToArray();
-                if (bytes.Length < 4 || ModbusSlave.Crc16(bytes, bytes.Length - 2) != (bytes[^2] | (bytes[^1] << 8)))
+                if (bytes.Length < 4 || CommUtils.Crc16Modbus.Crc16(bytes.Length - 2, bytes) != (bytes[^2] | (bytes[^1] << 8)))
                 {
                     continue;
                 }
                 frame.Clear();
                 var reply = new[] { bytes[0] }.Concat(slave.Handle(bytes[1..^2])).ToArray();
-                ushort crc = ModbusSlave.Crc16(reply, reply.Length);
+                ushort crc = CommUtils.Crc16Modbus.Crc16(reply.Length, reply);
                 stream.Write(reply.Concat(new[] { (byte)crc, (byte)(crc >> 8) }).ToArray());
             }
         }

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using Newtonsoft.Json;
 using ObvaVex.CloudServices;
@@ -43,21 +41,15 @@ namespace ObvaVex.Tests
 
         private static string StartService()
         {
-            var root = Path.Combine(Path.GetDirectoryName(SourcePath()), "..", "..");
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = StandIns.FreePort();
             var uploads = Path.Combine(Path.GetTempPath(), "obvavex-uploads-" + Guid.NewGuid().ToString("N"));
-            new Thread(() => ContentManager.Program.Main(new[] { "--product", Path.Combine(root, "stubs", "SampleProduct"), "--port", port.ToString(), "--uploads", uploads }))
+            new Thread(() => ContentManager.Program.Main(new[] { "--product", StandIns.SampleProduct, "--port", port.ToString(), "--uploads", uploads }))
             { IsBackground = true }.Start();
             ContentManagerApi.BaseAddress = $"http://127.0.0.1:{port}/";
             for (int i = 0; i < 100 && ContentManagerApi.ListPackets("", "", "", "", "", null, null).ContinueWith(t => t.IsFaulted).Result; i++)
                 Thread.Sleep(100);
             return uploads;
         }
-
-        private static string SourcePath([CallerFilePath] string path = null) => path;
 
         public ContentPackageTests()
         {

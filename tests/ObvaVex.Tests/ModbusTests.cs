@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using ObvaVex.Commissioning.Mobile.Legacy;
@@ -72,40 +71,19 @@ namespace ObvaVex.Tests
             public void Dispose() => client.Dispose();
         }
 
-        private static readonly string Root = FindRoot();
         private readonly string appFolder = Path.Combine(Path.GetTempPath(), "obvavex-modbus-" + Guid.NewGuid().ToString("N"));
         private readonly List<IDisposable> resources = new List<IDisposable>();
         private readonly int tcpPort;
         private readonly int rtuPort;
 
         /// <summary>
-        /// The repository, found up from this source file (the build output may lie elsewhere)
-        /// </summary>
-        private static string FindRoot([CallerFilePath] string source = null)
-        {
-            var root = Path.GetDirectoryName(source);
-            while (!File.Exists(Path.Combine(root, "ObvaVex.sln")))
-                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
-            return root;
-        }
-
-        private static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
-        /// <summary>
         /// A controller of its own for each test, so that writes do not meet
         /// </summary>
         public ModbusTests()
         {
-            tcpPort = FreePort();
-            rtuPort = FreePort();
-            new Thread(() => Controller.Program.Main(new[] { "--product", Path.Combine(Root, "stubs", "SampleProduct"), "--tcp", tcpPort.ToString(), "--rtu", rtuPort.ToString() }))
+            tcpPort = StandIns.FreePort();
+            rtuPort = StandIns.FreePort();
+            new Thread(() => Controller.Program.Main(new[] { "--product", StandIns.SampleProduct, "--tcp", tcpPort.ToString(), "--rtu", rtuPort.ToString() }))
             { IsBackground = true }.Start();
             for (int i = 0; i < 100; i++)
             {
@@ -275,7 +253,7 @@ namespace ObvaVex.Tests
         {
             var legacy = ConnectLegacy();
             legacy.Load(ModbusCommandsInfo.Default, 1, false);
-            var info = CommissioningInfo.Load(Directory.GetFiles(Path.Combine(Root, "stubs", "SampleProduct", "package", "mem_layout"), "*.stc").First());
+            var info = CommissioningInfo.Load(Directory.GetFiles(Path.Combine(StandIns.SampleProduct, "package", "mem_layout"), "*.stc").First());
 
             var setpoint = Watch(legacy, info, "Setpoint");
             Assert.True(setpoint.Read(out ValueUnion? value));
@@ -315,7 +293,7 @@ namespace ObvaVex.Tests
         {
             var legacy = ConnectLegacy();
             legacy.Load(new ModbusCommandsInfo { ReadHoldingRegisters = 8, ReadCoils = 2 }, 1, false);
-            var info = CommissioningInfo.Load(Directory.GetFiles(Path.Combine(Root, "stubs", "SampleProduct", "package", "mem_layout"), "*.stc").First());
+            var info = CommissioningInfo.Load(Directory.GetFiles(Path.Combine(StandIns.SampleProduct, "package", "mem_layout"), "*.stc").First());
             var layout = info.GetLayout(CommissioningLayoutType.Modbus).First();
             var watches = layout.Parameters.Select(item => new ModbusWatch(legacy.ModbusManager, info.GetParameter(item.Name), item, ModbusParameterPriority.Normal) { IsMonitored = true }).ToList();
 
