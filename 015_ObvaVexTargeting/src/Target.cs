@@ -37,6 +37,11 @@ namespace ObvaVex
 
         #region Properties
 
+        /// <summary>
+        /// What the user gave to log in to the devices.
+        /// </summary>
+        public static UserLoginDocument UserLoginDocument { get; } = new UserLoginDocument();
+
         private string name;
         /// <summary>
         /// Gets or sets the name of the target.

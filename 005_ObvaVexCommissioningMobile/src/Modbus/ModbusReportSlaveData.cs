@@ -30,6 +30,13 @@ namespace ObvaVex.Commissioning.Mobile.Modbus
         public ushort ApplicationCode => NetworkBytes.ToUInt16(17);
         public ushort CustomerCode => NetworkBytes.ToUInt16(19);
 
+        /// <summary>
+        /// The application family and program key, as hex digits: with no serial number, the two make the one of an ACU or BCU
+        /// (taken as the application and customer codes).
+        /// </summary>
+        public string APMFamilyCode => ApplicationCode.ToString("X4");
+        public string APMProgKey => CustomerCode.ToString("X4");
+
 
         public List<OptionalSection> OptionalSections { get; }
 

@@ -55,6 +55,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
         private bool useCustomModbus;
         private CancellationTokenSource cts;
         private bool closing;
+        private DeviceManager deviceManager;
 
         // The ISAI xml and the Applica section of the device, read by LoadCommissioningInfoFromIsaiXml for GetVariableInfo
         private ISAI_section_list tmpResult;
@@ -263,6 +264,28 @@ namespace ObvaVex.Commissioning.Mobile.Services
         /// The active alarms last read from the cloud
         /// </summary>
         public List<AlarmInfoModel> ActiveCloudAlarms { get; private set; } = new List<AlarmInfoModel>();
+
+        /// <summary>
+        /// Finds the profile of the connected device
+        /// </summary>
+        public DeviceManager DeviceManager => deviceManager ?? (deviceManager = new DeviceManager(this));
+
+        /// <summary>
+        /// The profile of the connected device
+        /// </summary>
+        public DeviceConfig MachineProfile { get; set; }
+
+        /// <summary>
+        /// Whether the package of the product an NFC tag names was already on the phone
+        /// </summary>
+        public bool DeviceConfigFound { get; set; }
+
+        /// <summary>
+        /// The models the device profile stands for, and the one of the connected device
+        /// </summary>
+        public List<TargetModel> TargetModels { get; set; }
+
+        public TargetModel ProjectTarget { get; set; }
 
         /// <summary>
         /// The side menu title

@@ -50,25 +50,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
 
             LoadingOperation operation = new LoadingOperation(CommissioningStrings.CheckingCloudContent, string.Format(CommissioningStrings.LoadWorkspaceTitle, 1, 2));
 
-            this.LoadingService.ExecuteOperationAsync(operation, () =>
-            {
-                Version serverDictionaryVersion;
-                Version localDictionaryVersion = Version.TryParse(version, out localDictionaryVersion) ? localDictionaryVersion : null;
-
-                this.DownloadCustomerDictionary(oemID, projectGUID, localDictionaryVersion, out serverDictionaryVersion);
-
-                this.LoadLanguages();
-                this.UpdateMachineWorkspace(machineCode, parametersInfo, metricsLanguages);
-
-                if (filterNames != null)
-                {
-                    this.Workspace.FilteredParameters = this.Workspace.Parameters.Where(m => filterNames.Contains(m.Name)).ToList();
-                }
-
-                this.InitializeCommissioning(createWatch);
-
-                operation.Message = CommissioningStrings.CheckingCloudContent;
-            });
+            this.LoadingService.ExecuteOperationAsync(operation, () => this.TryLoadWorkspaceAsync(version, oemID, projectGUID, machineCode, metricsLanguages, parametersInfo, operation, filterNames, createWatch));
         }
 
         public string SetProfile(CancellationToken? token = null)

@@ -167,7 +167,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
             lock (SLock)
             {
                 List<AlarmInfoModel> reuslt = new List<AlarmInfoModel>();
-                IEnumerable<IGrouping<uint, ObvaVex.Targeting.DataLogs.AlarmDataLog.AlarmData>> alarms = LoadAlarmsDataActive()?.GroupBy(a => a.ID);
+                IEnumerable<IGrouping<uint, ObvaVex.Targeting.DataLogs.AlarmDataLog.AlarmData>> alarms = RetrieveLegacyAlarmsHistory(new LoadingOperation(null, null, 1000, -1))?.Datas.GroupBy(a => a.ID);
                 alarms?.ForEach(delegate (IGrouping<uint, ObvaVex.Targeting.DataLogs.AlarmDataLog.AlarmData> codeGroup)
                 {
                     List<ObvaVex.Targeting.DataLogs.AlarmDataLog.AlarmData> list = (from alarm in codeGroup

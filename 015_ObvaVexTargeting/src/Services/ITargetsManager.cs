@@ -44,5 +44,10 @@ namespace ObvaVex.Targeting.Services
         /// </summary>
         /// <param name="target">The target.</param>
         void RenameTarget(Target target);
+
+        /// <summary>
+        /// Disconnects and removes all the targets; none is active then.
+        /// </summary>
+        void ClearTargets();
     }
 }

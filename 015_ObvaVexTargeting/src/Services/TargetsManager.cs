@@ -159,6 +159,21 @@ namespace ObvaVex.Targeting.Services
         }
 
         /// <summary>
+        /// Disconnects and removes all the targets; none is active then.
+        /// </summary>
+        public void ClearTargets()
+        {
+            lock (SyncRoot)
+            {
+                foreach (var target in targets.Where(t => t.OnLine).ToArray())
+                    target.Disconnect();
+                targets.Clear();
+            }
+
+            SetActiveTarget(null);
+        }
+
+        /// <summary>
         /// Asks the user for a new name of the target, which must be neither empty nor the name of
         /// another target, then renames the target and saves the list.
         /// </summary>

@@ -31,6 +31,12 @@ namespace File2CFHelper.HighLevel.CF
         /// La variabile viene considerata non interpretata.
         /// </summary>
         Invalid = 0,
+
+        /// <summary>
+        /// Names the mobile conversions use: a bit (digital or alarm flag), a 16-bit analog value in tenths,
+        /// a 32-bit integer, and a plain signed or unsigned 16-bit value.
+        /// </summary>
+        U1 = Digital, Boolean = Digital, BCD = Alarm, U16 = Analogic, Float = Analogic, U32 = Integer, Signed = 5,
     }
 
     /// <summary>
@@ -42,6 +48,11 @@ namespace File2CFHelper.HighLevel.CF
         /// Variabili di sola lettura.
         /// </summary>
         ReadOnly = 1,
+
+        /// <summary>
+        /// Same as ReadOnly.
+        /// </summary>
+        Read = ReadOnly,
 
         /// <summary>
         /// Variabile di lettura/scrittura.

@@ -117,7 +117,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
 
                     LoadingService.ExecuteOperation(operation, async () =>
                     {
-                        (result, _) = await MobileWorkspace.ApplyConfiguration(CurrentConfiguration, operation);
+                        (result, _) = await MobileWorkspace.RetrieveWorkspace(operation, CurrentConfiguration);
 
                         if (result)
                         {
@@ -245,11 +245,13 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
                     if (param.Attributes.Contains(ParameterAttributes.Option) || MobileWorkspace.ActiveProfile.Parameters.Any(profileParameter => profileParameter.Name.Equals(param.Name) && profileParameter.Attributes.Contains(ParameterAttributes.Option)))
                     {
                         if (param.UIVisibility.HasValue == false || param.UIVisibility.Value == true)
-                            if (param.OptionValue != null)
-                                Changes.Add(new ChangeAdapter(param.Watch.Alias, param.SavedOptionValue.Alias, param.OptionValue.Alias));
+                        {
+                            MultistateService multistate = IoC.Instance.Resolve<MultistateService>();
+                            Changes.Add(new ChangeAdapter(param.Description ?? param.Name, multistate.GetEnumFromValue(param.Name, param.SavedUnionFormatted, param.DataKind), multistate.GetEnumFromValue(param.Name, param.UnionFormatted, param.DataKind)));
+                        }
                     }
                     else
-                        Changes.Add(new ChangeAdapter(param.Watch.Alias, param.SavedUnionFormatted, param.UnionFormatted));
+                        Changes.Add(new ChangeAdapter(param.Description ?? param.Name, param.SavedUnionFormatted, param.UnionFormatted));
                 }
             }
         }

@@ -1240,6 +1240,18 @@ namespace ObvaVex.Targeting.BusinessModels
             return null;
         }
 
+        /// <summary>
+        /// Whether the device holds log records newer than those already read (false if its time or logs can't be read).
+        /// </summary>
+        /// <param name="commissioningInfo">Commissioning info of the application in the device</param>
+        public bool CheckForLogUpdates(CommissioningInfo commissioningInfo)
+        {
+            if (!string.IsNullOrEmpty(Master.GetRTOption(CommMasterTypes.RTOptions.TimeUTC, out object deviceTime)))
+                return false;
+
+            return new DeviceLogs(commissioningInfo, (DateTime)deviceTime).CheckForNewLogs(Master.GetDataLog, 0, out _);
+        }
+
         #endregion
 
         #region Target Service Methods

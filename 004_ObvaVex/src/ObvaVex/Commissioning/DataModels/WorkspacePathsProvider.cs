@@ -27,6 +27,8 @@ namespace ObvaVex.Commissioning.DataModels
 
 		public const string MANIFEST_NAME = "manifest.xml";
 
+		public const string CERTIFICATE_NAME = "certificate.cer";
+
 		public const string PACKAGE_INFO_EXTENSION = ".xml";
 		public const string PACKAGE_LOCK_EXTENSION = ".lock";
 
@@ -45,6 +47,7 @@ namespace ObvaVex.Commissioning.DataModels
 		public string FirmwareFolder { get; private set; }
 		public string LocalizationsFolder { get; private set; }
 		public string ManifestFilePath { get; private set; }
+		public string CertificateFullPath { get; private set; }
 		public string PackageInfoFilePath { get; private set; }
 		public string PackageLockFilePath { get; private set; }
 		public string MemoryLayoutFolder { get; private set; }
@@ -146,6 +149,7 @@ namespace ObvaVex.Commissioning.DataModels
 			MultistateFolder = PathUtils.Combine(VersionFolder, MULTISTATE_FOLDER);
 			DataPresentationFolder = PathUtils.Combine(VersionFolder, DATA_PRESENTATION_FOLDER);
 			ManifestFilePath = PathUtils.Combine(VersionFolder, MANIFEST_NAME);
+			CertificateFullPath = PathUtils.Combine(VersionFolder, CERTIFICATE_NAME);
 			PackageInfoFilePath = VersionFolder + PACKAGE_INFO_EXTENSION;
 			PackageLockFilePath = VersionFolder + PACKAGE_LOCK_EXTENSION;
 			ReportsFolder = PathUtils.Combine(VersionFolder, REPORTS_FOLDER);
