@@ -17,12 +17,6 @@ namespace ObvaVex.Tests
     [Collection("IoC")]
     public class ContentPackageTests : IDisposable
     {
-        private class MemoryRegistry : BaseRegistryService
-        {
-            protected override RegistryData Deserialize() => new RegistryData();
-            protected override void Serialize(RegistryData data) { }
-        }
-
         private static readonly string[] Categories =
         {
             WorkspacePackageProvider.CATEGORY_CONFIGURATIONS, WorkspacePackageProvider.CATEGORY_I18N,
@@ -30,32 +24,15 @@ namespace ObvaVex.Tests
         };
 
         /// <summary>Uploads folder of the stand-in, started once before the first test</summary>
-        private static readonly string Service;
+        private static readonly string Service = StandIns.ContentManagerUploads;
         private readonly string appFolder = Path.Combine(Path.GetTempPath(), "obvavex-cm-" + Guid.NewGuid().ToString("N"));
         private readonly WorkspacePathsProvider paths;
-
-        static ContentPackageTests()
-        {
-            Service = StartService();
-        }
-
-        private static string StartService()
-        {
-            int port = StandIns.FreePort();
-            var uploads = Path.Combine(Path.GetTempPath(), "obvavex-uploads-" + Guid.NewGuid().ToString("N"));
-            new Thread(() => ContentManager.Program.Main(new[] { "--product", StandIns.SampleProduct, "--port", port.ToString(), "--uploads", uploads }))
-            { IsBackground = true }.Start();
-            ContentManagerApi.BaseAddress = $"http://127.0.0.1:{port}/";
-            for (int i = 0; i < 100 && ContentManagerApi.ListPackets("", "", "", "", "", null, null).ContinueWith(t => t.IsFaulted).Result; i++)
-                Thread.Sleep(100);
-            return uploads;
-        }
 
         public ContentPackageTests()
         {
             IoC.Reset();
             IoC.Instance.Register<IPlatformService, DefaultPlatformService>(true);
-            IoC.Instance.Register<IRegistryService, MemoryRegistry>(true);
+            IoC.Instance.Register<IRegistryService, StandIns.MemoryRegistry>(true);
             paths = new WorkspacePathsProvider { AppFolder = appFolder };
             paths.SetProductPath("5a3c1f0e-7d2b-4c8e-9f10-2b6d4e8a1c01", "9e4b2a71-3c5d-4f6e-8a9b-0c1d2e3f4a51", "1.0.0", "SAMPLE01");
         }

@@ -25,12 +25,6 @@ namespace ObvaVex.Tests
     [Collection("IoC")]
     public class ModbusTests : IDisposable
     {
-        private class TempPlatformService : DefaultPlatformService
-        {
-            public static string Folder;
-            public override string ApplicationDataDirectory => Folder;
-        }
-
         /// <summary>
         /// The RTU port of the stand-in carries RTU frames on a TCP byte stream; Corrupt flips a byte of the next reply
         /// </summary>
@@ -100,8 +94,8 @@ namespace ObvaVex.Tests
             }
 
             IoC.Reset();
-            TempPlatformService.Folder = appFolder;
-            IoC.Instance.Register<IPlatformService, TempPlatformService>(true);
+            StandIns.TempPlatformService.Folder = appFolder;
+            IoC.Instance.Register<IPlatformService, StandIns.TempPlatformService>(true);
         }
 
         public void Dispose()

@@ -644,6 +644,9 @@ namespace ObvaVex.Commissioning.Mobile.Services
                             ProjectTarget = target;
                         }
                     }
+
+                    // The device is known: its workspace is loaded (Workspace_Load)
+                    LoadWorkspaceFromTargetAsync(CurrentTarget);
                 }
                 catch (Exception e)
                 {
