@@ -4,7 +4,11 @@ using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
+using ObvaVex.Commissioning;
 using ObvaVex.Commissioning.Mobile.Services;
+using ObvaVex.Commissioning.Mobile.UI.ViewModels;
+using ObvaVex.Commissioning.ViewModels;
+using ObvaVex.Commissioning.Mobile.ViewModels.DataModel;
 using ObvaVex.Communication;
 using ObvaVex.Components.Services;
 using Xunit;
@@ -46,6 +50,7 @@ namespace ObvaVex.Tests
             CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.GetCultureInfo("en-US");
             IoC.Reset();
             StandIns.TempPlatformService.Folder = appFolder;
+            CommissioningConstants.ApplicationDataDir = appFolder;
             IoC.Instance.Register<IPlatformService, StandIns.TempPlatformService>(true);
             IoC.Instance.Register<IRegistryService, StandIns.MemoryRegistry>(true);
             // No loading view without the app's views
@@ -54,7 +59,8 @@ namespace ObvaVex.Tests
 
         public void Dispose()
         {
-            workspace?.Channel?.Disconnect();
+            workspace?.Close(false).Wait();
+            CommissioningConstants.ApplicationDataDir = null;
             CultureInfo.DefaultThreadCurrentCulture = culture;
             CultureInfo.DefaultThreadCurrentUICulture = uiCulture;
             IoC.Reset();
@@ -67,7 +73,9 @@ namespace ObvaVex.Tests
         /// </summary>
         private MobileWorkspace LoadOverTcp()
         {
-            workspace = new MobileWorkspace();
+            // As the app registers it
+            IoC.Instance.Register<WorkspaceDesignerViewModel, MobileWorkspace>(true);
+            workspace = (MobileWorkspace)IoC.Instance.Resolve<WorkspaceDesignerViewModel>();
             var loaded = new ManualResetEventSlim();
             workspace.LoadCompleted += (sender, e) => loaded.Set();
             var channel = new CommChannelTcp { TcpConfig = new TcpCfg { HostName = "127.0.0.1", HostPort = tcpPort } };
@@ -76,8 +84,18 @@ namespace ObvaVex.Tests
             workspace.LoadWorkspaceModbus(channel, false, false, false, null);
 
             Assert.True(loaded.Wait(30000), "the workspace was not loaded");
+            Assert.True(WaitFor(() => workspace.FirstMonitoringCompleted), "the parameters were not read");
             return workspace;
         }
+
+        private static bool WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 200 && !condition(); i++)
+                Thread.Sleep(50);
+            return condition();
+        }
+
+        private double Value(string name) => workspace.Workspace.Parameters.First(p => p.Name == name).ValueUnion?.REAL ?? double.NaN;
 
         [Fact]
         public void WorkspaceIsLoadedFromTheDeviceAndMonitored()
@@ -86,9 +104,43 @@ namespace ObvaVex.Tests
 
             Assert.Equal(13, workspace.Workspace.Parameters.Count());
             Assert.Equal("Service", workspace.ActiveProfile.Name);
-            for (int i = 0; i < 100 && !workspace.FirstMonitoringCompleted; i++)
-                Thread.Sleep(100);
-            Assert.Equal(21.5, workspace.Workspace.Parameters.First(p => p.Name == "Setpoint").ValueUnion.Value.REAL, 3);
+            Assert.Equal(21.5, Value("Setpoint"), 3);
+            // The phone's categories of the package: the manual and the mobile web UI
+            Assert.True(File.Exists(Path.Combine(workspace.Paths.DocumentsFolder, "UserManual", "index.htm")));
+            Assert.True(File.Exists(Path.Combine(workspace.GetCurrentUIFolderPath(), "index.htm")));
+        }
+
+        [Fact]
+        public void ConfigurationIsSavedListedAndApplied()
+        {
+            var workspace = LoadOverTcp();
+            workspace.SaveCloudConfigurationRequest("Mine");
+            Assert.True(WaitFor(() => File.Exists(Path.Combine(workspace.PersonalPaths.ConfigurationsFolder, "Mine.stconfiguration"))));
+
+            var list = IoC.Instance.Resolve<ConfigurationsListViewModel>();
+            list.Initialize();
+            Assert.Equal(new[] { "Comfort", "Mine" }, list.Configurations.Select(c => c.Name).OrderBy(n => n));
+
+            list.Apply.Execute(list.Configurations.First(c => c.Name == "Comfort"));
+            Assert.True(WaitFor(() => Math.Abs(Value("Setpoint") - 22.5) < 0.01), "the configuration was not written to the device");
+        }
+
+        [Fact]
+        public void DeviceLogsAreDownloadedStoredAndExported()
+        {
+            var workspace = LoadOverTcp();
+
+            workspace.RetrieveLogsFromDevice(new LoadingOperation(null, null, 1000, -1), true);
+
+            var logs = workspace.RetrieveStoredLogsForDeviceAsync(workspace.DeviceInfo.SerialNumber).Result;
+            Assert.NotEmpty(logs);
+            Assert.All(logs, log => Assert.Equal("Trend", log.LogName));
+            // A second download keeps only the samples not yet kept
+            workspace.RetrieveLogsFromDevice(new LoadingOperation(null, null, 1000, -1), true);
+            logs = workspace.RetrieveStoredLogsForDeviceAsync(workspace.DeviceInfo.SerialNumber).Result;
+            Assert.Equal(logs.Count, logs.Select(log => (log.VarName, log.Date)).Distinct().Count());
+            workspace.ExportAlarmLogs(ExportType.SaveLocally, null);
+            Assert.Single(Directory.GetFiles(Path.Combine(appFolder, "Log Exports"), "*Trend*.xlsx"));
         }
     }
 }

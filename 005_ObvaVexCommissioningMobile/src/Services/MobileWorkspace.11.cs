@@ -4,12 +4,14 @@
  * the menu titles, the cloud login and the alarm exports.
  */
 using ObvaVex.Commissioning.BusinessModels;
+using ObvaVex.Commissioning.DataModels;
 using ObvaVex.Commissioning.Mobile.Cpco;
 using ObvaVex.Commissioning.Mobile.Http;
 using ObvaVex.Commissioning.Mobile.Legacy;
 using ObvaVex.Commissioning.Mobile.Modbus;
 using ObvaVex.Commissioning.Mobile.NFC;
 using ObvaVex.Commissioning.Mobile.Resources;
+using ObvaVex.Commissioning.Mobile.Services.Contracts;
 using ObvaVex.Commissioning.Mobile.UI.ViewModels;
 using ObvaVex.Commissioning.Mobile.Utils;
 using ObvaVex.Commissioning.Mobile.ViewModels.DataModel;
@@ -322,6 +324,51 @@ namespace ObvaVex.Commissioning.Mobile.Services
         #endregion
 
         #region Methods
+
+        /// <summary>
+        /// The phone takes the mobile web UI of the package
+        /// </summary>
+        public override string GetDeviceIdiom() => WorkspacePathsProvider.MOBILE_FOLDER;
+
+        public override string GetCurrentUIFolderPath() => Paths.UIMobileFolder;
+
+        /// <summary>
+        /// Besides what the designer takes, the phone shows the manuals, the web UI, the multistate texts and the log
+        /// presentations of the package and updates the firmware from it
+        /// </summary>
+        public override string[] GetCategoriesToDownload() => base.GetCategoriesToDownload().Concat(new[]
+        {
+            WorkspacePackageProvider.CATEGORY_DOCS, WorkspacePackageProvider.CATEGORY_CWEB, WorkspacePackageProvider.CATEGORY_MULTISTATE,
+            WorkspacePackageProvider.CATEGORY_DATA_PRESENTATION, WorkspacePackageProvider.CATEGORY_FIRMWARE
+        }).ToArray();
+
+        /// <summary>
+        /// Keeps the samples of the device's periodic and event logs in the logs database, one row per variable and time,
+        /// under the serial number the log pages ask for (as DeviceInfo.SerialNumber); samples already kept are not added again
+        /// </summary>
+        public override void StorePeriodicLogsOnLocalCache(CommissioningInfo commissioningInfo, DeviceLogs deviceLogs, ulong serialNumber)
+        {
+            string deviceUUID = $"{serialNumber:X16}";
+            ILogsDbService database = IoC.Instance.Resolve<ILogsDbService>();
+            Dictionary<string, DateTime> lastKept = (database.GetItemsForDeviceAsync(deviceUUID).Result ?? new List<LogItem>())
+                .GroupBy(item => item.LogName).ToDictionary(group => group.Key, group => group.Max(item => item.Date));
+
+            List<LogItem> items = (deviceLogs?.Logs ?? new BaseDataLog[0]).Where(log => log.Kind != LogKind.Alarm)
+                .SelectMany(log => log.Variables.SelectMany(variable => variable.Samples
+                    .Select(sample => (date: DateAndTime.MinValue.AddSeconds(sample.TimeStamp), sample.Value))
+                    .Where(sample => sample.Value != null && (!lastKept.TryGetValue(log.Name, out DateTime last) || sample.date > last))
+                    .Select(sample =>
+                    {
+                        DataTypeConverter.TryParseValue(Convert.ToString(sample.Value), variable.DataKind, out ValueUnion value);
+                        string uom = commissioningInfo?.GetParameter(variable.Name)?.UoM;
+                        return new LogItem(sample.date, value, variable.DataKind, string.IsNullOrEmpty(uom) ? null : UnitOfMeasure.Parse(uom), null)
+                        {
+                            DeviceUUID = deviceUUID, VarName = variable.Name, LogId = log.ID.ToString(), LogName = log.Name, LogType = (int)log.Kind
+                        };
+                    })))
+                .ToList();
+            database.SaveItemsAsync(items).Wait();
+        }
 
         public override void OnLoadCompleted()
         {
