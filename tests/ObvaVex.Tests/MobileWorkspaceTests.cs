@@ -9,7 +9,10 @@ using ObvaVex.Commissioning.Mobile.Services;
 using ObvaVex.Commissioning.Mobile.UI.ViewModels;
 using ObvaVex.Commissioning.ViewModels;
 using ObvaVex.Commissioning.Mobile.ViewModels.DataModel;
+using ObvaVex.Commissioning.Mobile.Legacy;
+using ObvaVex.Commissioning.Mobile.Modbus;
 using ObvaVex.Communication;
+using ObvaVex.Modbus.Device;
 using ObvaVex.Components.Services;
 using Xunit;
 
@@ -105,6 +108,12 @@ namespace ObvaVex.Tests
             Assert.Equal(13, workspace.Workspace.Parameters.Count());
             Assert.Equal("Service", workspace.ActiveProfile.Name);
             Assert.Equal(21.5, Value("Setpoint"), 3);
+            // A value the user sets reaches the device
+            workspace.SetParameterValue(workspace.ActiveProfile.Parameters.First(p => p.Name == "FanSpeed"), "60");
+            var channel = new CommChannelTcp { TcpConfig = new TcpCfg { HostName = "127.0.0.1", HostPort = tcpPort } };
+            Assert.Equal(Err.NoError, channel.Connect());
+            using (var master = ModbusIpMaster.CreateIp(new ModbusChannelAdapter(channel)))
+                Assert.True(WaitFor(() => master.ReadHoldingRegisters(LegacyManager.DEFAULT_MODBUS_SLAVE_ADDRESS, 1, 1)[0] == 60), "the value was not written");
             // The phone's categories of the package: the manual and the mobile web UI
             Assert.True(File.Exists(Path.Combine(workspace.Paths.DocumentsFolder, "UserManual", "index.htm")));
             Assert.True(File.Exists(Path.Combine(workspace.GetCurrentUIFolderPath(), "index.htm")));
@@ -141,6 +150,23 @@ namespace ObvaVex.Tests
             Assert.Equal(logs.Count, logs.Select(log => (log.VarName, log.Date)).Distinct().Count());
             workspace.ExportAlarmLogs(ExportType.SaveLocally, null);
             Assert.Single(Directory.GetFiles(Path.Combine(appFolder, "Log Exports"), "*Trend*.xlsx"));
+        }
+
+        [Fact]
+        public void AlarmsAreListedAndExportedToCsv()
+        {
+            var workspace = LoadOverTcp();
+            var alarms = IoC.Instance.Resolve<AlarmListViewModel>();
+
+            alarms.CmdActivePage.Execute(null);
+            Assert.True(WaitFor(() => alarms.ActiveAlarmItemList?.Count > 0), "no active alarm");
+            Assert.Equal("HighTemp_Status", Assert.Single(alarms.ActiveAlarmItemList).AlarmName);
+            alarms.CmdHistoryPage.Execute(null);
+            Assert.True(WaitFor(() => alarms.HistoryAlarmItemList?.Count > 0), "no alarm history");
+
+            alarms.SendReportCommand.Execute(null);
+            var report = Assert.Single(Directory.GetFiles(workspace.PersonalPaths.ReportsFolder, "*_history_alarms_log_*.csv"));
+            Assert.Equal(alarms.HistoryAlarmItemList.Count + 1, File.ReadAllLines(report).Length);
         }
     }
 }
