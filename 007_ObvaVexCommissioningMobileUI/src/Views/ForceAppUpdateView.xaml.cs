@@ -3,10 +3,6 @@
  * elements, and OnAppearing just defers to the InitContentPage base, so this class adds no logic
  * of its own.
  */
-using ObvaVex.Commissioning.Mobile.Core.Config;
-using ObvaVex.Commissioning.Mobile.Core.Services.BaseClasses;
-using ObvaVex.Commissioning.Mobile.Core.ViewModels;
-using ObvaVex.Commissioning.Mobile.UI.Services.DialogService;
 using ObvaVex.Commissioning.Mobile.UI.Views.BaseClasses;
 using ObvaVex.Mobile.UI.Services;
 using System.CodeDom.Compiler;

@@ -1,8 +1,5 @@
-using ObvaVex.Commissioning.Mobile.UI.Resources;
 using ObvaVex.Commissioning.Mobile.UI.Views.BaseClasses;
-using ObvaVex.Mobile.API.Components;
 using ObvaVex.Mobile.Views.BaseClasses;
-using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,4 +1,3 @@
-using ObvaVex.Commissioning.Mobile.UI.Resources;
 using ObvaVex.Commissioning.Mobile.UI.ViewModels;
 using ObvaVex.Mobile.Views.BaseClasses;
 using ObvaVex.Utils;

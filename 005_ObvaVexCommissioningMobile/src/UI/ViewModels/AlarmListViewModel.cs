@@ -15,7 +15,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
     using ObvaVex.Commissioning.Mobile.Utils;
     using ObvaVex.Commissioning.BusinessModels;
     using Commissioning.Utils;
-    using Services.Contracts;
+    using ObvaVex.Commissioning.Mobile.Services.Contracts;
 
 
     public class AlarmListViewModel : BaseMobileNavigableViewModel

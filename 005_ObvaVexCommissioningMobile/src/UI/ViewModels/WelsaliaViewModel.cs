@@ -11,7 +11,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
     using ObvaVex.Commissioning.Mobile.Services;
 
     using Resources;
-    using Services.Contracts;
+    using ObvaVex.Commissioning.Mobile.Services.Contracts;
 
     public class WelsaliaViewModel : BaseMobileNavigableViewModel
     {

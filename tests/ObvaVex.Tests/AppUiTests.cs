@@ -1,0 +1,112 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using ObvaVex.Commissioning;
+using ObvaVex.Commissioning.Mobile.Services.Contracts;
+using ObvaVex.Commissioning.Mobile.UI.ViewModels;
+using ObvaVex.Commissioning.Mobile.UI.Views;
+using ObvaVex.Components.Services;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Host;
+using Xunit;
+
+namespace ObvaVex.Tests
+{
+    /// <summary>
+    /// The app's UI on the renderer stand-in (stubs/Forms.Host): the brand's App starts on the disclaimer, then the
+    /// connection page opens in the master-detail page; view models open their views through the Navigator.
+    /// </summary>
+    [Collection("IoC")]
+    public class AppUiTests : IDisposable
+    {
+        private readonly string appFolder = Path.Combine(Path.GetTempPath(), "obvavex-ui-" + Guid.NewGuid().ToString("N"));
+
+        public AppUiTests()
+        {
+            FormsHost.Init(typeof(ObvaVex.Commissioning.Mobile.UI.App).Assembly);
+            IoC.Reset();
+            StandIns.TempPlatformService.Folder = appFolder;
+            CommissioningConstants.ApplicationDataDir = appFolder;
+            // As the platform does at its start: the shared services, then its own
+            ObvaVex.Commissioning.Mobile.UI.App.InitIoC();
+            IoC.Instance.Register<IPlatformService, StandIns.TempPlatformService>(true);
+            IoC.Instance.Register<IRegistryService, StandIns.MemoryRegistry>(true);
+            IoC.Instance.AddCustomAssembly(typeof(ObvaVex.Commissioning.Mobile.UI.App).Assembly);
+        }
+
+        public void Dispose()
+        {
+            IoC.Reset();
+            CommissioningConstants.ApplicationDataDir = null;
+            if (Directory.Exists(appFolder))
+                Directory.Delete(appFolder, true);
+        }
+
+        private static bool WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !FormsHost.OnMainThread(condition); i++)
+                Thread.Sleep(50);
+            return FormsHost.OnMainThread(condition);
+        }
+
+        private static Page Shown() => ((NavigationPage)((MasterDetailPage)Application.Current.MainPage).Detail).CurrentPage;
+
+        [Fact]
+        public void AppStartsOnTheDisclaimerThenShowsTheConnectionPage()
+        {
+            var app = FormsHost.OnMainThread(() => new Rendarel.UI.App());
+
+            var disclaimer = Assert.IsType<DisclaimerView>(app.MainPage);
+            var viewModel = Assert.IsType<DisclaimerViewModel>(disclaimer.BindingContext);
+            Assert.False(viewModel.Accept.CanExecute(null));
+            viewModel.IsAccepted = true;
+            viewModel.Accept.Execute(null);
+
+            Assert.True(WaitFor(() => app.MainPage is MainMasterDetailPage && Shown() is ConnectionView));
+            IoC.Instance.Resolve<IRegistryService>().TryGetValue("EulaVersion", out int eula, 0);
+            Assert.Equal(1, eula);
+        }
+
+        [Fact]
+        public void ViewModelOpensItsViewAndGoesBack()
+        {
+            IoC.Instance.Resolve<IRegistryService>().TrySetValue("EulaVersion", 1);
+            var app = FormsHost.OnMainThread(() => new Rendarel.UI.App());
+            Assert.True(WaitFor(() => Shown() is ConnectionView));
+
+            var settings = IoC.Instance.Resolve<SettingsViewModel>();
+            settings.Appear();
+            Assert.True(WaitFor(() => Shown() is SettingsView && Shown().BindingContext == settings));
+
+            settings.Disappear();
+            Assert.True(WaitFor(() => Shown() is ConnectionView));
+        }
+
+        private static System.Collections.Generic.IEnumerable<Element> All(Element element) =>
+            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(All));
+
+        [Fact]
+        public void PopupAnswersTheValueEnteredOnceValid()
+        {
+            IoC.Instance.Resolve<IRegistryService>().TrySetValue("EulaVersion", 1);
+            var app = FormsHost.OnMainThread(() => new Rendarel.UI.App());
+            Assert.True(WaitFor(() => Shown() is ConnectionView));
+
+            var answer = IoC.Instance.Resolve<IPopupService>().RequestInput(
+                new DialogInputSettings("Device name", "Name", "old", value => value.Length > 3 ? null : "Too short"));
+            Assert.True(WaitFor(() => app.MainPage.Navigation.ModalStack.Count == 1));
+            var popup = FormsHost.OnMainThread(() => app.MainPage.Navigation.ModalStack.Last());
+            var entry = FormsHost.OnMainThread(() => All(popup).OfType<Entry>().Single());
+            var ok = FormsHost.OnMainThread(() => All(popup).OfType<Button>().First());
+
+            FormsHost.OnMainThread(() => { entry.Text = "new"; ((IButtonController)ok).SendClicked(); });
+            Assert.True(WaitFor(() => All(popup).OfType<Label>().Any(label => label.Text == "Too short" && label.IsVisible)));
+            Assert.False(answer.IsCompleted);
+
+            FormsHost.OnMainThread(() => { entry.Text = "Boiler"; ((IButtonController)ok).SendClicked(); });
+            Assert.Equal("Boiler", answer.Result);
+            Assert.True(WaitFor(() => app.MainPage.Navigation.ModalStack.Count == 0));
+        }
+    }
+}
