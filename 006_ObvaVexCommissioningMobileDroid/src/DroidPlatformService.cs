@@ -43,7 +43,8 @@ namespace ObvaVex.Commissioning.Mobile.Droid
 
         public static bool TryConnect(int timeout)
         {
-            string[] sites = { "http://clients3.google.com/generate_204", "http://www.baidu.com", "http://www.microsoft.com" };
+            // The sites come from a setting (OBVAVEX_REACHABILITY_URLS, ;-separated); by default the content manager's address
+            string[] sites = (System.Environment.GetEnvironmentVariable("OBVAVEX_REACHABILITY_URLS") ?? ObvaVex.CloudServices.ContentManagerApi.BaseAddress).Split(';');
             List<Task<bool>> asyncs = new List<Task<bool>>();
             foreach (var site in sites)
             {

@@ -58,7 +58,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
 			{
 				if (SetProperty(ref this.value, value))
 				{
-					OnPropertyChanged(Value);
+					OnPropertyChanged(nameof(Value));
 				}
 			}
 		}
@@ -91,7 +91,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
 			{
 				if (SetProperty(ref error, value))
 				{
-					OnPropertyChanged(Error);
+					OnPropertyChanged(nameof(Error));
 				}
             }
         }
@@ -128,7 +128,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
 			{
 				if (SetProperty(ref okButtonText, value))
 				{
-					OnPropertyChanged(OkButtonText);
+					OnPropertyChanged(nameof(OkButtonText));
 				}
             }
         }
@@ -140,7 +140,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
 			{
 				if (SetProperty(ref cancelButtonText, value))
 				{
-					OnPropertyChanged(CancelButtonText);
+					OnPropertyChanged(nameof(CancelButtonText));
 				}
 			}
         }
@@ -207,7 +207,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
 			{
 				if (SetProperty(ref hour, value))
 				{
-					OnPropertyChanged(Hour);
+					OnPropertyChanged(nameof(Hour));
 				}
 			}
 		}
@@ -231,7 +231,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
 			{
 				if (SetProperty(ref minute, value))
 				{
-					OnPropertyChanged(Minute);
+					OnPropertyChanged(nameof(Minute));
 				}
 			}
 		}
@@ -255,7 +255,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
 			{
 				if (SetProperty(ref second, value))
 				{
-					OnPropertyChanged(Second);
+					OnPropertyChanged(nameof(Second));
 				}
 			}
 		}
