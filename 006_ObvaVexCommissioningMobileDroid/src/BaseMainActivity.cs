@@ -12,10 +12,8 @@ using ObvaVex.Commissioning.Mobile.Services;
 using ObvaVex.Commissioning.Mobile.UI;
 using ObvaVex.Commissioning.Mobile.Services.Contracts;
 using ObvaVex.Commissioning.Mobile.Droid.NFC;
-using ObvaVex.Commissioning.Mobile.Droid.Hardware;
 using ObvaVex.Commissioning.Mobile.NFC;
 using ObvaVex.Components.Services;
-using ObvaVex.Commissioning.Mobile.Dialogs;
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms;
 using System.IO;
@@ -24,7 +22,6 @@ using ObvaVex.Mobile.Utils;
 using System.Threading;
 using ObvaVex.Commissioning.Mobile.UI.ViewModels;
 using ObvaVex.Mobile.Services.Contracts;
-using LayersPopupExtension;
 using Android.Content.PM;
 using Android.Graphics;
 using Android.Content;
@@ -37,10 +34,10 @@ using ObvaVex.Mobile.Contracts;
 using ObvaVex.Commissioning.Mobile.ViewModels;
 using Environment = System.Environment;
 using ObvaVex.Communication;
-using ObvaVex.Core;
 using System.Threading.Tasks;
 using System.Reflection;
 using System.Reactive.Linq;
+using ObvaVex.Utils;
 
 [assembly: UsesFeature("android.hardware.nfc", Required = false)]
 
@@ -73,11 +70,11 @@ namespace ObvaVex.Commissioning.Mobile.Droid
                 CreateLogInfoFile();
             });
 
-            DataModels.WorkspacePathsProvider.AppName = ApplicationConstants.AppName;
+            ObvaVex.Commissioning.DataModels.WorkspacePathsProvider.AppName = ApplicationConstants.AppName;
 
             CommissioningConstants.ApplicationDir = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            CommissioningConstants.ApplicationDataDir = Utils.PathUtils.Combine(GetExternalFilesDir(null).AbsolutePath);
-            Constants.PathLogSerial = Utils.PathUtils.Combine(CommissioningConstants.ApplicationDataDir, "CommunicationLogs");
+            CommissioningConstants.ApplicationDataDir = ObvaVex.Utils.PathUtils.Combine(GetExternalFilesDir(null).AbsolutePath);
+            ObvaVex.Communication.Constants.PathLogSerial = ObvaVex.Utils.PathUtils.Combine(CommissioningConstants.ApplicationDataDir, "CommunicationLogs");
 
             this.Window.SetSoftInputMode(SoftInput.AdjustResize);
 
@@ -98,14 +95,14 @@ namespace ObvaVex.Commissioning.Mobile.Droid
                 Plugin.BluetoothLE.CrossBleAdapter.AndroidConfiguration.UseInternalSyncQueue = true;
             }
 
-            if (Device.Idiom == TargetIdiom.Tablet)
+            if (Device.Idiom == Xamarin.Forms.TargetIdiom.Tablet)
             {
                 RequestedOrientation = ScreenOrientation.User;
             }
 
             InitIoC();
 
-            Utils.PathUtils.UnixPath = true;
+            ObvaVex.Utils.PathUtils.UnixPath = true;
             Task.Run(() =>
             {
                 NetworkStateReceiver networkStateReceiver = new NetworkStateReceiver(this);
@@ -278,7 +275,7 @@ namespace ObvaVex.Commissioning.Mobile.Droid
 
             if (droidNFCManager != null)
             {
-                droidNFCManager.Initialize();
+                droidNFCManager.Initialize(false);
             }
         }
         public void NFCUnavailable()
@@ -328,7 +325,7 @@ namespace ObvaVex.Commissioning.Mobile.Droid
 
         private void DeleteNavigationHistory()
         {
-            string filePath = Utils.PathUtils.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "NavigationLogs", "nav-history.txt");
+            string filePath = ObvaVex.Utils.PathUtils.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "NavigationLogs", "nav-history.txt");
             if (File.Exists(filePath))
             {
                 File.Delete(filePath);
@@ -337,8 +334,8 @@ namespace ObvaVex.Commissioning.Mobile.Droid
 
         private void CreateLogInfoFile()
         {
-            string directoryPath = Utils.PathUtils.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "LogInfos");
-            string filePath = Utils.PathUtils.Combine(directoryPath, "logInfos.nfo") ?? "";
+            string directoryPath = ObvaVex.Utils.PathUtils.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "LogInfos");
+            string filePath = ObvaVex.Utils.PathUtils.Combine(directoryPath, "logInfos.nfo") ?? "";
 
             Directory.CreateDirectory(directoryPath);
 
@@ -391,7 +388,7 @@ namespace ObvaVex.Commissioning.Mobile.Droid
         protected virtual void LoadCustomAssemblies()
         {
 #pragma warning disable 169, 168
-            ObvaVex.IoC.Instance.AddCustomAssembly(typeof(ObvaVex.Mobile.Views.BaseClasses.FakeNavigableView<BaseViewModel>).Assembly);
+            ObvaVex.IoC.Instance.AddCustomAssembly(typeof(ObvaVex.Mobile.Views.BaseClasses.FakeNavigableView<ObvaVex.Components.ViewModels.BaseViewModel>).Assembly);
             ObvaVex.IoC.Instance.AddCustomAssembly(typeof(ObvaVex.Commissioning.Mobile.UI.App).Assembly);
             ObvaVex.IoC.Instance.AddCustomAssembly(typeof(BaseMainActivity).Assembly);
         }

@@ -5,7 +5,6 @@ using Xamarin.Forms.Platform.Android;
 using System;
 using System.Threading.Tasks;
 using AndroidX.AppCompat.App;
-using Xamarin.Forms.Platform.Android.AppCompat;
 
 
 namespace ObvaVex.Commissioning.Mobile.Droid

@@ -33,6 +33,8 @@ namespace ObvaVex.Commissioning.Mobile.UI
 
         public App()
         {
+            // The app speaks the phone's language when it supports it
+            LanguageService.SetLanguage(IoC.Instance.Resolve<LanguageService>().GetSystemLanguage());
             InitializeComponent();
             CustomInitializations();
             OpenLandingPage();

@@ -94,7 +94,12 @@ namespace ContentManager
             string[] route = request.Url.AbsolutePath.Trim('/').Split('/');
             bool isGet = request.HttpMethod == "GET";
 
-            if (isGet && route.Length == 1 && route[0] == "packets")
+            if (isGet && route.Length == 1 && route[0].Length == 0)
+            {
+                // The service is up (the app's reachability check asks here)
+                Answer(response, 200, new { service = "content manager" });
+            }
+            else if (isGet && route.Length == 1 && route[0] == "packets")
             {
                 Answer(response, 200, ListPackets(request));
             }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using ObvaVex.Commissioning;
+using ObvaVex.Commissioning.Mobile.Services;
 using ObvaVex.Commissioning.Mobile.Services.Contracts;
 using ObvaVex.Commissioning.Mobile.UI.ViewModels;
 using ObvaVex.Commissioning.Mobile.UI.Views;
@@ -32,6 +33,7 @@ namespace ObvaVex.Tests
             ObvaVex.Commissioning.Mobile.UI.App.InitIoC();
             IoC.Instance.Register<IPlatformService, StandIns.TempPlatformService>(true);
             IoC.Instance.Register<IRegistryService, StandIns.MemoryRegistry>(true);
+            IoC.Instance.Register<LanguageService, ObvaVex.Commissioning.Mobile.Droid.DroidLanguageService>();
             IoC.Instance.AddCustomAssembly(typeof(ObvaVex.Commissioning.Mobile.UI.App).Assembly);
         }
 

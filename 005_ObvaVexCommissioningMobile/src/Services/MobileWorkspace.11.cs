@@ -599,7 +599,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
         /// Flashes a firmware file on the connected runtime target
         /// </summary>
         /// <returns>The error, or null</returns>
-        public string FullDownloadSmart(string file, LoadingOperation operation)
+        public string FullDownloadSmart(byte[] file, LoadingOperation operation)
         {
             return CurrentTarget == null ? ApplicaStrings.UnableToLoadWorkspace : CurrentTarget.FullDownloadSmart(file, operation);
         }

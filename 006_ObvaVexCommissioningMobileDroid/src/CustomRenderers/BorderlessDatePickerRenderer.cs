@@ -7,7 +7,6 @@ using System.Globalization;
 using Android.Views;
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms;
-using Android.Text.Method;
 using Android.Widget;
 using Plugin.CurrentActivity;
 using Android.OS;

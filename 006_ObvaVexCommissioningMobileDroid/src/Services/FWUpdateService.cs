@@ -5,7 +5,6 @@ using ObvaVex.Commissioning.Mobile.Droid.Helpers;
 using ObvaVex.Commissioning.Mobile.Modbus;
 using ObvaVex.Commissioning.Mobile.Resources;
 using ObvaVex.Commissioning.Mobile.Services;
-using ObvaVex.Communication.Modbus.Exceptions;
 using ObvaVex.Components.Services;
 using ObvaVex.Compression;
 using ObvaVex.Utils;

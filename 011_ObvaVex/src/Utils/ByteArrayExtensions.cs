@@ -46,6 +46,14 @@ namespace ObvaVex.Utils
         }
 
         /// <summary>
+        /// Gets a new array with <paramref name="other"/> before the bytes of <paramref name="source"/>
+        /// </summary>
+        public static byte[] Prepend(this byte[] source, byte[] other)
+        {
+            return other.Append(source);
+        }
+
+        /// <summary>
         /// Reads a big-endian unsigned 16-bit value at <paramref name="index"/>
         /// </summary>
         public static ushort ToUInt16(this byte[] source, int index)

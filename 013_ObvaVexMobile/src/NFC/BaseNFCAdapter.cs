@@ -4,6 +4,7 @@ using Android.Nfc;
 using Android.Nfc.Tech;
 using ObvaVex.Mobile.NFC.Contracts;
 using ObvaVex.Mobile.NFC.Extensions;
+using ObvaVex.Utils;
 
 namespace ObvaVex.Mobile.NFC
 {

@@ -5,7 +5,6 @@ using System;
 using Android;
 using Android.Media;
 using Android.OS;
-using Java.Net;
 
 namespace ObvaVex.Mobile.Utils
 {

@@ -35,7 +35,7 @@ namespace ObvaVex.Mobile.NFC.Extensions {
         /// <summary>
         /// Convert a byte offset to block address.
         /// </summary>
-        public static int GetBlockNumber(int byteOffset) {
+        public static int GetBlockNumber(this int byteOffset) {
             // Example: byte offset 10 is block 2. No base page is added, unlike
             // NTAGI2C.GetPageAddress.
             return (byteOffset / BLOCK_SIZE);
@@ -115,7 +115,7 @@ namespace ObvaVex.Mobile.NFC.Extensions {
                     // Retry while trying to read
                     ++retry;
                     // Delay before retry
-                    Utils.TaskUtils.Delay(100);
+                    ObvaVex.Utils.TaskUtils.Delay(100);
                 }
             }
 
@@ -198,7 +198,7 @@ namespace ObvaVex.Mobile.NFC.Extensions {
                 else {
                     ++retry;
                     // Delay before retry
-                    Utils.TaskUtils.Delay(100);
+                    ObvaVex.Utils.TaskUtils.Delay(100);
                 }
             }
 
