@@ -1,9 +1,13 @@
 using System;
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
 using Android.App;
 using Android.Content;
 using ObvaVex.Commissioning;
 using ObvaVex.Commissioning.Mobile.Droid;
+using ObvaVex.Commissioning.Mobile.Services;
+using ObvaVex.Communication;
 using ObvaVex.Commissioning.Mobile.UI.Views;
 using ObvaVex.Components.Services;
 using Xamarin.Forms;
@@ -50,6 +54,45 @@ namespace ObvaVex.Tests
             // The disclaimer until the EULA is accepted (the phone's settings keep it), then the connection page
             Assert.True(WaitFor(() => Xamarin.Forms.Application.Current.MainPage is DisclaimerView
                 || ((Xamarin.Forms.Application.Current.MainPage as MasterDetailPage)?.Detail as NavigationPage)?.CurrentPage is ConnectionView));
+        }
+
+        [Fact]
+        public void FirmwareUpdateServiceRunsTheBootloaderToItsEnd()
+        {
+            int tcpPort = StandIns.FreePort();
+            new System.Threading.Thread(() => Controller.Program.Main(new[] { "--product", StandIns.SampleProduct, "--tcp", tcpPort.ToString(), "--rtu", StandIns.FreePort().ToString(), "--boot" }))
+            { IsBackground = true }.Start();
+            for (int i = 0; i < 100; i++)
+            {
+                try
+                {
+                    new System.Net.Sockets.TcpClient("127.0.0.1", tcpPort).Dispose();
+                    break;
+                }
+                catch (System.Net.Sockets.SocketException)
+                {
+                    System.Threading.Thread.Sleep(100);
+                }
+            }
+            var channel = new CommChannelTcp { TcpConfig = new TcpCfg { HostName = "127.0.0.1", HostPort = tcpPort } };
+            IoC.Reset();
+            StandIns.TempPlatformService.Folder = dataFolder;
+            IoC.Instance.Register<IPlatformService, StandIns.TempPlatformService>(true);
+            var workspace = new MobileWorkspace { Channel = channel };
+            Assert.True(workspace.LegacyManager.IsInBootMode || workspace.LegacyManager.GetReportSlaveID(1).Data.HWCode == Controller.ModbusSlave.BootHwCode);
+
+            var firmware = new MemoryStream();
+            using (var zip = new ZipArchive(firmware, ZipArchiveMode.Create, true))
+            using (var entry = zip.CreateEntry("1.bin").Open())
+                entry.Write(Enumerable.Range(0, 3000).Select(i => (byte)i).ToArray());
+            string error = "not finished";
+            var finished = new System.Threading.ManualResetEventSlim();
+
+            new ObvaVex.Commissioning.Mobile.Droid.Services.FWUpdateService().ExecuteUpdateAsync(workspace, e => { error = e; finished.Set(); }, firmware.ToArray(), null);
+
+            Assert.True(finished.Wait(60000), "the update did not end");
+            Assert.Null(error);
+            Assert.Equal(Controller.ModbusSlave.HwCode, workspace.LegacyManager.GetReportSlaveID(1).Data.HWCode);
         }
     }
 }

@@ -351,5 +351,43 @@ namespace ObvaVex.Tests
             Assert.NotNull(header);
             Assert.Empty(dialog.Messages);
         }
+
+        /// <summary>013's NFC adapter with no request of its own pending: the test makes them</summary>
+        private class NtagAdapter : ObvaVex.Mobile.NFC.BaseNFCAdapter
+        {
+            protected override void ProcessNfcPendigRequests() { }
+        }
+
+        [Fact]
+        public void NtagI2CTagIsReadThenOnlyTheChangedBytesAreWritten()
+        {
+            // An NTAG I2C 2k Plus: the user memory starts at page 4; AUTH0 0xFF leaves it unprotected
+            var memory = new byte[2048];
+            TagImage().CopyTo(memory, 16);
+            memory[0xE3 * 4 + 3] = 0xFF;
+            var tag = Android.Nfc.Tag.FromImage(memory);
+            var adapter = new NtagAdapter();
+            adapter.OnTagDiscovered(tag);
+            manager.SetNfcSource(adapter);
+
+            manager.ReadRequest();
+            manager.ReadRequest();
+            Assert.Empty(dialog.Messages);
+            Assert.Equal(55, Value("FanSpeed").INT);
+            Assert.Equal("UTC", Value("Clock_Zone").STRING);
+
+            var before = tag.Image.ToArray();
+            var setpoint = designer.Workspace.GetParameter("Setpoint");
+            setpoint.Value = "23";
+            setpoint.UpdateWatchValue();
+            manager.WriteRequest();
+
+            Assert.Empty(dialog.Messages);
+            int data = 16 + NFCHeader.Size;
+            Assert.Equal(23f, BitConverter.ToSingle(tag.Image, data + 4));
+            // Only the REAL and the CRC of the data area changed
+            Assert.All(Enumerable.Range(0, before.Length).Where(i => before[i] != tag.Image[i]),
+                i => Assert.True(i >= data + 4 && i < data + 8 || i >= data + layout.Size && i < data + layout.Size + 2, $"byte {i} changed"));
+        }
     }
 }
