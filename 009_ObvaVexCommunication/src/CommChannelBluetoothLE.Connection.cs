@@ -53,6 +53,8 @@ namespace ObvaVex.Communication
             }
 
             receiveQueue.Reset();
+            // A channel connected again listens once, not once per connection
+            notificationHandler?.Dispose();
             notificationHandler = bleCharRead.RegisterAndNotify().Subscribe(OnNotify);
 
             ConnectionStatusChanged?.Invoke(this, ConnectionStatus.Connected);

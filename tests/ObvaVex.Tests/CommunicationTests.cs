@@ -34,5 +34,22 @@ namespace ObvaVex.Tests
             bytes[20] ^= 0x01;
             Assert.False(new OemInfo(bytes).IsValid);
         }
+
+        [Fact]
+        public void BleChannelConnectedAgainDeliversEachAnswerOnce()
+        {
+            var device = new Plugin.BluetoothLE.StandInDevice("Echo");
+            device.AddUart(bytes => bytes);
+            var channel = new ObvaVex.Communication.CommChannelBluetoothLE();
+            Assert.Equal(ObvaVex.Communication.Err.Ok, channel.Connect(device));
+            // The legacy manager connects the channel again
+            Assert.Equal(ObvaVex.Communication.Err.Ok, channel.Connect());
+
+            Assert.Equal(ObvaVex.Communication.Err.Ok, channel.Send(new byte[] { 1, 2, 3 }));
+            var answer = new byte[4];
+            Assert.Equal(ObvaVex.Communication.Err.Ok, channel.Receive(answer, 3));
+            Assert.Equal(new byte[] { 1, 2, 3, 0 }, answer);
+            Assert.NotEqual(ObvaVex.Communication.Err.Ok, channel.Receive(answer, 3, 1));
+        }
     }
 }
