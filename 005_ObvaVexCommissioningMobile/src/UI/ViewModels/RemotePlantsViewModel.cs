@@ -327,9 +327,9 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
                     {
                         Name = metric.ID.Substring(1),
                         DataKind = metric.Type == DType.BOOL ? (DataKind)1 :
-                                   metric.Type == DType.STRING ? (DataKind)0x100 :
+                                   metric.Type == DType.STRING ? (DataKind)0x8000 :
                                    metric.Type == DType.REAL ? (DataKind)0x4000 :
-                                   (DataKind)0x8000,
+                                   (DataKind)0x100,
                         ReadOnly = metric.ReadOnly,
                         Max = metric.Max.ToString(),
                         Min = metric.Min.ToString(),
