@@ -28,17 +28,14 @@ namespace ObvaVex.Tests
     /// HTTPS and opens the device's workspace, whose values are read and written as metrics.
     /// </summary>
     [Collection("IoC")]
-    public class CloudTests : IDisposable
+    public class CloudTests : AppTest
     {
         private const string User = "technician";
         private const string Password = "cloud-secret";
 
         private static readonly Lazy<(int Port, string Tenant)> cloud = new Lazy<(int, string)>(StartCloud);
 
-        private readonly string appFolder = Path.Combine(Path.GetTempPath(), "obvavex-cloud-" + Guid.NewGuid().ToString("N"));
-        private readonly CultureInfo uiCulture = CultureInfo.DefaultThreadCurrentUICulture;
         private readonly Dialog dialog;
-        private MobileWorkspace workspace;
 
         [DllImport("libc", SetLastError = true)]
         private static extern int setenv(string name, string value, int overwrite);
@@ -107,21 +104,10 @@ namespace ObvaVex.Tests
 
         public CloudTests()
         {
-            _ = StandIns.ContentManagerUploads;
             _ = cloud.Value;
-
-            // As the app's start sets it from the phone's language
-            CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.GetCultureInfo("en-US");
-            IoC.Reset();
-            StandIns.TempPlatformService.Folder = appFolder;
-            CommissioningConstants.ApplicationDataDir = appFolder;
-            IoC.Instance.Register<IPlatformService, StandIns.TempPlatformService>(true);
-            IoC.Instance.Register<IRegistryService, StandIns.MemoryRegistry>(true);
             IoC.Instance.Register<IDialogService, Dialog>(true);
             IoC.Instance.Register<WorkspaceDesignerViewModel, MobileWorkspace>(true);
             dialog = (Dialog)IoC.Instance.Resolve<IDialogService>();
-            // No loading view without the app's views
-            IoC.Instance.Resolve<ILoadingService>().Suspend();
             // As the brand's MainActivity sets it
             ApplicationConstants.ContentManagerDefaultAutoFill = string.Empty;
 
@@ -130,23 +116,11 @@ namespace ObvaVex.Tests
             File.WriteAllText(Path.Combine(appFolder, "settings.ini"), $"[WELSALIA]\nBaseURL=http://127.0.0.1:{cloud.Value.Port}/api\n");
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            workspace?.Close(false).Wait();
+            base.Dispose();
             RemotePlantsViewModel.PlantName = null;
             RemotePlantsViewModel.RemoteDeviceName = null;
-            CommissioningConstants.ApplicationDataDir = null;
-            CultureInfo.DefaultThreadCurrentUICulture = uiCulture;
-            IoC.Reset();
-            if (Directory.Exists(appFolder))
-                Directory.Delete(appFolder, true);
-        }
-
-        private static bool WaitFor(Func<bool> condition)
-        {
-            for (int i = 0; i < 200 && !condition(); i++)
-                Thread.Sleep(50);
-            return condition();
         }
 
         private static string Tenant => cloud.Value.Tenant;

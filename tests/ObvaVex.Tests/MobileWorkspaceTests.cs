@@ -23,52 +23,13 @@ namespace ObvaVex.Tests
     /// the workspace of the device is loaded over Modbus TCP with the product package, then monitored.
     /// </summary>
     [Collection("IoC")]
-    public class MobileWorkspaceTests : IDisposable
+    public class MobileWorkspaceTests : AppTest
     {
-        private readonly string appFolder = Path.Combine(Path.GetTempPath(), "obvavex-mobile-" + Guid.NewGuid().ToString("N"));
         private readonly int tcpPort = StandIns.FreePort();
-        private readonly CultureInfo culture = CultureInfo.DefaultThreadCurrentCulture;
-        private readonly CultureInfo uiCulture = CultureInfo.DefaultThreadCurrentUICulture;
-        private MobileWorkspace workspace;
 
         public MobileWorkspaceTests()
         {
-            _ = StandIns.ContentManagerUploads;
-            new Thread(() => Controller.Program.Main(new[] { "--product", StandIns.SampleProduct, "--tcp", tcpPort.ToString(), "--rtu", StandIns.FreePort().ToString() }))
-            { IsBackground = true }.Start();
-            for (int i = 0; i < 100; i++)
-            {
-                try
-                {
-                    new TcpClient("127.0.0.1", tcpPort).Dispose();
-                    break;
-                }
-                catch (SocketException)
-                {
-                    Thread.Sleep(100);
-                }
-            }
-
-            // As the app's start sets it from the phone's language
-            CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.GetCultureInfo("en-US");
-            IoC.Reset();
-            StandIns.TempPlatformService.Folder = appFolder;
-            CommissioningConstants.ApplicationDataDir = appFolder;
-            IoC.Instance.Register<IPlatformService, StandIns.TempPlatformService>(true);
-            IoC.Instance.Register<IRegistryService, StandIns.MemoryRegistry>(true);
-            // No loading view without the app's views
-            IoC.Instance.Resolve<ILoadingService>().Suspend();
-        }
-
-        public void Dispose()
-        {
-            workspace?.Close(false).Wait();
-            CommissioningConstants.ApplicationDataDir = null;
-            CultureInfo.DefaultThreadCurrentCulture = culture;
-            CultureInfo.DefaultThreadCurrentUICulture = uiCulture;
-            IoC.Reset();
-            if (Directory.Exists(appFolder))
-                Directory.Delete(appFolder, true);
+            Start(Controller.Program.Main, tcpPort, "--product", StandIns.SampleProduct, "--tcp", tcpPort.ToString(), "--rtu", StandIns.FreePort().ToString());
         }
 
         /// <summary>
@@ -89,13 +50,6 @@ namespace ObvaVex.Tests
             Assert.True(loaded.Wait(30000), "the workspace was not loaded");
             Assert.True(WaitFor(() => workspace.FirstMonitoringCompleted), "the parameters were not read");
             return workspace;
-        }
-
-        private static bool WaitFor(Func<bool> condition)
-        {
-            for (int i = 0; i < 200 && !condition(); i++)
-                Thread.Sleep(50);
-            return condition();
         }
 
         private double Value(string name) => workspace.Workspace.Parameters.First(p => p.Name == name).ValueUnion?.REAL ?? double.NaN;

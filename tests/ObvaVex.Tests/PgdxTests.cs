@@ -22,64 +22,16 @@ namespace ObvaVex.Tests
     /// polled and a value set by the user is written to the display.
     /// </summary>
     [Collection("IoC")]
-    public class PgdxTests : IDisposable
+    public class PgdxTests : AppTest
     {
-        private const string OemID = "5a3c1f0e-7d2b-4c8e-9f10-2b6d4e8a1c01";
-        private const string ProjectGUID = "9e4b2a71-3c5d-4f6e-8a9b-0c1d2e3f4a51";
-        private const string Version = "1.0.0";
-        private const string MachineCode = "SAMPLE01";
 
-        private readonly string appFolder = Path.Combine(Path.GetTempPath(), "obvavex-pgdx-" + Guid.NewGuid().ToString("N"));
         private readonly int port = StandIns.FreePort();
         private readonly string ip;
-        private readonly CultureInfo uiCulture = CultureInfo.DefaultThreadCurrentUICulture;
-        private MobileWorkspace workspace;
 
         public PgdxTests()
         {
             ip = $"127.0.0.1:{port}";
-            _ = StandIns.ContentManagerUploads;
-            new Thread(() => Pgdx.Program.Main(new[] { "--product", StandIns.SampleProduct, "--port", port.ToString() }))
-            { IsBackground = true }.Start();
-            for (int i = 0; i < 100; i++)
-            {
-                try
-                {
-                    new TcpClient("127.0.0.1", port).Dispose();
-                    break;
-                }
-                catch (SocketException)
-                {
-                    Thread.Sleep(100);
-                }
-            }
-
-            // As the app's start sets it from the phone's language
-            CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.GetCultureInfo("en-US");
-            IoC.Reset();
-            StandIns.TempPlatformService.Folder = appFolder;
-            CommissioningConstants.ApplicationDataDir = appFolder;
-            IoC.Instance.Register<IPlatformService, StandIns.TempPlatformService>(true);
-            IoC.Instance.Register<IRegistryService, StandIns.MemoryRegistry>(true);
-            // No loading view without the app's views
-            IoC.Instance.Resolve<ILoadingService>().Suspend();
-        }
-
-        public void Dispose()
-        {
-            workspace?.Close(false).Wait();
-            CommissioningConstants.ApplicationDataDir = null;
-            CultureInfo.DefaultThreadCurrentUICulture = uiCulture;
-            IoC.Reset();
-            if (Directory.Exists(appFolder))
-                Directory.Delete(appFolder, true);
-        }
-
-        private static bool WaitFor(Func<bool> condition)
-        {
-            for (int i = 0; i < 200 && !condition(); i++)
-                Thread.Sleep(50);
-            return condition();
+            Start(Pgdx.Program.Main, port, "--product", StandIns.SampleProduct, "--port", port.ToString());
         }
 
         /// <summary>
