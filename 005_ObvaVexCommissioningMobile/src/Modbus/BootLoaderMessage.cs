@@ -1,6 +1,5 @@
 using ObvaVex.Modbus.Message;
 using System;
-using System.Linq;
 namespace ObvaVex.Commissioning.Mobile.Modbus
 {
     /// <summary>
@@ -8,7 +7,7 @@ namespace ObvaVex.Commissioning.Mobile.Modbus
     /// [slave address][function code][command][data...], without checksum.
     /// A request builds its frame in its constructor; a response is filled from the received frame by <see cref="Initialize"/>.
     /// </summary>
-    public abstract class BootLoaderMessage : IModbusMessage
+    public abstract class BootLoaderMessage : ModbusMessage
     {
         private const int COMMAND_INDEX = 2;
 
@@ -19,30 +18,6 @@ namespace ObvaVex.Commissioning.Mobile.Modbus
         protected int responseLength;
 
         public int ResponseLength => responseLength;
-
-        /// <summary>
-        /// The slave address, the function code, the command and its data
-        /// </summary>
-        public byte[] MessageFrame { get; protected set; }
-
-        public byte SlaveAddress
-        {
-            get { return MessageFrame[0]; }
-            set { MessageFrame[0] = value; }
-        }
-
-        public byte FunctionCode
-        {
-            get { return MessageFrame[1]; }
-            set { MessageFrame[1] = value; }
-        }
-
-        public ushort TransactionId { get; set; }
-
-        public byte[] ProtocolDataUnit
-        {
-            get { return MessageFrame.Skip(1).ToArray(); }
-        }
 
         protected Exception WrongFrameExp
         {
@@ -58,7 +33,7 @@ namespace ObvaVex.Commissioning.Mobile.Modbus
             MessageFrame[COMMAND_INDEX] = command;
         }
 
-        public void Initialize(byte[] frame)
+        public override void Initialize(byte[] frame)
         {
             if (frame == null)
             {
