@@ -45,12 +45,7 @@ namespace ObvaVex.Tests
                 Directory.Delete(appFolder, true);
         }
 
-        private static bool WaitFor(Func<bool> condition)
-        {
-            for (int i = 0; i < 100 && !FormsHost.OnMainThread(condition); i++)
-                Thread.Sleep(50);
-            return FormsHost.OnMainThread(condition);
-        }
+        private static bool WaitFor(Func<bool> condition) => StandIns.WaitOnMainThread(condition);
 
         private static Page Shown() => ((NavigationPage)((MasterDetailPage)Application.Current.MainPage).Detail).CurrentPage;
 

@@ -35,12 +35,7 @@ namespace ObvaVex.Tests
             CommissioningConstants.ApplicationDataDir = null;
         }
 
-        private static bool WaitFor(Func<bool> condition)
-        {
-            for (int i = 0; i < 100 && !FormsHost.OnMainThread(condition); i++)
-                System.Threading.Thread.Sleep(50);
-            return FormsHost.OnMainThread(condition);
-        }
+        private static bool WaitFor(Func<bool> condition) => StandIns.WaitOnMainThread(condition);
 
         [Fact]
         public void MainActivityRegistersThePlatformServicesAndShowsTheLandingPage()

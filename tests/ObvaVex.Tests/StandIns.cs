@@ -41,6 +41,16 @@ namespace ObvaVex.Tests
             return port;
         }
 
+        /// <summary>
+        /// Waits until the condition, checked on the renderer stand-in's main thread, holds
+        /// </summary>
+        public static bool WaitOnMainThread(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !Xamarin.Forms.Platform.Host.FormsHost.OnMainThread(condition); i++)
+                Thread.Sleep(50);
+            return Xamarin.Forms.Platform.Host.FormsHost.OnMainThread(condition);
+        }
+
         private static string StartContentManager()
         {
             int port = FreePort();
