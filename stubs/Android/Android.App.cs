@@ -33,7 +33,7 @@ namespace Android.App
         /// </summary>
         public static string DataDirectory
         {
-            get => dataDirectory ?? Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), PackageName);
+            get => dataDirectory ?? Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData, System.Environment.SpecialFolderOption.Create), PackageName);
             set => dataDirectory = value;
         }
 

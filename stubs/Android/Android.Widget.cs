@@ -229,9 +229,23 @@ namespace Android.Widget
 
         public IMenu Menu => menu;
 
-        public void Show() => Console.WriteLine("[menu] " + string.Join(" | ", menu.Items.Select(i => i.TitleFormatted)));
+        /// <summary>
+        /// The menu on show, until an item is picked or it is dismissed
+        /// </summary>
+        public static PopupMenu Shown { get; private set; }
 
-        public void Dismiss() => DismissEvent?.Invoke(this, new DismissEventArgs());
+        public void Show()
+        {
+            Shown = this;
+            Console.WriteLine("[menu] " + string.Join(" | ", menu.Items.Select(i => i.TitleFormatted)));
+        }
+
+        public void Dismiss()
+        {
+            if (Shown == this)
+                Shown = null;
+            DismissEvent?.Invoke(this, new DismissEventArgs());
+        }
 
         /// <summary>
         /// Picks the item (as a touch on it would) and closes the menu

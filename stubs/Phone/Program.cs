@@ -1,20 +1,29 @@
 /*
  * The phone stand-in (see Phone.csproj). Usage:
- *   Phone [--content-manager <url>] [--controller <host:port>]
+ *   Phone [--content-manager <url>] [--controller <host:port> [password]]
  * then one typed touch a line on standard input:
  *   tap <text> | type <label or placeholder> = <text> | toggle <label> | back | wait <seconds>
- *   nfc <tag image file> | ble <device name> <host:port>   (a Bluetooth device linked to a controller's RTU port)
+ *   nfc <tag image file> | ble <device name> <host:port> [password]   (a Bluetooth device linked to a controller's RTU port)
+ *   webmi <request> [name=value ...]   (the request the web page on show would send to the in-app web server)
  * The page is printed at the start and after each touch; the program ends at the end of its input.
+ * The app's personal, documents and application-data folders lie in its data folder (AndroidHost.DataDirectory).
  */
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Net.Sockets;
+using System.Reactive.Linq;
+using System.Runtime.CompilerServices;
+using System.Text;
 using System.Threading;
 using Android.App;
 using Android.Content;
 using Android.Nfc;
+using Android.Views;
+using Android.Widget;
 using ObvaVex.CloudServices;
+using ObvaVex.Commissioning.Mobile.UI.CustomControls;
 using Plugin.BluetoothLE;
 using Xamarin.Forms.Platform.Host;
 
@@ -22,16 +31,25 @@ namespace Phone
 {
     public static class Program
     {
+        /// <summary>Device-settings service of the Bluetooth device, as CommChannelBluetoothLE names it</summary>
+        private static readonly Guid DeviceService = Guid.Parse("EFAD0001-1BDF-4559-872E-B7947C44EBD8");
+        private static readonly Guid DeviceName = Guid.Parse("EFAD0004-1BDF-4559-872E-B7947C44EBD8");
+        private static readonly Guid WritePassword = Guid.Parse("EFAD0008-1BDF-4559-872E-B7947C44EBD8");
+        private static readonly Guid PasswordOk = Guid.Parse("EFAD000A-1BDF-4559-872E-B7947C44EBD8");
+
+        private static readonly HttpClient web = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
+        private static readonly ConditionalWeakTable<CustomWebView, string> loaded = new ConditionalWeakTable<CustomWebView, string>();
         private static Activity current;
 
         public static void Main(string[] args)
         {
+            MakeAppFolders();
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 if (args[i] == "--content-manager")
                     ContentManagerApi.BaseAddress = args[i + 1];
                 else if (args[i] == "--controller")
-                    AddBleDevice("Controller", args[i + 1]);
+                    AddBleDevice("Controller", args[i + 1], i + 2 < args.Length && !args[i + 2].StartsWith("--") ? args[++i + 1] : null);
             }
 
             AndroidHost.ActivityStarter = (context, intent) =>
@@ -55,8 +73,53 @@ namespace Phone
                 if (!Touch(line))
                     Console.WriteLine("(nothing to touch)");
                 Settle();
+                LoadWebViews();
                 Console.WriteLine(FormsHost.OnMainThread(Screen.Print));
+                if (PopupMenu.Shown != null)
+                    Console.WriteLine("popup menu: " + string.Join(" | ", Enumerable.Range(0, PopupMenu.Shown.Menu.Size()).Select(index => PopupMenu.Shown.Menu.GetItem(index).TitleFormatted)));
             }
+        }
+
+        /// <summary>
+        /// No browser runs here: the page of a web view whose address changed is fetched as the phone's would load it,
+        /// and the view is told that it loaded or failed
+        /// </summary>
+        private static void LoadWebViews()
+        {
+            foreach (CustomWebView view in FormsHost.OnMainThread(Screen.WebViews))
+            {
+                string uri = FormsHost.OnMainThread(() => view.Uri);
+                if (uri == null || (loaded.TryGetValue(view, out string last) && last == uri))
+                    continue;
+                loaded.AddOrUpdate(view, uri);
+                bool ok;
+                try
+                {
+                    var address = new Uri(uri);
+                    ok = address.IsFile ? File.Exists(address.LocalPath) : web.GetAsync(address).Result.IsSuccessStatusCode;
+                }
+                catch (Exception)
+                {
+                    ok = false;
+                }
+                FormsHost.OnMainThread(() => { if (ok) view.NotifyPageContentLoaded(); else view.NotifyError(); });
+                Settle();
+            }
+        }
+
+        /// <summary>
+        /// On a phone, the personal, documents, application-data and local-data folders are the app's own: here they lie
+        /// in its data folder, made before the app starts
+        /// </summary>
+        private static void MakeAppFolders()
+        {
+            string data = Path.GetFullPath(AndroidHost.DataDirectory);
+            AndroidHost.DataDirectory = data;
+            Environment.SetEnvironmentVariable("HOME", data);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(data, ".config"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(data, ".local", "share"));
+            foreach (Environment.SpecialFolder folder in new[] { Environment.SpecialFolder.Personal, Environment.SpecialFolder.ApplicationData, Environment.SpecialFolder.LocalApplicationData })
+                Directory.CreateDirectory(Environment.GetFolderPath(folder, Environment.SpecialFolderOption.DoNotVerify));
         }
 
         private static void Launch(Type activityType, Intent intent)
@@ -79,14 +142,21 @@ namespace Phone
             switch (command)
             {
                 case "tap":
-                    return FormsHost.OnMainThread(() => Screen.Tap(rest));
+                    PopupMenu menu = PopupMenu.Shown;
+                    IMenuItem item = Enumerable.Range(0, menu?.Menu.Size() ?? 0).Select(index => menu.Menu.GetItem(index)).FirstOrDefault(i => i.TitleFormatted.ToString() == rest);
+                    if (item != null)
+                        FormsHost.OnMainThread(() => menu.PerformItemClick(item));
+                    return item != null || FormsHost.OnMainThread(() => Screen.Tap(rest));
                 case "type":
                     int equals = rest.IndexOf('=');
                     return equals > 0 && FormsHost.OnMainThread(() => Screen.Type(rest.Substring(0, equals).Trim(), rest.Substring(equals + 1).Trim()));
                 case "toggle":
                     return FormsHost.OnMainThread(() => Screen.Toggle(rest));
                 case "back":
-                    FormsHost.OnMainThread(() => current.OnBackPressed());
+                    if (PopupMenu.Shown != null)
+                        FormsHost.OnMainThread(PopupMenu.Shown.Dismiss);
+                    else
+                        FormsHost.OnMainThread(() => current.OnBackPressed());
                     return true;
                 case "wait":
                     Thread.Sleep(TimeSpan.FromSeconds(double.Parse(rest)));
@@ -99,17 +169,41 @@ namespace Phone
                     return true;
                 case "ble":
                     string[] parts = rest.Split(' ');
-                    AddBleDevice(parts[0], parts[1]);
+                    AddBleDevice(parts[0], parts[1], parts.Length > 2 ? parts[2] : null);
                     return true;
+                case "webmi":
+                    return WebMI(rest);
                 default:
                     return false;
             }
         }
 
         /// <summary>
-        /// A Bluetooth device whose UART carries the app's bytes to the controller stand-in's RTU port and its answers back
+        /// Sends to the in-app web server of the web view on show the webMI request its page's script would send (a POST of
+        /// the form fields to webMI/?request); the answer is printed when it comes, as some requests wait on the user
         /// </summary>
-        private static void AddBleDevice(string name, string address)
+        private static bool WebMI(string line)
+        {
+            string page = FormsHost.OnMainThread(Screen.WebAddress);
+            string[] parts = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (page == null || parts.Length == 0)
+                return false;
+            string body = string.Join("&", parts.Skip(1).Select(field =>
+            {
+                int equals = field.IndexOf('=');
+                return equals < 0 ? field : field.Substring(0, equals + 1) + Uri.EscapeDataString(field.Substring(equals + 1));
+            }));
+            web.PostAsync(new Uri(new Uri(page), "/webMI/?" + parts[0]), new StringContent(body, Encoding.UTF8, "application/x-www-form-urlencoded"))
+                .ContinueWith(async answer => Console.WriteLine($"[webmi {parts[0]}] " + (answer.IsFaulted ? answer.Exception.GetBaseException().Message : await answer.Result.Content.ReadAsStringAsync())));
+            return true;
+        }
+
+        /// <summary>
+        /// A Bluetooth device whose UART carries the app's bytes to the controller stand-in's RTU port and its answers back,
+        /// with the device-settings service: its name (16 bytes and a checksum that makes their sum zero), the password
+        /// written and whether it is the device's (read 1; any is, when the device has none)
+        /// </summary>
+        private static void AddBleDevice(string name, string address, string password)
         {
             string[] hostPort = address.Split(':');
             var device = new StandInDevice(name);
@@ -129,6 +223,20 @@ namespace Phone
                     }) { IsBackground = true }.Start();
                 }
                 stream.Write(bytes, 0, bytes.Length);
+                return null;
+            });
+            StandInGattService settings = device.AddService(DeviceService, "device settings");
+            settings.AddCharacteristic(DeviceName, "device name", onWrite: bytes =>
+            {
+                if (bytes.Length == 17 && bytes.Sum(b => b) % 256 == 0)
+                    device.Name = Encoding.UTF8.GetString(bytes, 0, 16).Trim(' ', '\0');
+                return null;
+            });
+            StandInGattCharacteristic passwordOk = settings.AddCharacteristic(PasswordOk, "password accepted");
+            device.WhenStatusChanged().Where(status => status == ConnectionStatus.Connected).Subscribe(_ => passwordOk.Value = new byte[] { (byte)(password == null ? 1 : 0) });
+            settings.AddCharacteristic(WritePassword, "password", onWrite: bytes =>
+            {
+                passwordOk.Value = new byte[] { (byte)(password == null || Encoding.UTF8.GetString(bytes) == password ? 1 : 0) };
                 return null;
             });
             ((StandInAdapter)CrossBleAdapter.Current).AddDevice(device);

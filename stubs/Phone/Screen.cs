@@ -1,11 +1,14 @@
 /*
  * The phone stand-in's screen: the page on show printed as text, and the touches a user makes on it, found by the
- * text the user reads (buttons, menu, toolbar and list items, entries by label or placeholder, switches).
+ * text the user reads (buttons, menu, toolbar and list items, picker items, entries by label or placeholder, switches),
+ * with the spaces at both ends trimmed. A list's rows are its cells (ListView) or its items' views made from its
+ * item template, as a renderer makes them (CollectionView).
  */
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using ObvaVex.Commissioning.Mobile.UI.CustomControls;
 using Xamarin.Forms;
 
 namespace Phone
@@ -28,10 +31,48 @@ namespace Phone
             return (page as NavigationPage)?.CurrentPage ?? page;
         }
 
+        /// <summary>
+        /// The address of the web view on show, if any
+        /// </summary>
+        public static string WebAddress()
+        {
+            Page page = Current();
+            return page == null ? null : All(page).Where(Shown).OfType<View>().Select(view => view.GetType().GetProperty("Uri")?.GetValue(view) as string).FirstOrDefault(uri => uri != null);
+        }
+
+        /// <summary>
+        /// The web views of the app's pages, shown or under others
+        /// </summary>
+        public static List<CustomWebView> WebViews()
+        {
+            Page main = Application.Current?.MainPage;
+            return main == null ? new List<CustomWebView>() : new[] { main }.Concat(main.Navigation.ModalStack).SelectMany(All).OfType<CustomWebView>().ToList();
+        }
+
         private static IEnumerable<Element> All(Element element) =>
             new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(All));
 
         private static bool Shown(Element element) => !(element is VisualElement visual) || visual.IsVisible;
+
+        private static bool Same(string shown, string text) => shown?.Trim() == text;
+
+        /// <summary>
+        /// What a label shows: its spans when its text is formatted
+        /// </summary>
+        private static string LabelText(Label label) => label.FormattedText?.ToString() ?? label.Text;
+
+        /// <summary>
+        /// A row of a list: the text of its labels (the first is its title), its view (none for a text cell) and what a tap on the row itself does
+        /// </summary>
+        private class Row
+        {
+            public string Text;
+            public View View;
+            public Action Select;
+            public string Title;
+
+            public IEnumerable<Button> Buttons => View == null ? Enumerable.Empty<Button>() : All(View).Where(Shown).OfType<Button>();
+        }
 
         public static string Print()
         {
@@ -42,15 +83,15 @@ namespace Phone
             var text = new StringBuilder();
             text.AppendLine($"=== {page.Title}");
             if (Application.Current.MainPage is MasterDetailPage master && page != master)
-                text.AppendLine("menu: " + string.Join(" | ", Cells(master.Master).Select(CellText)));
+                text.AppendLine("menu: " + string.Join(" | ", Rows(master.Master).Select(row => row.Text)));
             if (page.ToolbarItems.Count > 0)
                 text.AppendLine("toolbar: " + string.Join(" | ", page.ToolbarItems.Select(item => item.Text)));
             foreach (Element element in All(page).Where(Shown))
             {
                 switch (element)
                 {
-                    case Label label when !string.IsNullOrEmpty(label.Text):
-                        text.AppendLine(label.Text);
+                    case Label label when !string.IsNullOrEmpty(LabelText(label)):
+                        text.AppendLine(LabelText(label));
                         break;
                     case Entry entry:
                         text.AppendLine($"[{entry.Placeholder}: {(entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text)}]");
@@ -70,9 +111,12 @@ namespace Phone
                     case WebView web:
                         text.AppendLine($"web: {(web.Source as UrlWebViewSource)?.Url}");
                         break;
-                    case ListView list:
-                        foreach (Cell cell in Cells(list).ToList())
-                            text.AppendLine($"- {CellText(cell)}");
+                    case Picker picker:
+                        text.AppendLine("picker: " + string.Join(" | ", picker.Items.Select((item, index) => index == picker.SelectedIndex ? $"({item})" : item)));
+                        break;
+                    case View list when list is ListView || list is CollectionView:
+                        foreach (Row row in Rows(list))
+                            text.AppendLine($"- {row.Text}" + string.Concat(row.Buttons.Select(b => $" <{b.Text}>")));
                         break;
                     case View view when view.GetType().GetProperty("Uri")?.GetValue(view) is string uri:
                         text.AppendLine($"web: {uri}");
@@ -82,20 +126,50 @@ namespace Phone
             return text.ToString();
         }
 
-        private static IEnumerable<Cell> Cells(Element root) => All(root).OfType<ListView>().SelectMany(Cells);
+        private static List<Row> Rows(Element root) => All(root).Where(Shown).OfType<View>().SelectMany(Rows).ToList();
 
-        private static IEnumerable<Cell> Cells(ListView list)
+        private static IEnumerable<Row> Rows(View list)
         {
-            var cells = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
-            return Enumerable.Range(0, cells.Count).Select(index => cells[index]);
+            if (list is ListView listView)
+            {
+                var cells = ((ITemplatedItemsView<Cell>)listView).TemplatedItems;
+                return Enumerable.Range(0, cells.Count).Select(index =>
+                {
+                    Cell cell = cells[index];
+                    View view = (cell as ViewCell)?.View;
+                    string text = cell is TextCell textCell ? textCell.Text : view == null ? cell.BindingContext?.ToString() : ViewText(view);
+                    return new Row { Text = text?.Trim(), Title = view == null ? text?.Trim() : Title(view), View = view, Select = () => listView.NotifyRowTapped(index, cell) };
+                }).ToList();
+            }
+            if (list is CollectionView collection)
+            {
+                return (collection.ItemsSource?.Cast<object>() ?? Enumerable.Empty<object>()).Select(item =>
+                {
+                    DataTemplate template = collection.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, collection) : collection.ItemTemplate;
+                    View view = template?.CreateContent() as View ?? new Label { Text = item?.ToString() };
+                    view.BindingContext = item;
+                    view.Parent = collection;
+                    return new Row { Text = ViewText(view), Title = Title(view), View = view, Select = () => { if (collection.SelectionMode != SelectionMode.None) collection.SelectedItem = item; } };
+                }).ToList();
+            }
+            return Enumerable.Empty<Row>();
         }
 
-        private static string CellText(Cell cell)
+        private static string ViewText(View view) =>
+            string.Join(" ", All(view).Where(Shown).OfType<Label>().Select(label => LabelText(label)?.Trim()).Where(t => !string.IsNullOrEmpty(t)));
+
+        private static string Title(View view) => All(view).Where(Shown).OfType<Label>().Select(label => LabelText(label)?.Trim()).FirstOrDefault(t => !string.IsNullOrEmpty(t));
+
+        /// <summary>
+        /// A finger on a row: a tap gesture of the row's view takes it, else the list's own row tap (or selection)
+        /// </summary>
+        private static void TapRow(Row row)
         {
-            if (cell is TextCell textCell)
-                return textCell.Text;
-            View view = (cell as ViewCell)?.View;
-            return view == null ? cell.BindingContext?.ToString() : string.Join(" ", All(view).OfType<Label>().Select(label => label.Text).Where(t => !string.IsNullOrEmpty(t)));
+            View tappable = row.View == null ? null : All(row.View).OfType<View>().FirstOrDefault(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
+            if (tappable != null)
+                tappable.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(tappable);
+            else
+                row.Select();
         }
 
         /// <summary>
@@ -104,36 +178,52 @@ namespace Phone
         public static bool Tap(string text)
         {
             Page page = Current();
-            ToolbarItem tool = page.ToolbarItems.FirstOrDefault(item => item.Text == text);
+            if (page == null)
+                return false;
+            ToolbarItem tool = page.ToolbarItems.FirstOrDefault(item => Same(item.Text, text));
             if (tool != null)
             {
                 ((IMenuItemController)tool).Activate();
                 return true;
             }
-            RadioButton radio = All(page).Where(Shown).OfType<RadioButton>().FirstOrDefault(r => r.Content as string == text);
+            RadioButton radio = All(page).Where(Shown).OfType<RadioButton>().FirstOrDefault(r => Same(r.Content as string, text));
             if (radio != null)
             {
                 radio.IsChecked = true;
                 return true;
             }
-            Button button = All(page).Where(Shown).OfType<Button>().FirstOrDefault(b => b.Text == text);
+            Button button = All(page).Where(Shown).OfType<Button>().FirstOrDefault(b => Same(b.Text, text));
             if (button != null)
             {
                 ((IButtonController)button).SendClicked();
                 return true;
             }
-            Element root = Application.Current.MainPage is MasterDetailPage master ? (Element)master : page;
-            foreach (ListView list in All(page).Concat(root == page ? new Element[0] : All(((MasterDetailPage)root).Master)).OfType<ListView>())
+            Picker picker = All(page).Where(Shown).OfType<Picker>().FirstOrDefault(p => p.IsEnabled && p.Items.Any(item => Same(item, text)));
+            if (picker != null)
             {
-                var cells = Cells(list).ToList();
-                int index = cells.FindIndex(cell => CellText(cell) == text);
-                if (index >= 0)
+                picker.SelectedIndex = picker.Items.ToList().FindIndex(item => Same(item, text));
+                return true;
+            }
+            List<Row> rows = Rows(page);
+            if (Application.Current.MainPage is MasterDetailPage master && page != master)
+                rows.AddRange(Rows(master.Master));
+            Row match = rows.FirstOrDefault(r => r.Text == text) ?? rows.FirstOrDefault(r => r.Title == text);
+            if (match != null)
+            {
+                TapRow(match);
+                return true;
+            }
+            foreach (Row row in rows)
+            {
+                // a button inside a row: by its text (the first row's), or by the row's text and its own as printed
+                Button inRow = row.Buttons.FirstOrDefault(b => Same(b.Text, text) || $"{row.Text} <{b.Text?.Trim()}>" == text);
+                if (inRow != null)
                 {
-                    list.NotifyRowTapped(index, cells[index]);
+                    ((IButtonController)inRow).SendClicked();
                     return true;
                 }
             }
-            View tappable = All(page).Where(Shown).OfType<View>().FirstOrDefault(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && All(v).OfType<Label>().Any(l => l.Text == text));
+            View tappable = All(page).Where(Shown).OfType<View>().FirstOrDefault(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && All(v).OfType<Label>().Any(l => Same(LabelText(l), text)));
             if (tappable != null)
             {
                 tappable.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(tappable);
@@ -147,9 +237,12 @@ namespace Phone
         /// </summary>
         public static bool Type(string label, string value)
         {
-            List<Element> shown = All(Current()).Where(Shown).ToList();
-            Entry entry = shown.OfType<Entry>().FirstOrDefault(e => e.Placeholder == label)
-                ?? shown.SkipWhile(e => !(e is Label l && l.Text == label)).OfType<Entry>().FirstOrDefault();
+            Page page = Current();
+            if (page == null)
+                return false;
+            List<Element> shown = All(page).Where(Shown).ToList();
+            Entry entry = shown.OfType<Entry>().FirstOrDefault(e => Same(e.Placeholder, label))
+                ?? shown.SkipWhile(e => !(e is Label l && Same(LabelText(l), label))).OfType<Entry>().FirstOrDefault();
             if (entry == null)
                 return false;
             entry.Text = value;
@@ -162,14 +255,17 @@ namespace Phone
         /// </summary>
         public static bool Toggle(string label)
         {
-            List<Element> shown = All(Current()).Where(Shown).ToList();
-            CheckBox box = shown.OfType<Label>().Where(l => l.Text == label).Select(l => (l.Parent as Layout<View>)?.Children.OfType<CheckBox>().FirstOrDefault()).FirstOrDefault(b => b != null);
+            Page page = Current();
+            if (page == null)
+                return false;
+            List<Element> shown = All(page).Where(Shown).ToList();
+            CheckBox box = shown.OfType<Label>().Where(l => Same(LabelText(l), label)).Select(l => (l.Parent as Layout<View>)?.Children.OfType<CheckBox>().FirstOrDefault()).FirstOrDefault(b => b != null);
             if (box != null)
             {
                 box.IsChecked = !box.IsChecked;
                 return true;
             }
-            Switch toggle = shown.SkipWhile(e => !(e is Label l && l.Text == label)).OfType<Switch>().FirstOrDefault();
+            Switch toggle = shown.SkipWhile(e => !(e is Label l && Same(LabelText(l), label))).OfType<Switch>().FirstOrDefault();
             if (toggle == null)
                 return false;
             toggle.IsToggled = !toggle.IsToggled;
