@@ -11,7 +11,8 @@ namespace ObvaVex.Communication
 
         /// <summary>
         /// Connects the device given to <see cref="Connect(IDevice)"/>, reads its device
-        /// information and subscribes to the UART read characteristic.
+        /// information, asks <see cref="AuthFunc"/> for the password while the device does not accept
+        /// the connection, and subscribes to the UART read characteristic.
         /// </summary>
         public Err Connect()
         {
@@ -52,6 +53,13 @@ namespace ObvaVex.Communication
                 return Err.Bluetooth_CharacteristicsNotFound;
             }
 
+            // A device with a password takes the connection once the password written is its own
+            if (!PasswordAccepted() && SetChannelPassword(tryPassword => AuthFunc?.Invoke(BleDevice.Uuid, tryPassword) ?? false) != true)
+            {
+                Disconnect();
+                return Err.Bluetooth_Connect;
+            }
+
             receiveQueue.Reset();
             // A channel connected again listens once, not once per connection
             notificationHandler?.Dispose();
@@ -59,6 +67,17 @@ namespace ObvaVex.Communication
 
             ConnectionStatusChanged?.Invoke(this, ConnectionStatus.Connected);
             return Err.Ok;
+        }
+
+        /// <summary>
+        /// Whether the device takes the connection: it has no password-accepted flag, or the flag is set
+        /// </summary>
+        private bool PasswordAccepted()
+        {
+            IGattService bleDeviceService = GetKnownService(BleDevice, "{EFAD0001-1BDF-4559-872E-B7947C44EBD8}", DEFAULT_TIMEOUT);
+            IGattCharacteristic readPasswordOkChar = bleDeviceService == null ? null : GetKnownCharacteristic(bleDeviceService, "{EFAD000A-1BDF-4559-872E-B7947C44EBD8}", DEFAULT_TIMEOUT);
+            byte[] passwordOk = readPasswordOkChar == null ? null : ReadCharacteristic(readPasswordOkChar, DEFAULT_TIMEOUT);
+            return passwordOk == null || passwordOk.Length == 0 || passwordOk[0] == 1;
         }
 
         #endregion

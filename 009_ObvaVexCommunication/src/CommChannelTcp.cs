@@ -59,7 +59,15 @@ namespace ObvaVex.Communication
         // Connect to target device.
         private bool ConnectTimeouted(TcpClient tcp, string host, int port, int timeout)
         {
-            tcp.ConnectAsync(host, port).Wait(timeout);
+            try
+            {
+                tcp.ConnectAsync(host, port).Wait(timeout);
+            }
+            catch (AggregateException e) when (e.InnerException is SocketException socketException)
+            {
+                // A refused or unreachable address is the connect error
+                throw socketException;
+            }
 
             return tcp.Client != null && tcp.Connected;
         }

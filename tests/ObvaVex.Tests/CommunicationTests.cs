@@ -1,5 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using ObvaVex.Communication;
 using ObvaVex.Communication.CommMasterTypes;
+using Plugin.BluetoothLE;
 using Xunit;
 
 namespace ObvaVex.Tests
@@ -50,6 +55,41 @@ namespace ObvaVex.Tests
             Assert.Equal(ObvaVex.Communication.Err.Ok, channel.Receive(answer, 3));
             Assert.Equal(new byte[] { 1, 2, 3, 0 }, answer);
             Assert.NotEqual(ObvaVex.Communication.Err.Ok, channel.Receive(answer, 3, 1));
+        }
+
+        [Fact]
+        public void TcpChannelToAnAddressWhereNothingListensGivesTheConnectError()
+        {
+            var channel = new CommChannelTcp { TcpConfig = new TcpCfg { HostName = "127.0.0.1", HostPort = StandIns.FreePort() } };
+
+            Assert.Equal(Err.Tcp_Connect, channel.Connect());
+        }
+
+        [Fact]
+        public void BleChannelAsksForThePasswordUntilTheDeviceAcceptsIt()
+        {
+            var device = new StandInDevice("Locked");
+            device.AddUart(bytes => bytes);
+            var settings = device.AddService(Guid.Parse("EFAD0001-1BDF-4559-872E-B7947C44EBD8"), "device settings");
+            var accepted = settings.AddCharacteristic(Guid.Parse("EFAD000A-1BDF-4559-872E-B7947C44EBD8"), value: new byte[] { 0 });
+            settings.AddCharacteristic(Guid.Parse("EFAD0008-1BDF-4559-872E-B7947C44EBD8"), onWrite: bytes =>
+            {
+                accepted.Value = new[] { (byte)(Encoding.UTF8.GetString(bytes) == "secret12" ? 1 : 0) };
+                return null;
+            });
+            var tried = new List<string>();
+            var channel = new CommChannelBluetoothLE
+            {
+                AuthFunc = (uuid, tryPassword) => uuid == device.Uuid && new[] { "wrongpw1", "secret12" }.Any(password => { tried.Add(password); return tryPassword(password); })
+            };
+
+            Assert.Equal(Err.Ok, channel.Connect(device));
+            Assert.Equal(new[] { "wrongpw1", "secret12" }, tried);
+
+            // Cancelled at the password: not connected
+            device.CancelConnection();
+            accepted.Value = new byte[] { 0 };
+            Assert.Equal(Err.Bluetooth_Connect, new CommChannelBluetoothLE { AuthFunc = (uuid, tryPassword) => false }.Connect(device));
         }
     }
 }
