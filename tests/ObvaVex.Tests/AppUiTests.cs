@@ -105,5 +105,25 @@ namespace ObvaVex.Tests
             Assert.Equal("Boiler", answer.Result);
             Assert.True(WaitFor(() => app.MainPage.Navigation.ModalStack.Count == 0));
         }
+
+        [Fact]
+        public void YesNoQuestionCanBeAnsweredYes()
+        {
+            IoC.Instance.Resolve<IRegistryService>().TrySetValue("EulaVersion", 1);
+            var app = FormsHost.OnMainThread(() => new Rendarel.UI.App());
+            Assert.True(WaitFor(() => Shown() is ConnectionView));
+
+            // As the device-info export asks whether to share the position, through the platform's dialog service
+            IoC.Instance.Register<IDialogService, ObvaVex.Commissioning.Mobile.Droid.DroidDialogService>(true);
+            var answer = System.Threading.Tasks.Task.Run(() => IoC.Instance.Resolve<IDialogService>().ShowMessage(
+                new DialogMessageSettings("Share the position?", null, DialogMessageType.YESNO, DialogButton.OK)));
+            Assert.True(WaitFor(() => app.MainPage.Navigation.ModalStack.Count == 1));
+            var popup = FormsHost.OnMainThread(() => app.MainPage.Navigation.ModalStack.Last());
+            var yes = FormsHost.OnMainThread(() => All(popup).OfType<Button>().FirstOrDefault(button => button.IsVisible && button.Text == ObvaVex.Commissioning.Mobile.Resources.ApplicaStrings.Yes));
+            Assert.NotNull(yes);
+
+            FormsHost.OnMainThread(() => ((IButtonController)yes).SendClicked());
+            Assert.Equal(DialogResult.Y, answer.Result);
+        }
     }
 }

@@ -81,6 +81,9 @@ namespace ObvaVex.Commissioning.Mobile.UI.Services
 
         public Task<DialogResult> ShowMessage(DialogMessageSettings settings)
         {
+            // A yes/no question is answered with Yes or No, whatever its buttons
+            if (settings.Type == DialogMessageType.YESNO)
+                settings.Buttons = DialogButton.YesNo;
             var viewModel = new ShowMessageViewModel(settings, new ManualResetEvent(false));
             // The same button sets as ShowMessageViewModel's texts: Yes/No, OK/Cancel, or OK alone
             bool yesNo = settings.Buttons == DialogButton.YesNo || settings.Buttons == DialogButton.YesNoNeutral || settings.Buttons == DialogButton.YesNoCancel;
