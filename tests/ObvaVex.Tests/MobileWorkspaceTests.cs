@@ -114,9 +114,12 @@ namespace ObvaVex.Tests
 
             alarms.CmdActivePage.Execute(null);
             Assert.True(WaitFor(() => alarms.ActiveAlarmItemList?.Count > 0), "no active alarm");
-            Assert.Equal("HighTemp_Status", Assert.Single(alarms.ActiveAlarmItemList).AlarmName);
+            var active = Assert.Single(alarms.ActiveAlarmItemList);
+            Assert.Equal("HighTemp_Status", active.AlarmName);
             alarms.CmdHistoryPage.Execute(null);
             Assert.True(WaitFor(() => alarms.HistoryAlarmItemList?.Count > 0), "no alarm history");
+            // The history names its alarms as the active list does, through their code
+            Assert.Contains(alarms.HistoryAlarmItemList, alarm => alarm.AlarmCode == active.AlarmCode && alarm.AlarmName == active.AlarmName && alarm.Description == active.Description);
 
             alarms.SendReportCommand.Execute(null);
             var report = Assert.Single(Directory.GetFiles(workspace.PersonalPaths.ReportsFolder, "*_history_alarms_log_*.csv"));

@@ -551,11 +551,14 @@ namespace ObvaVex.Commissioning.Mobile.Services
             lock (SLock)
             {
                 AlarmDataLog log = RetrieveLegacyAlarmsHistory(new LoadingOperation(null, null, 1000, -1));
+                List<ParamNameCode> alarms = GetAlarmsParameterAssociationList();
                 foreach (AlarmDataLog.AlarmData alarm in (log?.Datas ?? new AlarmDataLog.AlarmData[0]).OrderBy(a => a.TimeStamp).ThenBy(a => a.EventType))
                 {
                     string code = alarm.ID.ToString();
-                    string text = LegacyAlarmsName != null && LegacyAlarmsName.TryGetValue(code, out string key) ? ActiveLanguage.GetValue(key) : string.Empty;
-                    FindIfExistingOnListAndUpdateIt(result, alarm.EventType == 0U ? AlarmStatus.Active : AlarmStatus.NotAcknowledged, alarm.TimeStamp.ToLocalTime(), code, code, text);
+                    // Named through the alarm whose code it is, as the active alarms are
+                    Parameter owner = alarms.FirstOrDefault(a => a.ParamCode?.Value == code)?.ParamName;
+                    string text = owner?.Description ?? (LegacyAlarmsName != null && LegacyAlarmsName.TryGetValue(code, out string key) ? ActiveLanguage.GetValue(key) : string.Empty);
+                    FindIfExistingOnListAndUpdateIt(result, alarm.EventType == 0U ? AlarmStatus.Active : AlarmStatus.NotAcknowledged, alarm.TimeStamp.ToLocalTime(), code, owner?.Name ?? code, text);
                 }
             }
             return result;
