@@ -34,7 +34,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
     {
       get
       {
-        iniMeaningfulName = iniMeaningfulName ?? SelectedDataFilter.FilterName;
+        iniMeaningfulName = iniMeaningfulName ?? SelectedDataFilter?.FilterName;
         return iniMeaningfulName;
       }
       set

@@ -145,12 +145,13 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
         }
 
         /// <summary>
-        /// The logs of the selected preset: those of its logs and variables.
+        /// The logs of the selected preset: those of its logs and variables; all of them when the product has no preset,
+        /// as the export on connection takes all without its preset.
         /// </summary>
         private List<LogItem> SelectedLogs()
         {
             if (SelectedFilter == null)
-                return new List<LogItem>();
+                return logs;
 
             return logs.Where(log => SelectedFilter.DataAssociation.Any(assoc => assoc.LogName == log.LogName && assoc.Vars.ContainsValue(log.VarName))).ToList();
         }
@@ -195,17 +196,17 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
 
             var (name, type, period) = answer.Value;
             var samples = selected.Where(log => log.Date.Date >= period.start.Date && log.Date.Date <= period.end.Date);
-            if (SelectedFilter.VisualizationType == VisualizationType.EVENT)
-                MobileWorkspace.SendEventLogs(name, samples, type, SelectedFilter.VisualizationType);
+            if (SelectedFilter?.VisualizationType == VisualizationType.EVENT)
+                MobileWorkspace.SendEventLogs(name, samples, type, VisualizationType.EVENT);
             else
-                MobileWorkspace.SendPeriodicLogs(name, samples, type, SelectedFilter.VisualizationType);
+                MobileWorkspace.SendPeriodicLogs(name, samples, type, SelectedFilter?.VisualizationType ?? VisualizationType.GRAPH);
         }
 
+        /// <summary>
+        /// Opens the preset editor, which tells when there is no preset to edit
+        /// </summary>
         private void ExecuteEdit()
         {
-            if (SelectedFilter == null)
-                return;
-
             var editor = IoC.Instance.Resolve<EditLogFilterViewModel>();
             editor.LoadedFilters = Filters;
             editor.SelectedDataFilter = SelectedFilter;
