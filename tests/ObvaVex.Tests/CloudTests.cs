@@ -151,18 +151,12 @@ namespace ObvaVex.Tests
             Assert.True(WaitFor(() => dialog.Said(ApplicaStrings.LoginSucceeded)), "the login failed");
             Assert.True(MobileWorkspace.GetJwtExpirationDate(ContentToken) > DateTime.UtcNow);
 
-            // As the remote login keeps them for the remote plants page
-            Registry.TrySetValue("Token", ContentToken);
-            Registry.TrySetValue(RegistryKeys.GetProductKey("Tenant", "tenant"), Tenant);
-            Registry.TrySetValue(RegistryKeys.GetProductKey("Tenant", "user"), User);
-            Registry.TrySetValue(RegistryKeys.GetProductKey("Tenant", "password"), Password);
-
-            // One plant with one device: the page selects both, reads the main model and the metrics, and connects
+            // The connection page's remote way, the first time: one plant with one device, the page selects both, reads
+            // the main model and the metrics with the login kept by the account page, and connects
             var workspace = Workspace();
             var loaded = new ManualResetEventSlim();
             workspace.LoadCompleted += (sender, e) => loaded.Set();
-            var remote = new RemotePlantsViewModel();
-            remote.Init(isChanging: false, isAsync: false);
+            var remote = new ChangeDeviceViewModel().RemotePlantsViewModel;
 
             Assert.True(WaitFor(() => remote.Options.Count == 2));
             Assert.Equal(new[] { "Plant-1", "Device-1" }, remote.Options.Select(o => o.Value));

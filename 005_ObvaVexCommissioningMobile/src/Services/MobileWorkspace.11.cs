@@ -631,7 +631,8 @@ namespace ObvaVex.Commissioning.Mobile.Services
         }
 
         /// <summary>
-        /// Logs in to the content cloud and stores the JWT under "ContentToken"
+        /// Logs in to the content cloud and stores the JWT under "ContentToken", with the tenant, user and password that the
+        /// account page and the remote plants read
         /// </summary>
         /// <returns>The JWT, or null on failure</returns>
         public static string WelsaliaLogin(IRegistryService registry, string tenant, string user, string password)
@@ -646,6 +647,9 @@ namespace ObvaVex.Commissioning.Mobile.Services
                 if (!string.IsNullOrWhiteSpace(jwt))
                 {
                     registry?.TrySetValue("ContentToken", jwt);
+                    registry?.TrySetValue("ContentTenant", tenant);
+                    registry?.TrySetValue("ContentUser", user);
+                    registry?.TrySetValue("ContentPassword", password);
                 }
                 return jwt;
             }

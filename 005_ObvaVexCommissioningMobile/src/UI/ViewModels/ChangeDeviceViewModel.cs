@@ -16,7 +16,8 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
         /// </summary>
         public ChangeDeviceViewModel()
         {
-            RemotePlantsViewModel.Init(isChanging: true, isAsync: true);
+            // Changing the remote device once one is chosen; the first connection lists the plants and devices
+            RemotePlantsViewModel.Init(isChanging: !string.IsNullOrWhiteSpace(RemotePlantsViewModel.PlantName), isAsync: true);
         }
 
         /// <summary>

@@ -125,19 +125,19 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
         private bool executingConnect;
         private bool executingOption;
 
-        /* Get login infos from registry */
+        /* Get login infos from registry, as the content manager's login keeps them */
         private void GetLoginInfo()
         {
-            RegistryService.TryGetValue<string>("Token", out string tempToken);
+            RegistryService.TryGetValue<string>("ContentToken", out string tempToken);
             token = tempToken;
 
-            RegistryService.TryGetValue<string>(RegistryKeys.GetProductKey("Tenant", TENANT_KEY), out string tempTenant);
+            RegistryService.TryGetValue<string>("ContentTenant", out string tempTenant);
             tenant = tempTenant;
 
-            RegistryService.TryGetValue<string>(RegistryKeys.GetProductKey("Tenant", USER_KEY), out string tempUsername);
+            RegistryService.TryGetValue<string>("ContentUser", out string tempUsername);
             username = tempUsername;
 
-            RegistryService.TryGetValue<string>(RegistryKeys.GetProductKey("Tenant", PASSWORD_KEY), out string tempPassword);
+            RegistryService.TryGetValue<string>("ContentPassword", out string tempPassword);
             password = tempPassword;
         }
 
