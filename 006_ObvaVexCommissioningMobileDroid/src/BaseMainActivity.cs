@@ -197,6 +197,21 @@ namespace ObvaVex.Commissioning.Mobile.Droid
 #pragma warning restore 612, 618
         }
 
+        protected override void OnResume()
+        {
+            base.OnResume();
+            // Tags are handled while the app is in front
+            if (nfcManager != null)
+                nfcManager.IsPaused = false;
+        }
+
+        protected override void OnPause()
+        {
+            if (nfcManager != null)
+                nfcManager.IsPaused = true;
+            base.OnPause();
+        }
+
         protected override void OnNewIntent(Android.Content.Intent intent)
         {
             string rootPage;

@@ -164,6 +164,22 @@ namespace Android.App
             OnCreate(savedInstanceState);
         }
 
+        /// <summary>
+        /// The activity comes to the front (after its creation, or when the one above it finishes)
+        /// </summary>
+        public void PerformResume()
+        {
+            OnResume();
+        }
+
+        /// <summary>
+        /// The activity leaves the front (another one starts above it, or it finishes)
+        /// </summary>
+        public void PerformPause()
+        {
+            OnPause();
+        }
+
         public void PerformNewIntent(Intent intent)
         {
             OnNewIntent(intent);
@@ -184,6 +200,14 @@ namespace Android.App
         }
 
         protected virtual void OnNewIntent(Intent intent)
+        {
+        }
+
+        protected virtual void OnResume()
+        {
+        }
+
+        protected virtual void OnPause()
         {
         }
 

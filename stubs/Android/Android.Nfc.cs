@@ -119,6 +119,16 @@ namespace Android.Nfc
         public byte[] Image { get; }
 
         /// <summary>
+        /// Whether the tag has left the phone's field: its connections are lost
+        /// </summary>
+        public bool IsAway { get; private set; }
+
+        /// <summary>
+        /// Takes the tag out of the phone's field
+        /// </summary>
+        public void TakeAway() => IsAway = true;
+
+        /// <summary>
         /// An NTAG I2C tag; version is its GET_VERSION answer (8 bytes), by default NTAG I2C 1k for an image of up
         /// to 1 KiB and NTAG I2C plus 2k for a larger one. On a plus, AUTH0 (page 0xE3 byte 3) is 0xFF from the
         /// factory: an all-zero image is password-protected from page 0 on.
@@ -303,7 +313,9 @@ namespace Android.Nfc.Tech
 
         public Tag Tag { get; }
 
-        public bool IsConnected { get; private set; }
+        private bool connected;
+
+        public bool IsConnected => connected && !Tag.IsAway;
 
         public int Timeout { get; set; }
 
@@ -311,16 +323,18 @@ namespace Android.Nfc.Tech
 
         public void Connect()
         {
+            if (Tag.IsAway)
+                throw new IOException("Tag was lost");
             Tag.Activate();
-            IsConnected = true;
+            connected = true;
         }
 
-        public void Close() => IsConnected = false;
+        public void Close() => connected = false;
 
         public byte[] Transceive(byte[] data)
         {
             if (!IsConnected)
-                throw new IOException("Not connected");
+                throw new IOException(Tag.IsAway ? "Tag was lost" : "Not connected");
             return Answer(data);
         }
 

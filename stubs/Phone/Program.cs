@@ -3,7 +3,7 @@
  *   Phone [--content-manager <url>] [--controller <host:port> [password]]
  * then one typed touch a line on standard input:
  *   tap <text> | type <label or placeholder> = <text> | toggle <label> | back | wait <seconds>
- *   nfc <tag image file> | ble <device name> <host:port> [password]   (a Bluetooth device linked to a controller's RTU port)
+ *   nfc <tag image file> (at the phone until the next touch) | ble <device name> <host:port> [password]   (a Bluetooth device linked to a controller's RTU port)
  *   webmi <request> [name=value ...]   (the request the web page on show would send to the in-app web server)
  * The page is printed at the start and after each touch; the program ends at the end of its input.
  * The app's personal, documents and application-data folders lie in its data folder (AndroidHost.DataDirectory).
@@ -40,6 +40,8 @@ namespace Phone
         private static readonly HttpClient web = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
         private static readonly ConditionalWeakTable<CustomWebView, string> loaded = new ConditionalWeakTable<CustomWebView, string>();
         private static Activity current;
+        private static Tag tagInField;
+        private static string tagFile;
 
         public static void Main(string[] args)
         {
@@ -70,6 +72,7 @@ namespace Phone
                 if (line.Length == 0)
                     continue;
                 Console.WriteLine("> " + line);
+                TakeTagAway();
                 if (!Touch(line))
                     Console.WriteLine("(nothing to touch)");
                 Settle();
@@ -78,6 +81,20 @@ namespace Phone
                 if (PopupMenu.Shown != null)
                     Console.WriteLine("popup menu: " + string.Join(" | ", Enumerable.Range(0, PopupMenu.Shown.Menu.Size()).Select(index => PopupMenu.Shown.Menu.GetItem(index).TitleFormatted)));
             }
+            TakeTagAway();
+        }
+
+        /// <summary>
+        /// The tag brought by the last nfc touch stays at the phone until the next touch: then it leaves, and its image,
+        /// with what the app wrote, goes back to its file
+        /// </summary>
+        private static void TakeTagAway()
+        {
+            if (tagInField == null)
+                return;
+            tagInField.TakeAway();
+            File.WriteAllBytes(tagFile, tagInField.Image);
+            tagInField = null;
         }
 
         /// <summary>
@@ -126,8 +143,11 @@ namespace Phone
         {
             var activity = (Activity)Activator.CreateInstance(activityType);
             activity.Intent = intent;
+            current?.PerformPause();
             current = activity;
             activity.PerformCreate(null);
+            if (current == activity)
+                activity.PerformResume();
         }
 
         /// <summary>
@@ -162,10 +182,9 @@ namespace Phone
                     Thread.Sleep(TimeSpan.FromSeconds(double.Parse(rest)));
                     return true;
                 case "nfc":
-                    Tag tag = Tag.FromImage(File.ReadAllBytes(rest));
-                    NfcAdapter.BringTag(tag);
-                    Settle();
-                    File.WriteAllBytes(rest, tag.Image);
+                    tagInField = Tag.FromImage(File.ReadAllBytes(rest));
+                    tagFile = rest;
+                    NfcAdapter.BringTag(tagInField);
                     return true;
                 case "ble":
                     string[] parts = rest.Split(' ');

@@ -52,6 +52,30 @@ namespace ObvaVex.Tests
         }
 
         [Fact]
+        public void NfcWayReadsTheSampleTagIntoTheWorkspace()
+        {
+            _ = StandIns.ContentManagerUploads;
+            var activity = new MainActivity { Intent = new Intent() };
+            activity.PerformCreate(null);
+            activity.PerformResume();
+            var nfc = IoC.Instance.Resolve<ObvaVex.Commissioning.Mobile.NFC.BaseNFCManager>();
+            var workspace = (MobileWorkspace)IoC.Instance.Resolve<ObvaVex.Commissioning.ViewModels.WorkspaceDesignerViewModel>();
+
+            // The connection page's nfc way waits for the tag; the tag's header names the sample product
+            IoC.Instance.Resolve<ObvaVex.Commissioning.Mobile.UI.ViewModels.ConnectionViewModel>().Connect.Execute(ObvaVex.Commissioning.Mobile.UI.ViewModels.ConnectionType.nfc);
+            Assert.True(WaitFor(() => nfc.PendingRequest != null));
+            var tag = Android.Nfc.Tag.FromImage(File.ReadAllBytes(Path.Combine(StandIns.SampleProduct, "Sample.ntag")));
+            Assert.True(Android.Nfc.NfcAdapter.BringTag(tag));
+
+            ObvaVex.Targeting.ValueUnion? Value(string name) => workspace.Workspace?.Parameters.FirstOrDefault(p => p.Name == name)?.ValueUnion;
+            for (int i = 0; i < 300 && Value("FanSpeed")?.INT != 50; i++)
+                System.Threading.Thread.Sleep(100);
+            Assert.Equal((short)50, Value("FanSpeed")?.INT);
+            Assert.Equal(21.5f, Value("Setpoint")?.REAL);
+            workspace.Close(false).Wait();
+        }
+
+        [Fact]
         public void FirmwareUpdateServiceRunsTheBootloaderToItsEnd()
         {
             int tcpPort = StandIns.FreePort();

@@ -233,6 +233,16 @@ namespace ObvaVex.Commissioning.Mobile.Services
                     return;
                 }
 
+                // Its profile set and its load told, as the other ways do
+                if (!string.IsNullOrEmpty(SetProfile()))
+                {
+                    result = false;
+                    DialogService.ShowMessage(new DialogMessageSettings(ApplicaStrings.UnableToLoadWorkspace, DialogMessageType.Warning));
+                    Close(true).ConfigureAwait(false);
+                    return;
+                }
+                OnLoadCompleted();
+
                 result = true;
             }
             catch (Exception ex)

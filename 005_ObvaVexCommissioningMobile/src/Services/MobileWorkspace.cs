@@ -394,6 +394,8 @@ namespace ObvaVex.Commissioning.Mobile.Services
                 OemInfo = nfcHeader.OEMInfoHeader;
                 TargetOemInfo = GetFromOemInfo(OemInfo);
                 UserProfileActive = false;
+                // The product's workspace, its values read from the tag
+                LoadNFCWorkspace(nfcHeader, operation);
                 result = true;
             });
 

@@ -323,7 +323,9 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
                 NFCManager.NfcReadHeaderCompleted -= headerRead;
                 DispatcherService.ExecuteOnUiThread(popup.Disappear);
                 MobileWorkspace.ConnectionType = ConnectionType.nfc;
-                MobileWorkspace.LoadWorkspaceNFC(e.NfcHeader);
+                // The product's workspace, then its values from the tag still at the phone
+                if (MobileWorkspace.LoadWorkspaceNFC(e.NfcHeader))
+                    NFCManager.ReadRequest();
             };
             NFCManager.NfcReadHeaderCompleted += headerRead;
 
