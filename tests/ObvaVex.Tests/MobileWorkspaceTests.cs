@@ -83,6 +83,8 @@ namespace ObvaVex.Tests
             var list = IoC.Instance.Resolve<ConfigurationsListViewModel>();
             list.Initialize();
             Assert.Equal(new[] { "Comfort", "Mine" }, list.Configurations.Select(c => c.Name).OrderBy(n => n));
+            // A saved configuration holds the values of the stored parameters
+            Assert.Contains(list.Configurations.First(c => c.Name == "Mine").Configuration.Parameters, p => p.Name == "Setpoint" && p.Value == "21.5");
 
             list.Apply.Execute(list.Configurations.First(c => c.Name == "Comfort"));
             Assert.True(WaitFor(() => Math.Abs(Value("Setpoint") - 22.5) < 0.01), "the configuration was not written to the device");
