@@ -126,6 +126,20 @@ namespace Controller
         }
 
         /// <summary>
+        /// Empties the alarm history and the data logs (the log reset); sampling goes on from now
+        /// </summary>
+        public void Clear()
+        {
+            uint now = (uint)DateAndTime.ToSeconds(slave.Clock);
+            alarms.Clear();
+            foreach (var trend in trends)
+            {
+                trend.Start = now;
+                trend.Count = 0;
+            }
+        }
+
+        /// <summary>
         /// Takes the samples due and records the alarm changes
         /// </summary>
         private void Sample()

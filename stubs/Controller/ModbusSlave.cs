@@ -1,7 +1,8 @@
 // Stand-in for the building-automation controller (a Modbus slave), written from what the app sends and
 // reads (005 Legacy/LegacyManager.cs, Services/MobileWorkspace*.cs, Modbus/*.cs): the parameter memory
 // built from the product's .stc, FC 1-6, 15, 16, 17 (report slave id), 20 (read file record, see
-// DeviceFiles) and 105 (date-time); the bootloader frames go to BootLoader.
+// DeviceFiles) and 105 (date-time); the bootloader frames go to BootLoader. Writing the alarm reset clears the
+// active alarms, writing the log reset empties the alarm history and the data logs.
 // FC17 reports a plain v3 device: HWCode 0x0300 (0x01E9 in boot mode), MachineType 0x0100, so that
 // GetCurrentDeviceTypeFromSlaveIdResponse finds no ACU/BCU/HEOS/CPCO/PCO, then the v3 standard section
 // (serial) and the Applica section that Workspace_Load needs for the product paths.
@@ -114,6 +115,7 @@ namespace Controller
                         case 16:
                             var reply = Write(pdu);
                             CheckTimeSet();
+                            CheckResets();
                             return reply;
                         case 17:
                             var data = (byte[])slaveId.Clone();
@@ -239,6 +241,29 @@ namespace Controller
                 clockOffset = DateAndTime.Parse((ulong)GetValue(date)) - DateTime.UtcNow;
             }
             lastTrigger = trigger;
+        }
+
+        /// <summary>
+        /// The alarm reset clears the active alarms, the log reset empties the alarm history and the data logs; each
+        /// falls back to 0 once done
+        /// </summary>
+        private void CheckResets()
+        {
+            var alarmReset = Find(ParameterAttributes.AlarmMasterReset);
+            if (GetValue(alarmReset) != 0)
+            {
+                foreach (var alarm in Info.AlarmsActive.Where(alarm => bindings.ContainsKey(alarm.Name)))
+                {
+                    SetValue(bindings[alarm.Name], 0);
+                }
+                SetValue(alarmReset, 0);
+            }
+            var logReset = Find(ParameterAttributes.LogAlarmReset);
+            if (GetValue(logReset) != 0)
+            {
+                Files.Clear();
+                SetValue(logReset, 0);
+            }
         }
 
         private byte[] Read(byte[] pdu)

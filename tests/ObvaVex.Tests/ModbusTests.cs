@@ -168,7 +168,9 @@ namespace ObvaVex.Tests
             master.WriteMultipleCoils(1, 1, new[] { true, false, true });
             Assert.Equal(new ushort[] { 75 }, master.ReadHoldingRegisters(1, 1, 1));
             Assert.Equal(new ushort[] { 0x4345, 0x5400, 0 }, master.ReadHoldingRegisters(1, 40, 3));
-            Assert.Equal(new[] { false, true, false, true }, master.ReadCoils(1, 0, 4));
+            // The alarm and log resets fall back once done: the active alarm is cleared
+            Assert.Equal(new[] { false, false, false, false }, master.ReadCoils(1, 0, 4));
+            Assert.Equal(new[] { false }, master.ReadInputs(1, 0, 1));
 
             // An address beyond the table is refused by the slave
             var error = Assert.Throws<SlaveException>(() => master.ReadHoldingRegisters(1, 200, 1));
@@ -262,12 +264,12 @@ namespace ObvaVex.Tests
             Assert.False(hours.Write(new ValueUnion(1L)));
 
             var zone = Watch(legacy, info, "Clock_Zone");
-            Assert.Equal(16, zone.Capacity);
+            Assert.Equal(32, zone.Capacity);
             Assert.True(zone.Read(out value));
             Assert.Equal("UTC", value.Value.STRING);
-            Assert.True(zone.Write(new ValueUnion("Europe/Rome")));
+            Assert.True(zone.Write(new ValueUnion("CET-1CEST,M3.5.0,M10.5.0/3")));
             Assert.True(zone.Read(out value));
-            Assert.Equal("Europe/Rome", value.Value.STRING);
+            Assert.Equal("CET-1CEST,M3.5.0,M10.5.0/3", value.Value.STRING);
 
             var unitOn = Watch(legacy, info, "UnitOn");
             Assert.True(unitOn.Read(out value));
@@ -286,7 +288,7 @@ namespace ObvaVex.Tests
         public void MonitoringReadsEveryWatchInBlocksWithinTheLimits()
         {
             var legacy = ConnectLegacy();
-            legacy.Load(new ModbusCommandsInfo { ReadHoldingRegisters = 8, ReadCoils = 2 }, 1, false);
+            legacy.Load(new ModbusCommandsInfo { ReadHoldingRegisters = 16, ReadCoils = 2 }, 1, false);
             var info = CommissioningInfo.Load(Directory.GetFiles(Path.Combine(StandIns.SampleProduct, "package", "mem_layout"), "*.stc").First());
             var layout = info.GetLayout(CommissioningLayoutType.Modbus).First();
             var watches = layout.Parameters.Select(item => new ModbusWatch(legacy.ModbusManager, info.GetParameter(item.Name), item, ModbusParameterPriority.Normal) { IsMonitored = true }).ToList();
@@ -303,7 +305,7 @@ namespace ObvaVex.Tests
             Assert.Equal(32.5f, watches.Single(watch => watch.Offset == 0 && watch.Kind == 3).Values[0].Value.Value.REAL);
             lock (reads)
             {
-                Assert.All(reads.Where(pdu => pdu[0] == 3), pdu => Assert.InRange((pdu[3] << 8) | pdu[4], 1, 8));
+                Assert.All(reads.Where(pdu => pdu[0] == 3), pdu => Assert.InRange((pdu[3] << 8) | pdu[4], 1, 16));
                 Assert.All(reads.Where(pdu => pdu[0] == 1), pdu => Assert.InRange((pdu[3] << 8) | pdu[4], 1, 2));
                 Assert.Equal(3, reads.Count(pdu => pdu[0] == 3));
             }
