@@ -9,6 +9,7 @@
  * The app's personal, documents and application-data folders lie in its data folder (AndroidHost.DataDirectory).
  */
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -79,10 +80,16 @@ namespace Phone
                 LoadWebViews();
                 Console.WriteLine(FormsHost.OnMainThread(Screen.Print));
                 if (PopupMenu.Shown != null)
-                    Console.WriteLine("popup menu: " + string.Join(" | ", Enumerable.Range(0, PopupMenu.Shown.Menu.Size()).Select(index => PopupMenu.Shown.Menu.GetItem(index).TitleFormatted)));
+                    Console.WriteLine("popup menu: " + string.Join(" | ", MenuItems(PopupMenu.Shown).Select(item => item.TitleFormatted)));
             }
             TakeTagAway();
         }
+
+        /// <summary>
+        /// The items of a popup menu (none without a menu)
+        /// </summary>
+        private static IEnumerable<IMenuItem> MenuItems(PopupMenu menu) =>
+            Enumerable.Range(0, menu?.Menu.Size() ?? 0).Select(index => menu.Menu.GetItem(index));
 
         /// <summary>
         /// The tag brought by the last nfc touch stays at the phone until the next touch: then it leaves, and its image,
@@ -163,7 +170,7 @@ namespace Phone
             {
                 case "tap":
                     PopupMenu menu = PopupMenu.Shown;
-                    IMenuItem item = Enumerable.Range(0, menu?.Menu.Size() ?? 0).Select(index => menu.Menu.GetItem(index)).FirstOrDefault(i => i.TitleFormatted.ToString() == rest);
+                    IMenuItem item = MenuItems(menu).FirstOrDefault(i => i.TitleFormatted.ToString() == rest);
                     if (item != null)
                         FormsHost.OnMainThread(() => menu.PerformItemClick(item));
                     return item != null || FormsHost.OnMainThread(() => Screen.Tap(rest));

@@ -37,7 +37,7 @@ namespace Phone
         public static string WebAddress()
         {
             Page page = Current();
-            return page == null ? null : All(page).Where(Shown).OfType<View>().Select(view => view.GetType().GetProperty("Uri")?.GetValue(view) as string).FirstOrDefault(uri => uri != null);
+            return page == null ? null : All(page).Where(Shown).OfType<CustomWebView>().Select(view => view.Uri).FirstOrDefault(uri => uri != null);
         }
 
         /// <summary>
@@ -118,8 +118,8 @@ namespace Phone
                         foreach (Row row in Rows(list))
                             text.AppendLine($"- {row.Text}" + string.Concat(row.Buttons.Select(b => $" <{b.Text}>")));
                         break;
-                    case View view when view.GetType().GetProperty("Uri")?.GetValue(view) is string uri:
-                        text.AppendLine($"web: {uri}");
+                    case CustomWebView view when view.Uri != null:
+                        text.AppendLine($"web: {view.Uri}");
                         break;
                 }
             }
@@ -155,10 +155,15 @@ namespace Phone
             return Enumerable.Empty<Row>();
         }
 
-        private static string ViewText(View view) =>
-            string.Join(" ", All(view).Where(Shown).OfType<Label>().Select(label => LabelText(label)?.Trim()).Where(t => !string.IsNullOrEmpty(t)));
+        /// <summary>
+        /// The texts of the labels shown in a view, trimmed, the empty ones left out
+        /// </summary>
+        private static IEnumerable<string> LabelTexts(View view) =>
+            All(view).Where(Shown).OfType<Label>().Select(label => LabelText(label)?.Trim()).Where(t => !string.IsNullOrEmpty(t));
 
-        private static string Title(View view) => All(view).Where(Shown).OfType<Label>().Select(label => LabelText(label)?.Trim()).FirstOrDefault(t => !string.IsNullOrEmpty(t));
+        private static string ViewText(View view) => string.Join(" ", LabelTexts(view));
+
+        private static string Title(View view) => LabelTexts(view).FirstOrDefault();
 
         /// <summary>
         /// A finger on a row: a tap gesture of the row's view takes it, else the list's own row tap (or selection)
