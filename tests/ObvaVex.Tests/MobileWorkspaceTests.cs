@@ -14,6 +14,7 @@ using ObvaVex.Commissioning.Mobile.Modbus;
 using ObvaVex.Communication;
 using ObvaVex.Modbus.Device;
 using ObvaVex.Components.Services;
+using ObvaVex.Commissioning.Resources;
 using Xunit;
 
 namespace ObvaVex.Tests
@@ -88,6 +89,22 @@ namespace ObvaVex.Tests
 
             list.Apply.Execute(list.Configurations.First(c => c.Name == "Comfort"));
             Assert.True(WaitFor(() => Math.Abs(Value("Setpoint") - 22.5) < 0.01), "the configuration was not written to the device");
+        }
+
+        [Fact]
+        public void DisconnectAfterSavingAsksOnceAndEnds()
+        {
+            IoC.Instance.Register<IDialogService, CloudTests.Dialog>(true);
+            var dialog = (CloudTests.Dialog)IoC.Instance.Resolve<IDialogService>();
+            var workspace = LoadOverTcp();
+            workspace.SaveCloudConfigurationRequest("Mine");
+            Assert.True(WaitFor(() => workspace.Workspace.IsModified));
+
+            // The channel's Disconnected, raised inside the close, starts no second close
+            Assert.True(workspace.Close(false).Wait(10000), "the close did not end");
+            Thread.Sleep(500);
+            Assert.Null(workspace.Channel);
+            Assert.Single(dialog.Messages, CommissioningStrings.SaveWorkspaceText);
         }
 
         [Fact]

@@ -124,6 +124,8 @@ namespace ObvaVex.Commissioning.Mobile.Services
 
         public async Task Close(bool navigate = true)
         {
+            if (closing)
+                return;
             closing = true;
 
             LoadingOperation operation = new LoadingOperation(ApplicaStrings.PleaseWait, ApplicaStrings.Disconnecting, 0, -1);
