@@ -52,7 +52,7 @@ namespace ObvaVex.Tests
         }
 
         [Fact]
-        public void NfcWayReadsTheSampleTagIntoTheWorkspace()
+        public void NfcWayReadsTheSampleTagAndKeepsEditsForTheTag()
         {
             _ = StandIns.ContentManagerUploads;
             var activity = new MainActivity { Intent = new Intent() };
@@ -72,6 +72,16 @@ namespace ObvaVex.Tests
                 System.Threading.Thread.Sleep(100);
             Assert.Equal((short)50, Value("FanSpeed")?.INT);
             Assert.Equal(21.5f, Value("Setpoint")?.REAL);
+
+            // Edits wait for the tag: Changes lists them with the values read, and its Cancel brings those back
+            workspace.SetParameterValue(workspace.ActiveProfile.Parameters.First(p => p.Name == "Setpoint"), "23.5");
+            workspace.SetParameterValue(workspace.ActiveProfile.Parameters.First(p => p.Name == "FanSpeed"), "66");
+            Assert.True(WaitFor(() => Value("FanSpeed")?.INT == 66 && Value("Setpoint")?.REAL == 23.5f));
+            var changes = IoC.Instance.Resolve<ObvaVex.Commissioning.Mobile.UI.ViewModels.ChangesListViewModel>();
+            Assert.Equal(new[] { ("21.5", "23.5"), ("50", "66") }, changes.Changes.Select(c => (c.OldValue, c.NewValue)));
+            changes.Revert.Execute(null);
+            Assert.Equal(21.5f, Value("Setpoint")?.REAL);
+            Assert.Equal((short)50, Value("FanSpeed")?.INT);
             workspace.Close(false).Wait();
         }
 

@@ -261,7 +261,9 @@ namespace ObvaVex.Tests
             Assert.Equal(WithCrc(data), after.Skip(NFCHeader.Size).ToArray());
             Assert.Equal(before.Take(NFCHeader.Size), after.Take(NFCHeader.Size));
             Assert.Equal(before.Skip(NFCHeader.Size + 8).Take(16), after.Skip(NFCHeader.Size + 8).Take(16));
+            // The value written is the saved one from then on
             Assert.False(setpoint.IsModified);
+            Assert.Equal(23f, setpoint.SavedValue?.REAL);
         }
 
         [Fact]

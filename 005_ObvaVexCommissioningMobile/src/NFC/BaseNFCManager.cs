@@ -864,7 +864,11 @@ namespace ObvaVex.Commissioning.Mobile.NFC
                             if (WriteMemoryDataWithCrcValidation(loadingOperation) && string.IsNullOrEmpty(pendingRequest.Error))
                             {
                                 foreach (Parameter parameter in IoC.Instance.Resolve<WorkspaceDesignerViewModel>().Workspace.Parameters)
+                                {
+                                    if (parameter.IsModified)
+                                        parameter.SavedValue = parameter.ValueUnion;
                                     parameter.IsModified = false;
+                                }
 
                                 ClearWriteSections();
                                 NotifyNfcWriteCompleted();

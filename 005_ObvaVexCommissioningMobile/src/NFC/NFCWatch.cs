@@ -74,6 +74,11 @@ namespace ObvaVex.Commissioning.Mobile.NFC
         /// </summary>
         public IReadOnlyList<WatchValue> Values => values.AsReadOnly();
 
+        /// <summary>
+        /// Gets if a write only queues the value: the tag is written at the next write request.
+        /// </summary>
+        public bool QueuesWrite => true;
+
         #endregion
 
         #region Constructors
@@ -130,7 +135,10 @@ namespace ObvaVex.Commissioning.Mobile.NFC
             if (bytes == null || bytes.Length > size) return false;
 
             Array.Resize(ref bytes, size);
+            // The value queued is not one read from the tag
+            section.PropertyChanged -= Section_PropertyChanged;
             section.Memory = bytes;
+            section.PropertyChanged += Section_PropertyChanged;
             nfcManager.AddWriteSection(section);
             return true;
         }

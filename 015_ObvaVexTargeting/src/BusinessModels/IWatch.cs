@@ -35,6 +35,11 @@ namespace ObvaVex.Targeting.BusinessModels
         IReadOnlyList<WatchValue> Values { get; }
 
         /// <summary>
+        /// Gets if a write only queues the value, which reaches the device later (the NFC tag's, at the next write request).
+        /// </summary>
+        bool QueuesWrite => false;
+
+        /// <summary>
         /// Reads the value from the device.
         /// </summary>
         /// <param name="value">The value read, or null.</param>

@@ -581,6 +581,9 @@ namespace ObvaVex.Commissioning
 
             if (Watch.Write(ValueUnion.Value))
             {
+                // A queued write keeps the change until the device is written
+                if (Watch.QueuesWrite)
+                    return;
                 SavedValue = ValueUnion;
                 IsModified = false;
             }
