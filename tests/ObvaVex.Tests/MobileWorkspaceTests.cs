@@ -121,6 +121,11 @@ namespace ObvaVex.Tests
             workspace.RetrieveLogsFromDevice(new LoadingOperation(null, null, 1000, -1), true);
             logs = workspace.RetrieveStoredLogsForDeviceAsync(workspace.DeviceInfo.SerialNumber).Result;
             Assert.Equal(logs.Count, logs.Select(log => (log.VarName, log.Date)).Distinct().Count());
+            // The Unit data page shows them by the product's preset, in the units' symbols
+            var page = IoC.Instance.Resolve<LogManagementViewModel>();
+            page.Initialize();
+            Assert.True(WaitFor(() => page.Series?.Count == 2), "the preset's series are not shown");
+            Assert.All(page.Series, serie => Assert.Equal("°C", serie.Uom));
             workspace.ExportAlarmLogs(ExportType.SaveLocally, null);
             Assert.Single(Directory.GetFiles(Path.Combine(appFolder, "Log Exports"), "*Trend*.xlsx"));
         }

@@ -133,15 +133,22 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
         private void Reload()
         {
             var personal = LoadFiltersFromPath(MobileWorkspace.PersonalPaths.DataPresentationFolder).ToList();
-            Filters = LoadFiltersFromPath(MobileWorkspace.Paths.DataPresentationFolder)
+            var filters = LoadFiltersFromPath(MobileWorkspace.Paths.DataPresentationFolder)
                 .Where(filter => personal.All(p => p.FilterKey != filter.FilterKey))
                 .Concat(personal)
                 .Where(filter => !filter.IsHidden && (PresetFilter == null || PresetFilter.Contains(filter.FilterKey)))
                 .ToList();
+            var stored = MobileWorkspace.RetrieveStoredLogsForDeviceAsync(MobileWorkspace.DeviceInfo?.SerialNumber).Result ?? new List<LogItem>();
 
-            logs = MobileWorkspace.RetrieveStoredLogsForDeviceAsync(MobileWorkspace.DeviceInfo?.SerialNumber).Result ?? new List<LogItem>();
-            SelectedFilter = Filters.FirstOrDefault(filter => filter.FilterKey == SelectedFilter?.FilterKey) ?? Filters.FirstOrDefault();
-            UpdateData();
+            // On the UI thread, the logs first: the picker sets its selection back as soon as its presets change
+            DispatcherService.ExecuteOnUiThread(() =>
+            {
+                string key = SelectedFilter?.FilterKey;
+                logs = stored;
+                Filters = filters;
+                SelectedFilter = filters.FirstOrDefault(filter => filter.FilterKey == key) ?? filters.FirstOrDefault();
+                UpdateData();
+            });
         }
 
         /// <summary>
@@ -167,7 +174,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
                 {
                     Name = group.Key,
                     Label = MobileWorkspace.Workspace?.Parameters.FirstOrDefault(p => p.Name == group.Key)?.Description ?? group.Key,
-                    Uom = group.First().UoMString,
+                    Uom = group.First().UomSymbol,
                     Source = group.OrderBy(log => log.Date).Cast<BaseDataPresentationItem>().ToList()
                 })
                 .ToList();
