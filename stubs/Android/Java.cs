@@ -228,7 +228,8 @@ namespace Java.IO
 namespace Java.Util
 {
     /// <summary>
-    /// The locale of this machine's current culture
+    /// The locale of this machine's language as it was when the program started (LANG), as a phone's is the system's
+    /// whatever culture the app sets
     /// </summary>
     public class Locale : Java.Lang.Object
     {
@@ -238,7 +239,7 @@ namespace Java.Util
             Country = culture.Name.Contains('-') ? new RegionInfo(culture.Name).TwoLetterISORegionName : string.Empty;
         }
 
-        public static Locale Default => new Locale(CultureInfo.CurrentCulture);
+        public static Locale Default => new Locale(CultureInfo.InstalledUICulture);
 
         public string Language { get; }
 
