@@ -70,9 +70,15 @@ namespace Phone
             public View View;
             public Action Select;
             public string Title;
+            public bool InGroup;
 
             public IEnumerable<Button> Buttons => View == null ? Enumerable.Empty<Button>() : All(View).Where(Shown).OfType<Button>();
+
+            public IEnumerable<Element> Toggles => View == null ? Enumerable.Empty<Element>() : All(View).Where(Shown).Where(e => e is Switch || e is CheckBox);
         }
+
+        private static string ToggleText(Element toggle) => toggle is Switch s ? (s.IsToggled ? "(on)" : "(off)") : ((CheckBox)toggle).IsChecked ? "[x]" : "[ ]";
+
 
         public static string Print()
         {
@@ -116,7 +122,7 @@ namespace Phone
                         break;
                     case View list when list is ListView || list is CollectionView:
                         foreach (Row row in Rows(list))
-                            text.AppendLine($"- {row.Text}" + string.Concat(row.Buttons.Select(b => $" <{b.Text}>")));
+                            text.AppendLine($"{(row.InGroup ? "  " : "")}- {row.Text}" + string.Concat(row.Buttons.Select(b => $" <{b.Text}>")) + string.Concat(row.Toggles.Select(t => " " + ToggleText(t))));
                         break;
                     case CustomWebView view when view.Uri != null:
                         text.AppendLine($"web: {view.Uri}");
@@ -133,12 +139,22 @@ namespace Phone
             if (list is ListView listView)
             {
                 var cells = ((ITemplatedItemsView<Cell>)listView).TemplatedItems;
-                return Enumerable.Range(0, cells.Count).Select(index =>
+                Row RowOf(Cell cell, Action select, bool inGroup)
                 {
-                    Cell cell = cells[index];
                     View view = (cell as ViewCell)?.View;
                     string text = cell is TextCell textCell ? textCell.Text : view == null ? cell.BindingContext?.ToString() : ViewText(view);
-                    return new Row { Text = text?.Trim(), Title = view == null ? text?.Trim() : Title(view), View = view, Select = () => listView.NotifyRowTapped(index, cell) };
+                    return new Row { Text = text?.Trim(), Title = view == null ? text?.Trim() : Title(view), View = view, Select = select, InGroup = inGroup };
+                }
+                // a grouped list: each group's header, then its items
+                return Enumerable.Range(0, cells.Count).SelectMany(index =>
+                {
+                    var rows = new List<Row> { RowOf(cells[index], () => listView.NotifyRowTapped(index, cells[index]), false) };
+                    if (listView.IsGroupingEnabled)
+                    {
+                        var group = cells.GetGroup(index);
+                        rows.AddRange(Enumerable.Range(0, group.Count).Select(item => RowOf(group[item], () => listView.NotifyRowTapped(index, item, group[item]), true)));
+                    }
+                    return rows;
                 }).ToList();
             }
             if (list is CollectionView collection)
@@ -256,7 +272,8 @@ namespace Phone
         }
 
         /// <summary>
-        /// Toggles the switch that follows the label showing the text, or the check box beside it
+        /// Toggles the switch that follows the label showing the text, or the check box beside it, else the one of the list row
+        /// that a label of shows the text
         /// </summary>
         public static bool Toggle(string label)
         {
@@ -264,17 +281,14 @@ namespace Phone
             if (page == null)
                 return false;
             List<Element> shown = All(page).Where(Shown).ToList();
-            CheckBox box = shown.OfType<Label>().Where(l => Same(LabelText(l), label)).Select(l => (l.Parent as Layout<View>)?.Children.OfType<CheckBox>().FirstOrDefault()).FirstOrDefault(b => b != null);
-            if (box != null)
-            {
+            Element toggle = shown.OfType<Label>().Where(l => Same(LabelText(l), label)).Select(l => (l.Parent as Layout<View>)?.Children.OfType<CheckBox>().FirstOrDefault()).FirstOrDefault(b => b != null)
+                ?? (Element)shown.SkipWhile(e => !(e is Label l && Same(LabelText(l), label))).OfType<Switch>().FirstOrDefault()
+                ?? Rows(page).Where(row => row.View != null && LabelTexts(row.View).Contains(label)).SelectMany(row => row.Toggles).FirstOrDefault();
+            if (toggle is Switch s)
+                s.IsToggled = !s.IsToggled;
+            else if (toggle is CheckBox box)
                 box.IsChecked = !box.IsChecked;
-                return true;
-            }
-            Switch toggle = shown.SkipWhile(e => !(e is Label l && Same(LabelText(l), label))).OfType<Switch>().FirstOrDefault();
-            if (toggle == null)
-                return false;
-            toggle.IsToggled = !toggle.IsToggled;
-            return true;
+            return toggle != null;
         }
     }
 }
