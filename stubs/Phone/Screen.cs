@@ -79,7 +79,6 @@ namespace Phone
 
         private static string ToggleText(Element toggle) => toggle is Switch s ? (s.IsToggled ? "(on)" : "(off)") : ((CheckBox)toggle).IsChecked ? "[x]" : "[ ]";
 
-
         public static string Print()
         {
             Page page = Current();
@@ -106,10 +105,10 @@ namespace Phone
                         text.AppendLine($"<{button.Text}>");
                         break;
                     case Switch toggle:
-                        text.AppendLine($"({(toggle.IsToggled ? "on" : "off")})");
+                        text.AppendLine(ToggleText(toggle));
                         break;
                     case CheckBox box:
-                        text.Append(box.IsChecked ? "[x] " : "[ ] ");
+                        text.Append(ToggleText(box) + " ");
                         break;
                     case RadioButton radio:
                         text.AppendLine($"({(radio.IsChecked ? "o" : " ")}) {radio.Content}");
