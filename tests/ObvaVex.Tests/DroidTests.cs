@@ -68,6 +68,7 @@ namespace ObvaVex.Tests
             Assert.True(Android.Nfc.NfcAdapter.BringTag(tag));
 
             ObvaVex.Targeting.ValueUnion? Value(string name) => workspace.Workspace?.Parameters.FirstOrDefault(p => p.Name == name)?.ValueUnion;
+            ObvaVex.Targeting.ValueUnion? Queued(string name) => workspace.Workspace.GetParameter(name).ReadWatchValue(out var value) ? value : null;
             for (int i = 0; i < 300 && Value("FanSpeed")?.INT != 50; i++)
                 System.Threading.Thread.Sleep(100);
             Assert.Equal((short)50, Value("FanSpeed")?.INT);
@@ -75,13 +76,21 @@ namespace ObvaVex.Tests
 
             // Edits wait for the tag: Changes lists them with the values read, and its Cancel brings those back
             workspace.SetParameterValue(workspace.ActiveProfile.Parameters.First(p => p.Name == "Setpoint"), "23.5");
+            Assert.True(WaitFor(() => Queued("Setpoint")?.REAL == 23.5f));
             workspace.SetParameterValue(workspace.ActiveProfile.Parameters.First(p => p.Name == "FanSpeed"), "66");
-            Assert.True(WaitFor(() => Value("FanSpeed")?.INT == 66 && Value("Setpoint")?.REAL == 23.5f));
+            Assert.True(WaitFor(() => Queued("FanSpeed")?.INT == 66));
             var changes = IoC.Instance.Resolve<ObvaVex.Commissioning.Mobile.UI.ViewModels.ChangesListViewModel>();
             Assert.Equal(new[] { ("21.5", "23.5"), ("50", "66") }, changes.Changes.Select(c => (c.OldValue, c.NewValue)));
             changes.Revert.Execute(null);
             Assert.Equal(21.5f, Value("Setpoint")?.REAL);
             Assert.Equal((short)50, Value("FanSpeed")?.INT);
+
+            // One edit after the Cancel: Update writes only that one to the tag still in the field, which keeps the fan speed read
+            workspace.SetParameterValue(workspace.ActiveProfile.Parameters.First(p => p.Name == "Setpoint"), "22");
+            Assert.True(WaitFor(() => Queued("Setpoint")?.REAL == 22f));
+            IoC.Instance.Resolve<ObvaVex.Commissioning.Mobile.UI.ViewModels.ChangesListViewModel>().WriteNfc.Execute(null);
+            Assert.True(WaitFor(() => BitConverter.ToSingle(tag.Image, 0xDC) == 22f));
+            Assert.Equal(50, BitConverter.ToInt16(tag.Image, 0xDA));
             workspace.Close(false).Wait();
         }
 

@@ -178,6 +178,9 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
             foreach (Parameter param in MobileWorkspace.ActiveProfile.Parameters.Select(param => param.Parameter).Where(param => param != null && param.IsModified))
             {
                 param.ValueUnion = param.SavedValue;
+                // una escritura en cola (NFC) vuelve a tener el valor leído
+                if (param.Watch != null && param.Watch.QueuesWrite)
+                    param.UpdateWatchValue();
                 param.IsModified = false;
             }
 

@@ -70,7 +70,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
             if (item?.Configuration == null)
                 return;
 
-            var operation = new LoadingOperation(ApplicaStrings.PleaseWait, ApplicaStrings.ApplyingConfiguration);
+            var operation = new LoadingOperation(ApplicaStrings.PleaseWait, string.Format(ApplicaStrings.ApplyingConfiguration, item.Configuration.Name));
             bool applied = false;
             LoadingService.ExecuteOperation(operation, () => applied = MobileWorkspace.RetrieveWorkspace(operation, item.Configuration).Result.Item1);
 

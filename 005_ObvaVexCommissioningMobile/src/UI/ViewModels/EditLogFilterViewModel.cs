@@ -219,7 +219,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
       {
         if (IoC.Instance.Resolve<IDialogService>().ShowMessage
           (new DialogMessageSettings(ApplicaStrings.LogFeatureRestoreCurrentFilter,
-          ApplicaStrings.AreYouSure)) != DialogResult.Yes)
+          ApplicaStrings.AreYouSure, DialogMessageType.Question, DialogButton.YesNo)) != DialogResult.Yes)
           return;
 
         MobileWorkspace.ResetLogPresets(new[] { SelectedDataFilter.FilterKey });
