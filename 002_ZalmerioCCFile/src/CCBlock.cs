@@ -380,7 +380,7 @@ namespace Zalmerio.CCFile
             else
                 result = text.ToString();
             // Possibly add suffix ...
-            if (Length >= maxcount)
+            if (Length > maxcount)
                 result += "...";
             return result;
         }
