@@ -17,6 +17,9 @@ namespace Zalmerio.CCFile
         private const string Iv = "QWExcfTyUxxLOafO";
         private readonly List<CCBlock> blocks = new List<CCBlock>();
         private byte[] cachedFile = null;
+        private EncryptionMode cachedEncryption;
+        private string cachedPassword;
+        private VerifyMode cachedVerify;
 
         public CCFileManager()
         {
@@ -503,9 +506,13 @@ namespace Zalmerio.CCFile
                     return "Password max length is 16 characters";
                 }
             }
-            if (cachedFile == null || cachedFile.Length == 0 || Modified)
+            if (cachedFile == null || cachedFile.Length == 0 || Modified
+                || Encryption != cachedEncryption || Password != cachedPassword || Verify != cachedVerify)
             {
                 cachedFile = Finalize();
+                cachedEncryption = Encryption;
+                cachedPassword = Password;
+                cachedVerify = Verify;
                 Modified = false;
             }
             file = cachedFile;
@@ -926,7 +933,7 @@ namespace Zalmerio.CCFile
             uint blkCnt = 0;
             do
             {
-                if (offset >= buffer.Length - 8)
+                if (offset > buffer.Length - 12)
                 {
                     throw new CCFileException("Out of buffer bounds");
                 }
