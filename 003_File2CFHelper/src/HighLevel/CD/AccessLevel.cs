@@ -83,7 +83,8 @@ namespace File2CFHelper.HighLevel.CD
             MemoryStream memStream = new MemoryStream();
             CryptoStream crStream = new CryptoStream(memStream, des.CreateEncryptor(this.Key, this.IV), CryptoStreamMode.Write);
 
-            crStream.Write(System.Text.Encoding.ASCII.GetBytes(text), 0, text.Length);
+            byte[] arrBytesText = System.Text.Encoding.UTF8.GetBytes(text);
+            crStream.Write(arrBytesText, 0, arrBytesText.Length);
             crStream.FlushFinalBlock();
             crStream.Close();
 
@@ -101,9 +102,14 @@ namespace File2CFHelper.HighLevel.CD
             var transformadora = des.CreateDecryptor(Key, IV);
             CryptoStream crStream = new CryptoStream(new MemoryStream(arrBytesIn),transformadora, CryptoStreamMode.Read);
             byte[] arrBytesOut = new byte[arrBytesIn.Length];
-            crStream.Read(arrBytesOut,0,arrBytesIn.Length);
+            int total = 0;
+            int read;
+            while (total < arrBytesOut.Length && (read = crStream.Read(arrBytesOut, total, arrBytesOut.Length - total)) > 0)
+            {
+                total += read;
+            }
             crStream.Close();
-            return Encoding.ASCII.GetString(arrBytesOut).TrimEnd('\0');
+            return Encoding.UTF8.GetString(arrBytesOut, 0, total).TrimEnd('\0');
         }
     }
 }
