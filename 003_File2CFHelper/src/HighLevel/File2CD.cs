@@ -267,6 +267,7 @@ namespace File2CFHelper.HighLevel
 			{
 				file2cd.CATEGORIES[pos] = new File2CFHelper.LowLevel.File2CD.Category();
 				file2cd.CATEGORIES[pos].NAME=category.Name;
+				file2cd.CATEGORIES[pos].HIDE=category.Hide;
 				file2cd.CATEGORIES[pos].VARIABLES = new File2CFHelper.LowLevel.File2CD.Variable[category.Variables.Count];
 				int cv_pos = 0;
 				foreach(string varName in category.Variables.Values)
