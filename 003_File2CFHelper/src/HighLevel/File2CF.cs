@@ -50,6 +50,7 @@ namespace File2CFHelper.HighLevel
         private int[] availableDepths;
         private int[] availableFreq;
         private bool[,] availability;
+        private int importDepth;
 
         public File2CFHelper.HighLevel.CF.Header Header
         {
@@ -436,7 +437,15 @@ namespace File2CFHelper.HighLevel
                 int inheritIndex = lines.FindIndex((string s) => s.StartsWith("InheritFrom"));
                 if (inheritIndex >= 0)
                 {
-                    this.ImportVAR(Path.Combine(Path.GetDirectoryName(varFilename), this.GetValue(lines[inheritIndex]) + ".var"), encoding, ref file2ct);
+                    this.importDepth++;
+                    try
+                    {
+                        this.ImportVAR(Path.Combine(Path.GetDirectoryName(varFilename), this.GetValue(lines[inheritIndex]) + ".var"), encoding, ref file2ct);
+                    }
+                    finally
+                    {
+                        this.importDepth--;
+                    }
                 }
                 string[] allLines = lines.ToArray();
                 file2ct.LanguagesDefinition.DefaultISO = "EN";
@@ -523,7 +532,10 @@ namespace File2CFHelper.HighLevel
                         }
                     }
                 }
-                this.ResolveMinMax();
+                if (this.importDepth == 0)
+                {
+                    this.ResolveMinMax();
+                }
                 result = true;
             }
             catch (Exception ex)
@@ -963,7 +975,7 @@ namespace File2CFHelper.HighLevel
 
         private void WriteLog(string text)
         {
-            using (StreamWriter streamWriter = File.CreateText(Path.Combine(Environment.CurrentDirectory, "ImportVAR.log")))
+            using (StreamWriter streamWriter = File.AppendText(Path.Combine(Environment.CurrentDirectory, "ImportVAR.log")))
             {
                 streamWriter.WriteLine(text);
             }
@@ -1025,7 +1037,7 @@ namespace File2CFHelper.HighLevel
                 insideQuotes[i] = quoted;
             }
             int position = 0;
-            int lastSeparator = 0;
+            int lastSeparator = -1;
             List<string> values = new List<string>();
             do
             {
@@ -1219,6 +1231,7 @@ namespace File2CFHelper.HighLevel
         public bool Export2VAR(string varCfgDirectory, string varFilename, File2CT file2ct)
         {
             bool result;
+            StreamWriter streamWriter = null;
             try
             {
                 this.FillTranscodificationLists(new string[]
@@ -1232,7 +1245,7 @@ namespace File2CFHelper.HighLevel
                     new FileInfo(varFilename).Attributes &= ~FileAttributes.ReadOnly;
                     File.Delete(varFilename);
                 }
-                StreamWriter streamWriter = File.CreateText(varFilename);
+                streamWriter = File.CreateText(varFilename);
                 streamWriter.WriteLine("[UnitTInfo]");
                 streamWriter.WriteLine("UnitTDescription=" + this.device.HWType);
                 int hardwareID = this.sv.HardwareID;
@@ -1333,7 +1346,7 @@ namespace File2CFHelper.HighLevel
                         List<string> logFields = new List<string>();
                         logFields.Add(loggedVariable.Name + "=H");
                         logFields.Add(frequency.ToString());
-                        logFields.Add(depth.ToString());
+                        logFields.Add((frequency > 0 ? depth / frequency : 0).ToString());
                         streamWriter.WriteLine(string.Join(";", logFields.ToArray()));
                     }
                 }
@@ -1352,7 +1365,7 @@ namespace File2CFHelper.HighLevel
                                 Key key = language.Keys[languageVariable.Name];
                                 if (key.Translations.ContainsKey(0))
                                 {
-                                    streamWriter.WriteLine(languageVariable.Name + "=\"" + key.Translations[0].Description + "\";\"" + key.Translations[0].LongDescription + "\";\"\"");
+                                    streamWriter.WriteLine(languageVariable.Name + "=\"" + key.Translations[0].Description + "\";\"" + key.Translations[0].ShortDescription + "\";\"" + key.Translations[0].LongDescription + "\"");
                                 }
                             }
                         }
@@ -1364,6 +1377,16 @@ namespace File2CFHelper.HighLevel
             }
             catch (Exception)
             {
+                if (streamWriter != null)
+                {
+                    try
+                    {
+                        streamWriter.Close();
+                    }
+                    catch
+                    {
+                    }
+                }
                 result = false;
             }
             return result;
@@ -1700,6 +1723,7 @@ namespace File2CFHelper.HighLevel
             }
             catch (Exception)
             {
+                throw;
             }
             result = true;
             return result;
