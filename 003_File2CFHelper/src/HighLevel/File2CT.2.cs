@@ -246,6 +246,7 @@ namespace File2CFHelper.HighLevel
         {            
             file2ct.HEADER = new LowLevel.File2CT.Header();
             file2ct.HEADER.SCHEMA_VERSION = header.SchemaVersion;
+            file2ct.HEADER.GENERATOR = header.Generator;
             file2ct.LANGUAGES_DEFINITION = new LowLevel.File2CT.LANGUAGES_DEFINITION();
             file2ct.LANGUAGES_DEFINITION.ISO_NAME_DEFAULT = languagesDefinition.DefaultISO;
             file2ct.LANGUAGES_DEFINITION.LANGUAGES = new LowLevel.File2CT.LANGUAGE[languagesDefinition.Languages.Count];
