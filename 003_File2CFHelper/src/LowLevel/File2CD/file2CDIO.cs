@@ -32,8 +32,14 @@ namespace File2CFHelper.LowLevel.File2CD
 			XmlSerializer serializer = new XmlSerializer(typeof(File2CD));  
 	 
 			FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read);  
-			object_file = (File2CD)serializer.Deserialize(fs);
-			fs.Close();
+			try
+			{
+				object_file = (File2CD)serializer.Deserialize(fs);
+			}
+			finally
+			{
+				fs.Close();
+			}
 			object_file.Filled = true;
 		}
 	}
