@@ -117,8 +117,14 @@ namespace File2CFHelper.LowLevel.File2CT
 		{
 			XmlSerializer serializer = new XmlSerializer(typeof(File2CT));
 			FileStream FileStreamA = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read);
-			object_file = (File2CT)serializer.Deserialize(FileStreamA);
-			FileStreamA.Close();
+			try
+			{
+				object_file = (File2CT)serializer.Deserialize(FileStreamA);
+			}
+			finally
+			{
+				FileStreamA.Close();
+			}
 			object_file.Filled = true;
 		}
 	}
