@@ -98,12 +98,15 @@ namespace File2CFHelper.LowLevel.FileLEF
 			try
 			{
 				XmlSerializer serializer = new XmlSerializer(typeof(FileLEF));
-				TextWriter textwriter = new StreamWriter(filename);
-				serializer.Serialize(textwriter, object_file);
-				textwriter.Close();
+				using (TextWriter textwriter = new StreamWriter(filename))
+				{
+					serializer.Serialize(textwriter, object_file);
+					textwriter.Close();
+				}
 			}
 			catch (System.Exception)
 			{
+				throw;
 			}
 		}
 
@@ -112,9 +115,11 @@ namespace File2CFHelper.LowLevel.FileLEF
 			try
 			{
 				XmlSerializer serializer = new XmlSerializer(typeof(FileLEF));
-				FileStream FileStreamA = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read);
-				object_file = (FileLEF)serializer.Deserialize(FileStreamA);
-				FileStreamA.Close();
+				using (FileStream FileStreamA = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read))
+				{
+					object_file = (FileLEF)serializer.Deserialize(FileStreamA);
+					FileStreamA.Close();
+				}
 			}
 			catch (System.Exception)
 			{
