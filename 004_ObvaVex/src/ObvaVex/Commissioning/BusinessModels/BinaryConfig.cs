@@ -173,6 +173,7 @@ namespace ObvaVex.Commissioning.BusinessModels
 					u.Update(crc);
 					confs = confs.Append(conf);
 				}
+				crc = u.Value;
 
 				return CompressionHeader.Compress(confs,
 					Compression.CompressionType.None, CompressionHeader.FileTypes.ConfigurationSet_V3, Compression.CompressionLevel.Level4);
