@@ -37,6 +37,10 @@ namespace ObvaVex.Commissioning.BusinessModels
             foreach (var layoutPar in layoutPars)
             {
                 Parameter par = parameters.FirstOrDefault(p => p.Name == layoutPar.Name);
+                if (par == null)
+                {
+                    continue;
+                }
                 ModbusKind? kind = GetKind(layoutPar.Kind);
 
                 records.Add(new
