@@ -185,8 +185,8 @@ namespace ObvaVex.Commissioning.BusinessModels
 
             names = names.Distinct().OrderBy(n => n).ToList();
 
-            LanguageData langDefault = languages.FirstOrDefault(l => l.Name == string.Empty);
-            LanguageData[] userLangs = languages.Where(l => l.Name != string.Empty).ToArray();
+            LanguageData langDefault = languages.FirstOrDefault(l => string.IsNullOrEmpty(l.Name));
+            LanguageData[] userLangs = languages.Where(l => !string.IsNullOrEmpty(l.Name)).ToArray();
 
             using (var excel = IoC.Instance.Resolve<IExcelService>())
             {
@@ -240,7 +240,7 @@ namespace ObvaVex.Commissioning.BusinessModels
 
         private string GetValue(string name, LanguageData lang)
         {
-            LanguageValue value = lang.GetValue(name);
+            LanguageValue value = lang == null ? null : lang.GetValue(name);
             if (value == null)
             {
                 return string.Empty;
