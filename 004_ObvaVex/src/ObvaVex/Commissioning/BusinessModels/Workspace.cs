@@ -243,7 +243,10 @@ namespace ObvaVex.Commissioning.BusinessModels
             {
                 var parameter = new Parameter(parameterData);
                 if (!AddParameter(parameter))
+                {
+                    IsLoading = false;
                     return Errs.ErrPrInvalidWorkspaceData;
+                }
             }
             // add Min and Max parameters to workspace
             foreach (var parameterData in workspaceData.Parameters) SetParameterLimits(parameterData);
@@ -253,7 +256,7 @@ namespace ObvaVex.Commissioning.BusinessModels
             foreach (var langData in workspaceData.Languages)
             {
                 var language = Language.Parse(langData);
-                if (language == null) return Errs.ErrInvalidPRjData;
+                if (language == null) { IsLoading = false; return Errs.ErrInvalidPRjData; }
                 AddLanguage(language);
             }
             foreach (var alarmData in workspaceData.Alarms) AddAlarm(alarmData.Name);
