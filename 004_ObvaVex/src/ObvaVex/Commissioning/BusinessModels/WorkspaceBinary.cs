@@ -147,7 +147,7 @@ namespace ObvaVex.Commissioning.BusinessModels
             set => SetProperty(ref memoryOccupationPercentage, value);
         }
 
-        public bool SizeExceed => FileSize > MaxFileSize;
+        public bool SizeExceed => MaxFileSize > 0 && FileSize > MaxFileSize;
 
         public string Name => workspace.Info.Name + "-v" + workspace.Info.Version + ".bin";
 
@@ -237,7 +237,7 @@ namespace ObvaVex.Commissioning.BusinessModels
             {
                 if (PathUtils.Compare(filePath, BaseFilePath) != 0
                     && PathUtils.Compare(filePath, excludeFilePath) != 0
-                    && Path.GetFileName(filePath).StartsWith(name, StringComparison.OrdinalIgnoreCase))
+                    && Path.GetFileName(filePath).StartsWith(name + "-C#", StringComparison.OrdinalIgnoreCase))
                 {
                     FileUtils.DeleteSafe(filePath);
                 }
@@ -638,7 +638,7 @@ namespace ObvaVex.Commissioning.BusinessModels
                 FileSize = 0;
             }
 
-            MemoryOccupationPercentage = ((double)FileSize / MaxFileSize) * 100.0;
+            MemoryOccupationPercentage = MaxFileSize > 0 ? ((double)FileSize / MaxFileSize) * 100.0 : 0.0;
 
             OnPropertyChanged(nameof(CanDownload));
             OnPropertyChanged(nameof(SizeExceed));
