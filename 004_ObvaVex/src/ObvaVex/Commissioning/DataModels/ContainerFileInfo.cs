@@ -584,7 +584,7 @@ namespace ObvaVex.Commissioning.DataModels
             {
                 manager.ReadBytes(container);
             }
-            catch { }
+            catch { return; }
 
             isValid = true;
             size = container.Length;
