@@ -477,17 +477,22 @@ namespace ObvaVex.Commissioning.DataModels
                 var zipFile = files.OrderByDescending(item => item).FirstOrDefault();
                 try
                 {
+                    string unpackError = null;
                     switch (Path.GetExtension(zipFile))
                     {
                         case ZIP_FILE_EXTENSION:
-                            UnzipFile(pathsProvider, zipFile);
+                            unpackError = UnzipFile(pathsProvider, zipFile);
                             break;
                         case LZMA_FILE_EXTENSION:
-                            UntarLZMAFile(pathsProvider, zipFile);
+                            unpackError = UntarLZMAFile(pathsProvider, zipFile);
                             break;
                         case TAR_FILE_EXTENSION:
-                            UntarFile(pathsProvider, zipFile);
+                            unpackError = UntarFile(pathsProvider, zipFile);
                             break;
+                    }
+                    if (unpackError != null)
+                    {
+                        throw new InvalidDataException(unpackError);
                     }
 
                     if (Directory.Exists(pathsProvider.VersionFolder) && File.Exists(pathsProvider.PackageInfoFilePath))
@@ -513,7 +518,7 @@ namespace ObvaVex.Commissioning.DataModels
                 packetInfo.FileListInfo.GroupBy(f => f.PacketPath.Split(new char[] { Path.DirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault() ?? "").ForEach(g =>
                 {
                     var infoFilePath = Path.Combine(pathsProvider.VersionFolder, g.Key, FILES_INFO);
-                    if (IsInsideFolder(pathsProvider.VersionFolder, infoFilePath))
+                    if (IsInsideFolder(pathsProvider.VersionFolder, infoFilePath) && Directory.Exists(Path.GetDirectoryName(infoFilePath)))
                     {
                         File.WriteAllText(infoFilePath, JsonConvert.SerializeObject(new PacketFileInfoResponse(g.ToArray())));
                     }
