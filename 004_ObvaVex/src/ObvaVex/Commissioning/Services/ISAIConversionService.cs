@@ -1,5 +1,6 @@
 using Pribero.Compiler.DataModel;
 using ObvaVex.Targeting;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -125,13 +126,13 @@ namespace ObvaVex.Commissioning.Services
             {
                 double value = valueToConvert.LINT;
                 value = forward ? (value * converter.Factor + converter.Offset) : ((value - converter.Offset) / converter.Factor);
-                return new ValueUnion((long)value);
+                return new ValueUnion((long)Math.Round(value));
             }
             else if (dataKind.MatchWith(DataKind.Numeric_UnsignedInt))
             {
                 double value = valueToConvert.ULINT;
                 value = forward ? (value * converter.Factor + converter.Offset) : ((value - converter.Offset) / converter.Factor);
-                return new ValueUnion((ulong)value);
+                return new ValueUnion((ulong)Math.Round(value));
             }
             else if (dataKind.MatchWith(DataKind.Numeric_Float))
             {
