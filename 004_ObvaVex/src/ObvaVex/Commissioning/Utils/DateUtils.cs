@@ -47,7 +47,7 @@ namespace ObvaVex.Commissioning.Utils
         /// <returns>Date string with an added line break</returns>
         public static string LineBreak(string date)
         {
-            string result = String.Empty;
+            string result = date;
 
             int index = date.IndexOf(" ");
             if (index != -1)
