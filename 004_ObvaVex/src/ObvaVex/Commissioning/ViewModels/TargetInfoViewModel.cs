@@ -19,8 +19,8 @@ namespace ObvaVex.Commissioning.ViewModels
 
 		#endregion
 
-		public string TargetAppName => commissioningInfo.Info.Name;
-		public string TargetAppVer => commissioningInfo.Info.Version;
+		public string TargetAppName => commissioningInfo?.Info.Name;
+		public string TargetAppVer => commissioningInfo?.Info.Version;
 		public string TargetUniqueID => runtimeTarget.DevUniqueID;
 		public string TargetFwVer => runtimeTarget.DevFormattedFwVer;
 		public string TargetBootVer => runtimeTarget.DevFormattedBootVer;
