@@ -250,7 +250,10 @@ namespace ObvaVex.Commissioning.ViewModels
             // Unsubscribe from previous visibility parameters.
             foreach (var parameter in this.visibilityParameters)
             {
-                parameter.Watch.ValueChanged -= this.OnVisibilityParameterChanged;
+                if (parameter?.Watch != null)
+                {
+                    parameter.Watch.ValueChanged -= this.OnVisibilityParameterChanged;
+                }
             }
             this.visibilityParameters.Clear();
 
@@ -651,7 +654,7 @@ namespace ObvaVex.Commissioning.ViewModels
                 }
             }
 
-            if (Directory.Exists(this.Paths.ConfigurationsFolder) && Directory.Exists(this.PersonalPaths.ConfigurationsFolder))
+            if (Directory.Exists(this.PersonalPaths.ConfigurationsFolder))
             {
                 foreach (var cfg in Directory.GetFiles(this.PersonalPaths.ConfigurationsFolder, "*.stconfiguration").Union(Directory.GetFiles(this.PersonalPaths.ConfigurationsFolder, "*.stclone")))
                 {
@@ -1232,7 +1235,7 @@ namespace ObvaVex.Commissioning.ViewModels
                 .Where(alarm => alarm.Code != null && !string.IsNullOrWhiteSpace(alarm.Code.Value) && (int.Parse(alarm.Code.Value) != 0))
                 .OrderByDescending(alarm => alarm.TimeStamp?.Value)
                 .GroupBy(alarm => alarm.Code.Value)
-                .Select(g => g.FirstOrDefault().Status.ValueUnion.Value.INT == 0 ? g.FirstOrDefault() : null)
+                .Select(g => g.FirstOrDefault().Status?.ValueUnion.Value.INT == 0 ? g.FirstOrDefault() : null)
                 .Where(alarm => alarm != null)
                 .ToList();
         }
@@ -1354,7 +1357,11 @@ namespace ObvaVex.Commissioning.ViewModels
             //If manifest is found cache folder contents for Target will be checked
             if (!string.IsNullOrWhiteSpace(productManifest.OemID) && !string.IsNullOrWhiteSpace(productManifest.ProjectID))
             {
-                List<string> subdirectoryEntries = Directory.GetDirectories(Directory.GetDirectories(CommissioningConstants.CloudCacheDir + "/" + productManifest.OemID + "-" + productManifest.ProjectID).FirstOrDefault()).Select((directory) => { return new DirectoryInfo(directory).Name; }).ToList();
+                var productFolder = CommissioningConstants.CloudCacheDir + "/" + productManifest.OemID + "-" + productManifest.ProjectID;
+                var versionFolder = Directory.Exists(productFolder) ? Directory.GetDirectories(productFolder).FirstOrDefault() : null;
+                List<string> subdirectoryEntries = versionFolder != null
+                    ? Directory.GetDirectories(versionFolder).Select((directory) => { return new DirectoryInfo(directory).Name; }).ToList()
+                    : new List<string>();
 
                 packageContent = Environment.NewLine +
                     Environment.NewLine +
