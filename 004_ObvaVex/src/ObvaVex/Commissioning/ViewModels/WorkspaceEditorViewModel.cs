@@ -542,7 +542,7 @@ namespace ObvaVex.Commissioning.ViewModels
                         bool connected = runtimeTarget.OnLine;
                         if (!connected)
                             // We try to connect
-                            connected = runtimeTarget.Connect();
+                            runtimeTarget.Connect();
 
                         if (runtimeTarget.OnLine)
                         {
@@ -611,7 +611,14 @@ namespace ObvaVex.Commissioning.ViewModels
         public void OpenWorkspace(string filePath, LoadingOperation operation)
         {
             // Load the parameters work space.
-            WorkspaceData data = SecuredData<WorkspaceData>.Load(filePath);
+            WorkspaceData data = null;
+            try
+            {
+                data = SecuredData<WorkspaceData>.Load(filePath);
+            }
+            catch
+            {
+            }
             Errs error;
             if (data != null)
             {
@@ -737,6 +744,7 @@ namespace ObvaVex.Commissioning.ViewModels
                     {
                         var saveType = settings.FilterIndex == 1 ? BusinessModels.Workspace.SaveTypes.Encrypted : BusinessModels.Workspace.SaveTypes.Unencrypted;
                         this.Workspace.Save(path, saveType);
+                        this.workspaceFilePath = path;
                         // Refresh the binary (flush to disk)
                         this.Binary.Save();
                     }
@@ -1092,10 +1100,8 @@ namespace ObvaVex.Commissioning.ViewModels
                     {
                         if (!string.IsNullOrEmpty(profile.CloningPassword))
                             return ComponentsStrings.OldPasswordDoesNotMatch;
-                        else
-                            return null;
                     }
-                    if (HashCloningPassword(oldPassword) != profile.CloningPassword)
+                    else if (HashCloningPassword(oldPassword) != profile.CloningPassword)
                         return ComponentsStrings.OldPasswordDoesNotMatch;
                     if (!string.IsNullOrEmpty(newPassword) && newPassword.Contains(" "))
                         return ComponentsStrings.PasswordContainsWrongCharacters;
@@ -1139,7 +1145,7 @@ namespace ObvaVex.Commissioning.ViewModels
             }
             while (this.Workspace.GetProfile(newName) != null);
 
-            string name = base.DialogService.RequestInput(new DialogInputSettings(null, CommissioningStrings.NewProfile, newName));
+            string name = base.DialogService.RequestInput(new DialogInputSettings(null, CommissioningStrings.NewProfile, newName, this.ValidateProfileName));
 
             if (string.IsNullOrEmpty(name))
                 return;
@@ -1418,7 +1424,21 @@ namespace ObvaVex.Commissioning.ViewModels
 
             var path = paths[0];
 
-            Profile profile = new Profile(SecuredData<ProfileData>.Load(path), this.Workspace);
+            ProfileData profileData = null;
+            try
+            {
+                profileData = SecuredData<ProfileData>.Load(path);
+            }
+            catch
+            {
+            }
+            if (profileData == null)
+            {
+                base.DialogService.ShowMessage(new DialogMessageSettings(string.Format(CommissioningStrings.InvalidFileType_0, Errs.PriberoParserFail.GetDescr()), path, DialogMessageType.Error, DialogButton.Ok));
+                return;
+            }
+
+            Profile profile = new Profile(profileData, this.Workspace);
 
             if (this.Workspace.GetProfile(profile.Name) != null)
             {
