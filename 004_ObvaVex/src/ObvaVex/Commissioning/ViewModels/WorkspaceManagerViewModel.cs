@@ -2014,7 +2014,11 @@ namespace ObvaVex.Commissioning.ViewModels
             }
 
             // Check file and migrate it
-            var configuration = new Configuration(MigrateConfiguration(file, out DiagnosticsContainer _), this.Workspace);
+            var configuration = new Configuration(MigrateConfiguration(file, out DiagnosticsContainer diagnostics), this.Workspace);
+            if (diagnostics.HasErrors)
+            {
+                ShowDiagnostics(diagnostics, operationName, file.Name);
+            }
             if (clonedConfiguration)
             {
                 ApplyClonedConfigurationAsync(configuration);
@@ -2477,7 +2481,7 @@ namespace ObvaVex.Commissioning.ViewModels
                     projectVersion = applicationInfo.Info.Version;
                 }
 
-                var now = DateTime.Now.ToString("yyyyMMddhhmmss");
+                var now = DateTime.Now.ToString("yyyyMMddHHmmss");
                 var file = ($"Snapshot {projectName} v.{projectVersion} {now}.bin").Trim();
                 var snapFilePath = PathUtils.Combine(CommissioningConstants.SnapshotsDir, file);
                 File.WriteAllBytes(snapFilePath, snapFileContent);
@@ -2784,6 +2788,8 @@ namespace ObvaVex.Commissioning.ViewModels
                     value = new ValueUnion(convertedValue.ToValue<double>(type));
                     dataKind = DataKind.Float;
                 }
+                else
+                    return string.IsNullOrEmpty(DataTypeConverter.TryParseValue(valueToConvert, dataKind, out value));
             }
             catch
             {
