@@ -85,7 +85,7 @@ namespace ObvaVex.Commissioning.Mobile.DataModels.NFC
 
         private int WriteStringAndValidate(string inputString, Array destinationArray, int offset, int headerFiledSize)
         {
-            var bytesArray = Encoding.GetBytes(inputString);
+            var bytesArray = Encoding.GetBytes(inputString ?? string.Empty);
             if (bytesArray.Length > headerFiledSize)
             {
                 throw new System.ApplicationException(string.Format("The string {0} in bytes is longer then {1}", inputString, headerFiledSize));
