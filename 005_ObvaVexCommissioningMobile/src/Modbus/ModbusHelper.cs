@@ -8,9 +8,9 @@ namespace ObvaVex.Commissioning.Mobile.Modbus
 		public static byte[] AddCRCToFrame(int slaveAddress, byte[] frame)
 		{
 			byte[] array = new byte[frame.Length + 3];
-			byte[] array2 = ModRTU_CRC(frame);
 			Array.Copy(frame, 0, array, 1, frame.Length);
 			array[0] = (byte)slaveAddress;
+			byte[] array2 = ModRTU_CRC(array.Take(array.Length - 2).ToArray<byte>());
 			array[array.Length - 2] = array2[0];
             array[array.Length - 1] = array2[1];
 			return array;
