@@ -88,6 +88,10 @@ namespace ObvaVex.Commissioning.Mobile.Modbus
                     return;
                 }
 
+                // Stop processing data if the section has no length
+                if (length == 0)
+                    return;
+
                 switch (type)
                 {
                     case 1: // APPLICA
