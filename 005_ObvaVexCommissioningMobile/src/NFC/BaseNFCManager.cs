@@ -262,8 +262,11 @@ namespace ObvaVex.Commissioning.Mobile.NFC
         private bool WriteMemoryDataWithCrcValidation(LoadingOperation loadingOperation)
         {
             byte[] header;
-            if (!string.IsNullOrWhiteSpace(NFCSource.Read(0, NFCHeader.Size, null, out header)) || !ValidateHeader(header))
+            pendingRequest.Error = NFCSource.Read(0, NFCHeader.Size, null, out header);
+            if (!string.IsNullOrWhiteSpace(pendingRequest.Error) || !ValidateHeader(header))
             {
+                if (!string.IsNullOrWhiteSpace(pendingRequest.Error))
+                    ShowError(pendingRequest.Error);
                 Clear();
                 return false;
             }
