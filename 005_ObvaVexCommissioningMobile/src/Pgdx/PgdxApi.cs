@@ -32,7 +32,7 @@ namespace ObvaVex.Commissioning.Mobile.Pgdx
             }
 
 
-            var client = new HttpClient()
+            using var client = new HttpClient()
             {
                 Timeout = TimeSpan.FromMilliseconds(3000)
             };
@@ -57,7 +57,7 @@ namespace ObvaVex.Commissioning.Mobile.Pgdx
         public static async Task<HttpResponseMessage> GetToken(string ip)
         {
 
-            var client = new HttpClient()
+            using var client = new HttpClient()
             {
                 Timeout = TimeSpan.FromMilliseconds(3000)
             };
@@ -81,7 +81,7 @@ namespace ObvaVex.Commissioning.Mobile.Pgdx
         public static async Task<HttpResponseMessage> Logout(string ip)
         {
 
-            var client = new HttpClient()
+            using var client = new HttpClient()
             {
                 Timeout = TimeSpan.FromMilliseconds(1000)
             };
@@ -107,7 +107,7 @@ namespace ObvaVex.Commissioning.Mobile.Pgdx
             var cookies = new CookieContainer();
             var handler = new HttpClientHandler();
             handler.CookieContainer = cookies;
-            var client = new HttpClient(handler)
+            using var client = new HttpClient(handler)
             {
                 Timeout = TimeSpan.FromMilliseconds(3000)
             };
@@ -139,7 +139,7 @@ namespace ObvaVex.Commissioning.Mobile.Pgdx
             var cookies = new CookieContainer();
             var handler = new HttpClientHandler();
             handler.CookieContainer = cookies;
-            var client = new HttpClient(handler)
+            using var client = new HttpClient(handler)
             {
                 Timeout = TimeSpan.FromMilliseconds(1000)
             };
@@ -171,7 +171,7 @@ namespace ObvaVex.Commissioning.Mobile.Pgdx
             var cookies = new CookieContainer();
             var handler = new HttpClientHandler();
             handler.CookieContainer = cookies;
-            var client = new HttpClient(handler)
+            using var client = new HttpClient(handler)
             {
                 Timeout = TimeSpan.FromMilliseconds(120000)
             };
@@ -203,7 +203,7 @@ namespace ObvaVex.Commissioning.Mobile.Pgdx
             var cookies = new CookieContainer();
             var handler = new HttpClientHandler();
             handler.CookieContainer = cookies;
-            var client = new HttpClient(handler)
+            using var client = new HttpClient(handler)
             {
                 Timeout = TimeSpan.FromMilliseconds(30000)
             };
@@ -234,13 +234,13 @@ namespace ObvaVex.Commissioning.Mobile.Pgdx
             var cookies = new CookieContainer();
             var handler = new HttpClientHandler();
             handler.CookieContainer = cookies;
-            var client = new HttpClient(handler)
+            using var client = new HttpClient(handler)
             {
                 Timeout = TimeSpan.FromMilliseconds(3000)
             };
 
             var method = new HttpMethod(HTTP_METHOD_GET);
-            var uri = new Uri($"http://{ip}/cgi/writeTags?returnValue=BOOL&n=1&t1={Uri.EscapeUriString(name)}&v1={Uri.EscapeUriString(value.ToString())}");
+            var uri = new Uri($"http://{ip}/cgi/writeTags?returnValue=BOOL&n=1&t1={Uri.EscapeUriString(name)}&v1={Uri.EscapeDataString(value.ToString())}");
             var message = new HttpRequestMessage(method, uri);
 
             if (token != null)
@@ -263,7 +263,7 @@ namespace ObvaVex.Commissioning.Mobile.Pgdx
         public static async Task<HttpResponseMessage> GetProjectName(string ip)
         {
 
-            var client = new HttpClient()
+            using var client = new HttpClient()
             {
                 Timeout = TimeSpan.FromMilliseconds(3000)
             };
