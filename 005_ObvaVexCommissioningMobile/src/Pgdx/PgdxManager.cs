@@ -77,7 +77,7 @@ namespace ObvaVex.Commissioning.Mobile.Pgdx
         {
             try
             {
-                using (var response = PgdxApi.GetParametersValue(ip, token).Result)
+                using (var response = await PgdxApi.GetParametersValue(ip, token))
                 {
                     if (response.StatusCode == HttpStatusCode.OK)
                     {
@@ -87,7 +87,7 @@ namespace ObvaVex.Commissioning.Mobile.Pgdx
                         foreach (var section in sections)
                         {
                             var value = deserializedResponse.gs.FirstOrDefault()?.tgs.FirstOrDefault(t => t.name == section.Name)?.value;
-                            section.Value = string.IsNullOrWhiteSpace(value.ToString()) ? null : value;
+                            section.Value = string.IsNullOrWhiteSpace(value?.ToString()) ? null : value;
                         }
 
                         return true;
@@ -106,7 +106,7 @@ namespace ObvaVex.Commissioning.Mobile.Pgdx
         {
             try
             {
-                using (var response = PgdxApi.SetParameterValue(ip, token, section.Name, section.Value).Result)
+                using (var response = await PgdxApi.SetParameterValue(ip, token, section.Name, section.Value))
                 {
                     if (response.StatusCode == HttpStatusCode.OK)
                     {
