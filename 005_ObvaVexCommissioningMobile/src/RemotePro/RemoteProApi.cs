@@ -8,7 +8,7 @@ namespace ObvaVex.Commissioning.Mobile.RemotePro
 {
     public class RemoteProApi
     {
-        private static string PORTAL = "";
+        private string PORTAL = "";
         private const string LOGIN = "/login";
         private const int DEFAULT_TIMEOUT = 60000;
 
@@ -51,6 +51,11 @@ namespace ObvaVex.Commissioning.Mobile.RemotePro
             catch
             {
                 return new HttpResponseMessage(HttpStatusCode.Conflict);
+            }
+            finally
+            {
+                message.Dispose();
+                client.Dispose();
             }
         }
     }
