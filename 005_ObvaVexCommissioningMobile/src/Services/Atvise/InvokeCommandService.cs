@@ -184,7 +184,7 @@ namespace ObvaVex.Commissioning.Mobile.Services.Atvise
                         map.Add(fileName, langMap);
                     }
                     var jsonData = File.ReadAllText(file_path);
-                    langMap.Add(language.TwoLetterISOLanguageName, JsonConvert.DeserializeObject<Dictionary<string, string>>(jsonData));
+                    langMap[language.TwoLetterISOLanguageName] = JsonConvert.DeserializeObject<Dictionary<string, string>>(jsonData);
                 }
             }
             return map;
