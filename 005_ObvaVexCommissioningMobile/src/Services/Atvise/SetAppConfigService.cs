@@ -23,7 +23,9 @@ namespace ObvaVex.Commissioning.Mobile.Services.Atvise
                     case "background-color":
                         try
                         {
-                            Color.FromHex(setAppConfigRequest.value);
+                            if (Color.FromHex(setAppConfigRequest.value) == Color.Default
+                                || !System.Text.RegularExpressions.Regex.IsMatch(setAppConfigRequest.value, "^#?[0-9A-Fa-f]+$"))
+                                return false;
                             workspace.UIBackgroundColor = setAppConfigRequest.value;
                             return true;
                         }
