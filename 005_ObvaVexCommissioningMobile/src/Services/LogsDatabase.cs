@@ -371,9 +371,9 @@ namespace ObvaVex.Commissioning.Mobile.Services
         {
             try
             {
-                // The drop task is not awaited: true is returned once it starts, and only
-                // exceptions thrown synchronously reach the catch.
-                database.DropTableAsync<LogItem>();
+                // Blocks until the drop completes; any failure reaches the catch and returns
+                // false.
+                database.DropTableAsync<LogItem>().GetAwaiter().GetResult();
                 return true;
             }
             catch( Exception )
