@@ -104,9 +104,9 @@ namespace ObvaVex.Commissioning.Mobile.Services
             var result = default(T);
             try
             {
-                Task.Delay(250);
+                Thread.Sleep(250);
                 LoadingService.Suspend();
-                Task.Delay(250);
+                Thread.Sleep(250);
                 
                 //Waits for the application to be awake
                 while (IsSleeping)
@@ -116,7 +116,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
             }
             finally
             {
-                Task.Delay(250);
+                Thread.Sleep(250);
                 LoadingService.Resume();
             }
             return result;
@@ -130,9 +130,9 @@ namespace ObvaVex.Commissioning.Mobile.Services
         {
             try
             {
-                Task.Delay(250);
+                Thread.Sleep(250);
                 LoadingService.Suspend();
-                Task.Delay(250);
+                Thread.Sleep(250);
 
                 //Waits for the application to be awake
                 while (IsSleeping)
@@ -142,7 +142,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
             }
             finally
             {
-                Task.Delay(250);
+                Thread.Sleep(250);
                 LoadingService.Resume();
             }
         }
