@@ -54,8 +54,11 @@ namespace ObvaVex.Commissioning.Mobile.Services
                 Longitude = lon;
                 DisplayName = display_name;
                 Address = address;
-                Address.Latitude = lat;
-                Address.Longitude = lon;
+                if (Address != null)
+                {
+                    Address.Latitude = lat;
+                    Address.Longitude = lon;
+                }
             }
         }
 
@@ -105,13 +108,20 @@ namespace ObvaVex.Commissioning.Mobile.Services
                 var getMediumAccuracy = Geolocation.GetLocationAsync(new GeolocationRequest(GeolocationAccuracy.Medium), token.HasValue ? token.Value : CancellationToken.None);
                 var getLowAccuracy = Geolocation.GetLocationAsync(new GeolocationRequest(GeolocationAccuracy.Low), token.HasValue ? token.Value : CancellationToken.None);
                 var getLowestAccuracy = Geolocation.GetLocationAsync(new GeolocationRequest(GeolocationAccuracy.Lowest), token.HasValue ? token.Value : CancellationToken.None);
-                await Task.WhenAll(getHighAccuracy, getBestAccuracy, getMediumAccuracy, getLowAccuracy, getLowestAccuracy);
+                try
+                {
+                    await Task.WhenAll(getHighAccuracy, getBestAccuracy, getMediumAccuracy, getLowAccuracy, getLowestAccuracy);
+                }
+                catch
+                {
+                    //Some accuracies may fail while others succeed
+                }
 
-                var high = getHighAccuracy.IsCompleted ? getHighAccuracy.Result : null;
-                var best = getBestAccuracy.IsCompleted ? getBestAccuracy.Result : null;
-                var medium = getMediumAccuracy.IsCompleted ? getMediumAccuracy.Result : null;
-                var low = getLowAccuracy.IsCompleted ? getLowAccuracy.Result : null;
-                var lowest = getLowestAccuracy.IsCompleted ? getLowestAccuracy.Result : null;
+                var high = getHighAccuracy.Status == TaskStatus.RanToCompletion ? getHighAccuracy.Result : null;
+                var best = getBestAccuracy.Status == TaskStatus.RanToCompletion ? getBestAccuracy.Result : null;
+                var medium = getMediumAccuracy.Status == TaskStatus.RanToCompletion ? getMediumAccuracy.Result : null;
+                var low = getLowAccuracy.Status == TaskStatus.RanToCompletion ? getLowAccuracy.Result : null;
+                var lowest = getLowestAccuracy.Status == TaskStatus.RanToCompletion ? getLowestAccuracy.Result : null;
 
                 //Try to use the best available accuracy
                 if (high == null)
