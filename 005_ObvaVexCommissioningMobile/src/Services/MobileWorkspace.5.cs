@@ -41,15 +41,20 @@ namespace ObvaVex.Commissioning.Mobile.Services
             // Get workspace
             bool result = false;
             DiagnosticsContainer diagnostics = null;
-            if (configuration.Type != ConfigurationType.Full || await this.MatchApp(configuration))
+            try
             {
-                // Try to upload parameters to the data modules
-                result = this.ApplyConfiguration(configuration, out diagnostics, true, 2, clear: false, throwOnUnknown: true, updateProgress: (progress, total) => operation?.UpdateProgress(progress, total));
+                if (configuration.Type != ConfigurationType.Full || await this.MatchApp(configuration))
+                {
+                    // Try to upload parameters to the data modules
+                    result = this.ApplyConfiguration(configuration, out diagnostics, true, 2, clear: false, throwOnUnknown: true, updateProgress: (progress, total) => operation?.UpdateProgress(progress, total));
+                }
             }
-
-            // Unconfigure events
-            if (!IsConnectionAlive)
-                ConfigurationManager.ApplyingValue -= ConfigurationManager_ApplyingValue;
+            finally
+            {
+                // Unconfigure events
+                if (!IsConnectionAlive)
+                    ConfigurationManager.ApplyingValue -= ConfigurationManager_ApplyingValue;
+            }
             return (result, diagnostics);
         }
         /// <summary>
