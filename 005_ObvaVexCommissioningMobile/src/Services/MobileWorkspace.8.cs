@@ -159,7 +159,12 @@ namespace ObvaVex.Commissioning.Mobile.Services
                     zipOutputStream.Close();
                 }
                 results.ForEach(f => FileUtils.DeleteSafe(f));
-            });
+                (IoC.Instance.Resolve<IDialogService>() as MobileDialogService).SaveFile(zipFilePath);
+            }).ContinueWith(t =>
+            {
+                _ = t.Exception;
+                IoC.Instance.Resolve<IDialogService>().ShowMessage(new DialogMessageSettings(RendarelStrings.Error, DialogMessageType.OK));
+            }, TaskContinuationOptions.OnlyOnFaulted);
         }
 
         public override void LoadActiveAlarmsCloud()
