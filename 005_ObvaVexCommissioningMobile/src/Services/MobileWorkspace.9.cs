@@ -45,7 +45,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
                         FileUtils.CopySafe(zipFilePath, PathUtils.Combine(savePath, Path.GetFileName(zipFilePath)), true);
 
                         //check the file existance
-                        if (File.Exists(zipFilePath))
+                        if (File.Exists(PathUtils.Combine(savePath, Path.GetFileName(zipFilePath))))
                         {
                             int indexOfAndroid = savePath.IndexOf("/Android/");
 
@@ -184,7 +184,7 @@ namespace ObvaVex.Commissioning.Mobile.Services
             }
             else
             {
-                parameter.ISAI_UoM = (int)(mainItem?.uom).Value;
+                parameter.ISAI_UoM = (int)(mainItem?.uom ?? ISAI_VarUoMT.None);
             }
 
             if (tmpResult.isai_alm?.Items?.FirstOrDefault(alarm => alarm.actId == point.varId) != null)
