@@ -231,7 +231,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
                              && (p.Watch != null));
 
             // Register to updates
-            alarmsHistory.ForEach(p => p.PropertyChanged += AlarmHistory_PropertyChanged);
+            alarmsHistory?.ForEach(p => p.PropertyChanged += AlarmHistory_PropertyChanged);
 
             #endregion
 
@@ -324,11 +324,16 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
                  while (LastAlarmActiveChanged.AddMilliseconds(500) > DateTime.Now)
                      await Task.Delay(100);
 
-                // Reload
-                LoadAlarmsDataActive();
-
-                 // Clear task
-                 UpdatingAlarmActive = null;
+                try
+                {
+                    // Reload
+                    LoadAlarmsDataActive();
+                }
+                finally
+                {
+                    // Clear task
+                    UpdatingAlarmActive = null;
+                }
              }, nameof(OnAlarmActiveChanged));
         }
 
@@ -360,11 +365,16 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
                 while (LastAlarmHistoryChanged.AddMilliseconds(500) > DateTime.Now)
                     await Task.Delay(100);
 
-                // Reload
-                LoadAlarmsDataHistory();
-
-                // Clear task
-                UpdatingAlarmHistory = null;
+                try
+                {
+                    // Reload
+                    LoadAlarmsDataHistory();
+                }
+                finally
+                {
+                    // Clear task
+                    UpdatingAlarmHistory = null;
+                }
             }, nameof(OnAlarmHistoryChanged));
         }
 
