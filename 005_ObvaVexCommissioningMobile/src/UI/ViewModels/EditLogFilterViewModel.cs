@@ -198,7 +198,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
         LogCollection.FirstOrDefault().IsExpanded = true;
         Update();
       }
-      catch (Exception) { }
+      catch (Exception) { CannotLoadFilters(); }
     }
 
     private void Update()
@@ -230,7 +230,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
 
         OnSave?.Invoke();
 
-        CannotLoadFilters();
+        Disappear();
       }, "ExecuteResetFilter");
     }
 
