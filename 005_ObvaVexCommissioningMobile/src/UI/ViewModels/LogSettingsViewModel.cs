@@ -237,7 +237,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
 
             List<string> defaultMails = new List<string>();
             bool wrongMail = false;
-            answer.Split(',').ForEach(mail => { if (IsEmailValid(mail)) { defaultMails.Add(mail); } else wrongMail = true; });
+            answer.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ForEach(mail => { if (IsEmailValid(mail)) { defaultMails.Add(mail); } else wrongMail = true; });
 
 			RegistryService.TrySetValue("LogExportDefaultMail", string.Join(",", defaultMails));
             logAdapter.Description = GetMailSubtitle();
