@@ -14,7 +14,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
         public void Logout()
         {
             if (DialogService.ShowMessage(new DialogMessageSettings(DisconnectRequest, Warning, DialogMessageType.Question, DialogButton.YesNo)) == DialogResult.Yes)
-                MobileWorkspace.Close(true).ConfigureAwait(false);
+                MobileWorkspace.Close(true).GetAwaiter().GetResult();
         }
 
         #endregion
