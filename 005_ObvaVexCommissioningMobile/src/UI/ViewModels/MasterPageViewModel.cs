@@ -487,7 +487,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
             if (numberOfParams > 0)
             {
                 if (mobileWorkspace.ActiveProfile.Parameters
-                     .Where(param => param.Parameter.IsModified && param.Watch != null).Count() > 1)
+                     .Where(param => param.Parameter != null && param.Parameter.IsModified && param.Watch != null).Count() > 1)
                 {
                     return IoC.Instance.Resolve<ChangesListViewModel>();
                 }
