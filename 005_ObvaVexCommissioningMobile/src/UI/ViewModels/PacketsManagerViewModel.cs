@@ -148,9 +148,12 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
             catch (Exception e)
             {
                 string stackTrace = e.StackTrace;
+                this.DialogService.ShowMessageAsync(new DialogMessageSettings(e.Message, DialogMessageType.Warning, DialogButton.OK), 2000);
             }
-
-            this.PackageList = new ObservableCollection<ManifestPackageAdapter>(packageAdapterList);
+            finally
+            {
+                this.PackageList = new ObservableCollection<ManifestPackageAdapter>(packageAdapterList);
+            }
         }
 
         /// <summary>
@@ -162,8 +165,14 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
                 () =>
                 {
                     IsRefreshing = true;
-                    InitList();
-                    IsRefreshing = false;
+                    try
+                    {
+                        InitList();
+                    }
+                    finally
+                    {
+                        IsRefreshing = false;
+                    }
                 },
                 nameof(ExecuteRefresh));
         }
