@@ -43,6 +43,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
         bool needRefresh = false;
         LoadingOperation lastOperation;
         bool canUpdate = true;
+        readonly object updateLock = new object();
 
         public ProgressDialogViewModel(LoadingOperation operaion)
         {
@@ -51,13 +52,16 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
 
         public void Update(LoadingOperation operation)
         {
-            if (!canUpdate)
+            lock (updateLock)
             {
-                lastOperation = operation;
-                needRefresh = true;
-                return;
+                if (!canUpdate)
+                {
+                    lastOperation = operation;
+                    needRefresh = true;
+                    return;
+                }
+                canUpdate = false;
             }
-            canUpdate = false;
             Task.Run(() => {
                 try
                 {
@@ -78,11 +82,14 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
                 }
                 finally
                 {
-                    canUpdate = true;
-                    if (needRefresh)
+                    lock (updateLock)
                     {
-                        needRefresh = false;
-                        Update(lastOperation);
+                        canUpdate = true;
+                        if (needRefresh)
+                        {
+                            needRefresh = false;
+                            Update(lastOperation);
+                        }
                     }
                 }
             });
