@@ -198,6 +198,21 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
                             SelectedPlant = Devices.Keys.First(plant => plant.ID == result[0]);
                             SelectedRemoteDevice = Devices[SelectedPlant]?.FirstOrDefault();
                             deviceAdapter.Value = SelectedRemoteDevice?.ID ?? " ";
+                            SelectedModel = null;
+                            SelectedMetrics = null;
+                            if (SelectedRemoteDevice != null)
+                            {
+                                string error = UpdateModels(SelectedPlant, SelectedRemoteDevice);
+                                if (string.IsNullOrWhiteSpace(error))
+                                {
+                                    error = UpdateMetrics(SelectedPlant, SelectedRemoteDevice);
+                                }
+                                if (!string.IsNullOrWhiteSpace(error))
+                                {
+                                    DebugLogsUtils.WriteLine($@"[{DateTime.UtcNow}] {RendarelStrings.Error}:{error}");
+                                    DialogService.ShowMessage(new DialogMessageSettings(error, RendarelStrings.Error, DialogMessageType.Error));
+                                }
+                            }
                         }
                     }
                 }
@@ -354,6 +369,8 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
             catch (Exception e)
             {
                 string msg = e.Message;
+                DebugLogsUtils.WriteLine($@"[{DateTime.UtcNow}] {RendarelStrings.Error}:{msg}");
+                DialogService.ShowMessage(new DialogMessageSettings(msg, RendarelStrings.Error, DialogMessageType.Error));
             }
         }
 
@@ -397,14 +414,14 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
                     {
                         error = UpdateDevices(SelectedPlant);
                     }
-                    if (Devices[SelectedPlant] == null || Devices[SelectedPlant].Count != 1)
+                    if (string.IsNullOrWhiteSpace(error) && (Devices[SelectedPlant] == null || Devices[SelectedPlant].Count != 1))
                     {
                         if (!string.IsNullOrWhiteSpace(RemoteDeviceName))
                         {
                             SelectedRemoteDevice = Devices.FirstOrDefault().Value.FirstOrDefault(d => d.ID == RemoteDeviceName);
                             DispatcherService.ExecuteOnUiThread(() =>
                             {
-                                Options.Add(new OptionAdapter(DEVICE_KEY, RendarelStrings.Devices, SelectedRemoteDevice.ID, ExecuteSelectDeviceOption, false));
+                                Options.Add(new OptionAdapter(DEVICE_KEY, RendarelStrings.Devices, SelectedRemoteDevice?.ID ?? " ", ExecuteSelectDeviceOption, false));
                             });
                         }
                         else
@@ -475,6 +492,15 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
                         return;
                     }
                     SelectedPlant = Devices.Keys.FirstOrDefault(p => p.ID == PlantName);
+                    if (SelectedPlant == null)
+                    {
+                        DispatcherService.ExecuteOnUiThread(() =>
+                        {
+                            Options.Add(new OptionAdapter(PLANT_KEY, RendarelStrings.Plants, " ", ExecuteSelectPlantOption, false));
+                            Options.Add(new OptionAdapter(DEVICE_KEY, RendarelStrings.Devices, " ", ExecuteSelectDeviceOption, false));
+                        });
+                        return;
+                    }
                     DispatcherService.ExecuteOnUiThread(() =>
                     {
                         Options.Add(new OptionAdapter(PLANT_KEY, RendarelStrings.Plants, SelectedPlant.ID, ExecuteSelectPlantOption, false));
@@ -494,7 +520,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
                         SelectedRemoteDevice = Devices[SelectedPlant].FirstOrDefault(d => d.ID == RemoteDeviceName);
                         DispatcherService.ExecuteOnUiThread(() =>
                         {
-                            Options.Add(new OptionAdapter(DEVICE_KEY, RendarelStrings.Devices, SelectedRemoteDevice.ID, ExecuteSelectDeviceOption, false));
+                            Options.Add(new OptionAdapter(DEVICE_KEY, RendarelStrings.Devices, SelectedRemoteDevice?.ID ?? " ", ExecuteSelectDeviceOption, false));
                         });
                     }
                 }
@@ -505,7 +531,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
         {
             if (isChanging)
             {
-                if (SelectedPlant.ID == PlantName && SelectedRemoteDevice.ID == RemoteDeviceName)
+                if (SelectedPlant != null && SelectedRemoteDevice != null && SelectedPlant.ID == PlantName && SelectedRemoteDevice.ID == RemoteDeviceName)
                 {
                     ButtonText = RendarelStrings.Logout;
                     isLogout = true;
@@ -528,7 +554,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
             string response = null;
             try
             {
-                HttpResponseMessage result = WelsaliaAPI.GetTeraPlants(token, tenant).Result;
+                using HttpResponseMessage result = WelsaliaAPI.GetTeraPlants(token, tenant).Result;
                 if (result.StatusCode != HttpStatusCode.OK)
                 {
                     if (MobileWorkspace.IsVerboseEnabled)
@@ -640,6 +666,10 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
             {
                 CustomResponse<Model> result = JsonConvert.DeserializeObject<CustomResponse<Model>>(response);
                 SelectedModel = result.Resources.FirstOrDefault(model => model.IsMain);
+                if (SelectedModel == null)
+                {
+                    return RendarelStrings.ModelListingFailed;
+                }
             }
             catch
             {
