@@ -67,6 +67,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
 			set
 			{
 				currentConfiguration = value;
+				FilteredParameters = MobileWorkspace.VisibleParameters.ToList();
 				OnPropertyChanged(nameof(FilteredParameters));
 			}
 		}
