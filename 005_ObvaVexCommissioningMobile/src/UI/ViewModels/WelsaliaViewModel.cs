@@ -55,7 +55,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
         public string Password
         {
             get { return password; }
-            set { SetProperty(ref password, value.Trim()); }
+            set { SetProperty(ref password, value); }
         }
 
 
