@@ -21,6 +21,8 @@ namespace ObvaVex.Commissioning.Mobile.Utils
             {
                 WorkspacePackageProvider.GetAllLocalManagedPaths().ForEach(path =>
                 {
+                    try
+                    {
                     var manifest = ProductManifest.Load(path.ManifestFilePath) ?? ProductManifest.Load(path.PackageInfoFilePath);
 
                     MobileSettingsService mobileRegistry = new MobileSettingsService();
@@ -45,6 +47,11 @@ namespace ObvaVex.Commissioning.Mobile.Utils
                             shouldNotify = true;
                             mobileRegistry.TrySetValue<int>(RegistryKeys.GetProductKey("ContentUpdateCheck", path.OemId, path.ProductId, path.ProjectVersion), availableVersion);
                         }
+                    }
+                    }
+                    catch (Exception ex)
+                    {
+                        System.Diagnostics.Debug.WriteLine(ex);
                     }
                 });
             }
