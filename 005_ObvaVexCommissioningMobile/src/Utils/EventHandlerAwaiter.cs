@@ -35,8 +35,13 @@ namespace ObvaVex.Commissioning.Mobile.Utils
             // The variable is declared as null first so the delegate can refer to itself when it
             // detaches.
             EventHandler<TEventArgs> eventHandler = null;
+            int fired = 0;
             eventHandler = async delegate ( object s, TEventArgs headerEventArgs )
             {
+                if( Interlocked.Exchange( ref fired, 1 ) != 0 )
+                {
+                    return;
+                }
                 // Detaching and releasing happen only after the awaited action has finished, so a
                 // waiter resumes after the action's work is done.
                 await actionToExecute( headerEventArgs );
