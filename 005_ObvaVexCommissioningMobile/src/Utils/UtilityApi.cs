@@ -19,21 +19,23 @@ namespace ObvaVex.Commissioning.Mobile.Utils
         /// <returns>The HttpResponseMessage.</returns>
         public async static Task<HttpResponseMessage> DownloadFile( string path )
         {
-            HttpClient client = new HttpClient();
-            HttpRequestMessage httpRequest = new HttpRequestMessage();
-            httpRequest.Method = new HttpMethod( "GET" );
-            // new Uri runs outside the try, so a malformed or relative path throws to the caller
-            // instead of producing Conflict.
-            httpRequest.RequestUri = new Uri( path );
+            using ( HttpClient client = new HttpClient() )
+            using ( HttpRequestMessage httpRequest = new HttpRequestMessage() )
+            {
+                httpRequest.Method = new HttpMethod( "GET" );
+                // new Uri runs outside the try, so a malformed or relative path throws to the caller
+                // instead of producing Conflict.
+                httpRequest.RequestUri = new Uri( path );
 
-            try
-            {
-                HttpResponseMessage httpResponse = await client.SendAsync( httpRequest, HttpCompletionOption.ResponseContentRead );
-                return httpResponse;
-            }
-            catch
-            {
-                return new HttpResponseMessage( HttpStatusCode.Conflict );
+                try
+                {
+                    HttpResponseMessage httpResponse = await client.SendAsync( httpRequest, HttpCompletionOption.ResponseContentRead );
+                    return httpResponse;
+                }
+                catch
+                {
+                    return new HttpResponseMessage( HttpStatusCode.Conflict );
+                }
             }
         }
     }
