@@ -25,7 +25,7 @@ namespace ObvaVex.Commissioning.Mobile.ViewModels.DataModel
             {
                 string currentFolder = ParentPath.Split('/').Last();
 
-                return !IsBackFolder ? Path : ParentPath.Split(new string[] { "/" + currentFolder }, StringSplitOptions.None)[0];
+                return !IsBackFolder ? Path : ParentPath.Substring(0, ParentPath.Length - (ParentPath.Contains('/') ? currentFolder.Length + 1 : 0));
             }
         }
 
@@ -62,7 +62,7 @@ namespace ObvaVex.Commissioning.Mobile.ViewModels.DataModel
             Configuration = configuration;
             string[] pathSplitted = path.Split('/');
             string currentFolder = pathSplitted.Last();
-            ParentPath = path.Split(new string[] { "/" + currentFolder }, StringSplitOptions.None)[0];
+            ParentPath = path.Substring(0, path.Length - (pathSplitted.Length > 1 ? currentFolder.Length + 1 : 0));
 
             if (Configuration == null)
             {
