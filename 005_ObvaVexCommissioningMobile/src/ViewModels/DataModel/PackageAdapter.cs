@@ -73,11 +73,11 @@ namespace ObvaVex.Commissioning.Mobile.ViewModels.DataModel
 
         public string MachineCode { get; set; }
 
-        public string Revision => File.Exists(PackageAdapterList?[0].PathProvider.PackageLockFilePath) ? null : Manifest?.PackageRevision;
+        public string Revision => File.Exists(PackageAdapterList?.FirstOrDefault()?.PathProvider.PackageLockFilePath) ? null : Manifest?.PackageRevision;
 
         public string Title => Manifest?.PackageMeaningufulName ?? "-----";
 
-        public string SubTitle => (Manifest?.MachineCode ?? PackageAdapterList.FirstOrDefault().MachineCode) + " (" + (Version ?? PackageAdapterList.FirstOrDefault().Version) + ")";
+        public string SubTitle => (Manifest?.MachineCode ?? PackageAdapterList.FirstOrDefault()?.MachineCode) + " (" + (Version ?? PackageAdapterList.FirstOrDefault()?.Version) + ")";
 
         public string RevisionMessage
         {
