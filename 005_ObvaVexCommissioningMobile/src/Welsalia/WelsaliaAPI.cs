@@ -46,11 +46,13 @@ namespace ObvaVex.Commissioning.Mobile.Welsalia
         const string MimeTypeXml = "application/xml";
         const int DEFAULT_TIMEOUT = 60000; // 60 seconds in ms
 
+        static readonly HttpClientHandler sharedHandler = new HttpClientHandler() { UseCookies = false };
+
         #region  welsalia tenant
 
         public static async System.Threading.Tasks.Task<HttpResponseMessage> PostWelsaliaToken(string tenant, string name, string password)
         {
-            HttpClient httpClient = new HttpClient()
+            HttpClient httpClient = new HttpClient(sharedHandler, false)
             {
                 Timeout = TimeSpan.FromMilliseconds(DEFAULT_TIMEOUT)
             };
@@ -76,7 +78,7 @@ namespace ObvaVex.Commissioning.Mobile.Welsalia
 
         public static async System.Threading.Tasks.Task<HttpResponseMessage> PostTeraToken(string tenant, string name, string password)
         {
-            HttpClient httpClient = new HttpClient()
+            HttpClient httpClient = new HttpClient(sharedHandler, false)
             {
                 Timeout = TimeSpan.FromMilliseconds(DEFAULT_TIMEOUT)
             };
@@ -102,7 +104,7 @@ namespace ObvaVex.Commissioning.Mobile.Welsalia
 
         public static async System.Threading.Tasks.Task<HttpResponseMessage> GetUser(string token, string tenant, string name)
         {
-            HttpClient httpClient = new HttpClient()
+            HttpClient httpClient = new HttpClient(sharedHandler, false)
             {
                 Timeout = TimeSpan.FromMilliseconds(DEFAULT_TIMEOUT)
             };
@@ -125,7 +127,7 @@ namespace ObvaVex.Commissioning.Mobile.Welsalia
 
         public static async System.Threading.Tasks.Task<HttpResponseMessage> HeadDevice(UInt64 id)
         {
-            HttpClient httpClient = new HttpClient()
+            HttpClient httpClient = new HttpClient(sharedHandler, false)
             {
                 Timeout = TimeSpan.FromMilliseconds(DEFAULT_TIMEOUT)
             };
@@ -145,7 +147,7 @@ namespace ObvaVex.Commissioning.Mobile.Welsalia
 
         public static async System.Threading.Tasks.Task<HttpResponseMessage> GetDevice(UInt64 id)
         {
-            HttpClient httpClient = new HttpClient()
+            HttpClient httpClient = new HttpClient(sharedHandler, false)
             {
                 Timeout = TimeSpan.FromMilliseconds(DEFAULT_TIMEOUT)
             };
@@ -164,7 +166,7 @@ namespace ObvaVex.Commissioning.Mobile.Welsalia
 
         public static async System.Threading.Tasks.Task<HttpResponseMessage> PostDevice(string token, UInt64 id, string name)
         {
-            HttpClient httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient(sharedHandler, false);
 
             HttpRequestMessage httpRequest = new HttpRequestMessage(HttpMethod.Post, BASE_URL_Welsalia + DEVICES)
             {
@@ -186,7 +188,7 @@ namespace ObvaVex.Commissioning.Mobile.Welsalia
 
         public static async System.Threading.Tasks.Task<HttpResponseMessage> PostDevicePlant(string token, UInt64 id, string code)
         {
-            HttpClient httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient(sharedHandler, false);
 
             HttpRequestMessage httpRequest = new HttpRequestMessage(HttpMethod.Post, $"{BASE_URL_Welsalia}{DEVICES}/{id}{PLANT}")
             {
@@ -208,7 +210,7 @@ namespace ObvaVex.Commissioning.Mobile.Welsalia
 
         public static async System.Threading.Tasks.Task<HttpResponseMessage> GetDevicePlant(string token, UInt64 id)
         {
-            HttpClient httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient(sharedHandler, false);
 
             HttpRequestMessage httpRequest = new HttpRequestMessage(HttpMethod.Get, $"{BASE_URL_Welsalia}{DEVICES}/{id}{PLANT}");
 
@@ -226,7 +228,7 @@ namespace ObvaVex.Commissioning.Mobile.Welsalia
 
         public static async System.Threading.Tasks.Task<HttpResponseMessage> PatchDevice(UInt64 id, string name)
         {
-            HttpClient httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient(sharedHandler, false);
 
             HttpRequestMessage httpRequest = new HttpRequestMessage(new HttpMethod("PATCH"), $"{BASE_URL_Welsalia}{DEVICES}/{id}")
             {
@@ -248,7 +250,7 @@ namespace ObvaVex.Commissioning.Mobile.Welsalia
 
         public static async System.Threading.Tasks.Task<HttpResponseMessage> HeadModel(string projectGuid, string crc)
         {
-            HttpClient httpClient = new HttpClient()
+            HttpClient httpClient = new HttpClient(sharedHandler, false)
             {
                 Timeout = TimeSpan.FromMilliseconds(DEFAULT_TIMEOUT)
             };
@@ -267,7 +269,7 @@ namespace ObvaVex.Commissioning.Mobile.Welsalia
 
         public static async System.Threading.Tasks.Task<HttpResponseMessage> PostModel(string projectGuid, string crc, byte[] modelBytes, byte[] langBytes)
         {
-            HttpClient httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient(sharedHandler, false);
 
             HttpRequestMessage httpRequest = new HttpRequestMessage(HttpMethod.Post, BASE_URL_Welsalia + MODELS);
 
@@ -290,7 +292,7 @@ namespace ObvaVex.Commissioning.Mobile.Welsalia
 
         public static async System.Threading.Tasks.Task<HttpResponseMessage> PostLogs(UInt64 id, string logs)
         {
-            HttpClient httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient(sharedHandler, false);
 
             HttpRequestMessage httpRequest = new HttpRequestMessage(HttpMethod.Post, BASE_URL_Welsalia + LOGS)
             {
@@ -313,7 +315,7 @@ namespace ObvaVex.Commissioning.Mobile.Welsalia
 
         public static async System.Threading.Tasks.Task<HttpResponseMessage> GetPlants(string token, string tenant)
         {
-            HttpClient httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient(sharedHandler, false);
             HttpRequestMessage httpRequest = new HttpRequestMessage(HttpMethod.Get, $@"https://{tenant}{PLANTS}?size={UInt32.MaxValue}");
             httpRequest.Headers.Authorization = new AuthenticationHeaderValue(AUTHENTICATION_HEADER_SCHEME, token);
 
@@ -332,7 +334,7 @@ namespace ObvaVex.Commissioning.Mobile.Welsalia
 
         public static async System.Threading.Tasks.Task<HttpResponseMessage> GetTeraPlants(string token, string tenant)
         {
-            HttpClient httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient(sharedHandler, false);
             HttpRequestMessage httpRequest = new HttpRequestMessage(HttpMethod.Get, $@"https://{tenant}{TERA_PLANTS}?size={UInt32.MaxValue}");
             httpRequest.Headers.Authorization = new AuthenticationHeaderValue(AUTHENTICATION_HEADER_SCHEME, token);
 
@@ -349,7 +351,7 @@ namespace ObvaVex.Commissioning.Mobile.Welsalia
 
         public static async System.Threading.Tasks.Task<HttpResponseMessage> GetDevices(string token, string tenant, string plant)
         {
-            HttpClient httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient(sharedHandler, false);
             HttpRequestMessage httpRequest = new HttpRequestMessage(HttpMethod.Get, $@"https://{tenant}{TERA_PLANTS}/{Uri.EscapeDataString(plant)}{DEVICES}?size={UInt32.MaxValue}");
             httpRequest.Headers.Authorization = new AuthenticationHeaderValue(AUTHENTICATION_HEADER_SCHEME, token);
 
@@ -366,7 +368,7 @@ namespace ObvaVex.Commissioning.Mobile.Welsalia
 
         public static async System.Threading.Tasks.Task<HttpResponseMessage> GetModels(string token, string tenant, string plant, string device)
         {
-            HttpClient httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient(sharedHandler, false);
             HttpRequestMessage httpRequest = new HttpRequestMessage(HttpMethod.Get, $@"https://{tenant}{TERA_PLANTS}/{Uri.EscapeDataString(plant)}{DEVICES}/{Uri.EscapeDataString(device)}{MODELS}?size={UInt32.MaxValue}");
             httpRequest.Headers.Authorization = new AuthenticationHeaderValue(AUTHENTICATION_HEADER_SCHEME, token);
 
@@ -383,7 +385,7 @@ namespace ObvaVex.Commissioning.Mobile.Welsalia
 
         public static async System.Threading.Tasks.Task<HttpResponseMessage> GetMetrics(string token, string tenant, string plant, string device)
         {
-            HttpClient httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient(sharedHandler, false);
             HttpRequestMessage httpRequest = new HttpRequestMessage(HttpMethod.Get, $@"https://{tenant}{TERA_PLANTS}/{Uri.EscapeDataString(plant)}{DEVICES}/{Uri.EscapeDataString(device)}{METRICS}?size={UInt32.MaxValue}");
             httpRequest.Headers.Authorization = new AuthenticationHeaderValue(AUTHENTICATION_HEADER_SCHEME, token);
 
@@ -400,7 +402,7 @@ namespace ObvaVex.Commissioning.Mobile.Welsalia
 
         public static async System.Threading.Tasks.Task<HttpResponseMessage> GetMetric(string token, string tenant, string plant, string device, string metric)
         {
-            HttpClient httpClient = new HttpClient()
+            HttpClient httpClient = new HttpClient(sharedHandler, false)
             {
                 Timeout = TimeSpan.FromMilliseconds(DEFAULT_TIMEOUT)
             };
@@ -421,7 +423,7 @@ namespace ObvaVex.Commissioning.Mobile.Welsalia
 
         public static async System.Threading.Tasks.Task<HttpResponseMessage> GetValues(string token, string tenant, string plant, string device, string[] metrics)
         {
-            HttpClient httpClient = new HttpClient()
+            HttpClient httpClient = new HttpClient(sharedHandler, false)
             {
                 Timeout = TimeSpan.FromMilliseconds(DEFAULT_TIMEOUT * 7.5)
             };
@@ -446,7 +448,7 @@ namespace ObvaVex.Commissioning.Mobile.Welsalia
 
         public static async System.Threading.Tasks.Task<HttpResponseMessage> PatchMetric(string token, string tenant, string plant, string device, string metric, object value)
         {
-            HttpClient httpClient = new HttpClient()
+            HttpClient httpClient = new HttpClient(sharedHandler, false)
             {
                 Timeout = TimeSpan.FromMilliseconds(DEFAULT_TIMEOUT)
             };
