@@ -242,7 +242,7 @@ namespace ObvaVex.Commissioning.Mobile.Droid
             {
                 if (ApplicationConstants.BleSupport)
                 {
-                    int count = 0;
+                    int count = 1;
 
                     ManualResetEvent waitHandle = new ManualResetEvent(true);
 
@@ -251,7 +251,7 @@ namespace ObvaVex.Commissioning.Mobile.Droid
                         .GetResult()
                         .ForEach(d =>
                         {
-                            count++;
+                            Interlocked.Increment(ref count);
                             waitHandle.Reset();
                             ObvaVex.Utils.TaskUtils.DoAction(() =>
                             {
@@ -261,13 +261,18 @@ namespace ObvaVex.Commissioning.Mobile.Droid
                                 }
                                 finally
                                 {
-                                    if (--count <= 0)
+                                    if (Interlocked.Decrement(ref count) <= 0)
                                     {
                                         waitHandle.Set();
                                     }
                                 }
                             }, "OnDestroy");
                         });
+
+                    if (Interlocked.Decrement(ref count) <= 0)
+                    {
+                        waitHandle.Set();
+                    }
 
                     waitHandle.WaitOne();
                 }
