@@ -31,7 +31,14 @@ namespace ObvaVex.Commissioning.Mobile.Droid.CustomRenderers
         {
             base.OnElementChanged(e);
 
-            SetNativeControl(new Android.Widget.EditText(CrossCurrentActivity.Current.Activity));
+            if (e.NewElement == null) return;
+
+            if (Control == null)
+            {
+                SetNativeControl(new Android.Widget.EditText(CrossCurrentActivity.Current.Activity));
+                Control.Click += Control_Click;
+                Control.FocusChange += Control_FocusChange;
+            }
             Control.Background = null;
             ViewGroup.MarginLayoutParams layoutParams = new ViewGroup.MarginLayoutParams(Control.LayoutParameters);
             layoutParams.SetMargins(0, 0, 0, 0);
@@ -52,12 +59,8 @@ namespace ObvaVex.Commissioning.Mobile.Droid.CustomRenderers
 
             this.SetPadding(0, 0, 0, 0);
 
-            Control.Click += Control_Click;
-
             Control.Text = e.NewElement.Date.ToString(DateUtils.DateFormat);
             Control.KeyListener = null;
-
-            Control.FocusChange += Control_FocusChange;
         }
 
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
