@@ -25,6 +25,9 @@ namespace ObvaVex.Commissioning.Mobile.Droid.CustomRenderers
         {
             base.OnElementChanged(e);
 
+            if (e.NewElement == null)
+                return;
+
             SetNativeControl(new Android.Widget.EditText(Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity));
             Control.Click += OnControlClick;
             SetCurrentDateAndTextValue(e.NewElement.Time);
