@@ -32,7 +32,7 @@ namespace ObvaVex.Commissioning.Mobile.Droid.CustomRenderers
             {
                 switch (e.PropertyName)
                 {
-                    case nameof(CustomBoxView.CornerRadiusProperty):
+                    case nameof(CustomBoxView.CornerRadius):
                     case nameof(CustomBoxView.Height):
                     case nameof(CustomBoxView.Width):
                         UpdateCornerRadius(elementBox);
