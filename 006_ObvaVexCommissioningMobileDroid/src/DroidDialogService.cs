@@ -37,14 +37,7 @@ namespace ObvaVex.Commissioning.Mobile.Droid
             {
                 intent.SetData(Android.Net.Uri.Parse("file:///" + settings.DefaultFileName));
             }
-            if (!string.IsNullOrEmpty(settings.DefaultExtension))
-            {
-                intent.SetType("application/*");
-            }
-            else
-            {
-                intent.SetType("application/" + settings.DefaultExtension);
-            }
+            intent.SetType("application/*");
             intent.SetAction(Intent.ActionGetContent);
             var data = ExecuteForeground(() => (CrossCurrentActivity.Current.Activity as IIntentsLauncher).StartActivityWaitForResult(Intent.CreateChooser(intent, settings.Title)));
             if (data != null)
@@ -73,10 +66,17 @@ namespace ObvaVex.Commissioning.Mobile.Droid
                         {
                             Android.Net.Uri returnUri = data.Data;
                             var cursor = CrossCurrentActivity.Current.Activity.ContentResolver.Query(returnUri, null, null, null, null);
-                            int nameIndex = cursor.GetColumnIndex(OpenableColumns.DisplayName);
-                            int sizeIndex = cursor.GetColumnIndex(OpenableColumns.Size);
-                            cursor.MoveToFirst();
-                            fileName = cursor.GetString(nameIndex);
+                            try
+                            {
+                                int nameIndex = cursor.GetColumnIndex(OpenableColumns.DisplayName);
+                                int sizeIndex = cursor.GetColumnIndex(OpenableColumns.Size);
+                                cursor.MoveToFirst();
+                                fileName = cursor.GetString(nameIndex);
+                            }
+                            finally
+                            {
+                                cursor?.Close();
+                            }
                         }
 
                         var internalFilesDir = CrossCurrentActivity.Current.Activity.GetExternalFilesDir(null).ToString();
@@ -119,14 +119,7 @@ namespace ObvaVex.Commissioning.Mobile.Droid
             {
                 intent.SetData(Android.Net.Uri.Parse("file:///" + defaultFileName));
             }
-            if (!string.IsNullOrEmpty(defaultExtension))
-            {
-                intent.SetType("application/*");
-            }
-            else
-            {
-                intent.SetType("application/" + defaultExtension);
-            }
+            intent.SetType("application/*");
             intent.SetAction(Intent.ActionGetContent);
             var data = ExecuteForeground(() => (CrossCurrentActivity.Current.Activity as IIntentsLauncher).StartActivityWaitForResult(Intent.CreateChooser(intent, title)));
             if (data != null)
@@ -146,10 +139,17 @@ namespace ObvaVex.Commissioning.Mobile.Droid
                     {
                         Android.Net.Uri returnUri = data.Data;
                         var cursor = CrossCurrentActivity.Current.Activity.ContentResolver.Query(returnUri, null, null, null, null);
-                        int nameIndex = cursor.GetColumnIndex(OpenableColumns.DisplayName);
-                        int sizeIndex = cursor.GetColumnIndex(OpenableColumns.Size);
-                        cursor.MoveToFirst();
-                        fileName = cursor.GetString(nameIndex);
+                        try
+                        {
+                            int nameIndex = cursor.GetColumnIndex(OpenableColumns.DisplayName);
+                            int sizeIndex = cursor.GetColumnIndex(OpenableColumns.Size);
+                            cursor.MoveToFirst();
+                            fileName = cursor.GetString(nameIndex);
+                        }
+                        finally
+                        {
+                            cursor?.Close();
+                        }
                     }
 
                     var internalFilesDir = CrossCurrentActivity.Current.Activity.GetExternalFilesDir(null).ToString();
@@ -248,7 +248,9 @@ namespace ObvaVex.Commissioning.Mobile.Droid
             }
             catch
             {
-
+                if (dest.Exists())
+                    dest.Delete();
+                throw;
             }
         }
 
@@ -267,7 +269,7 @@ namespace ObvaVex.Commissioning.Mobile.Droid
 
                     if ("primary".Equals(type, StringComparison.OrdinalIgnoreCase))
                     {
-                        return context.GetExternalFilesDir(null).AbsolutePath + "/" + split[1];
+                        return Environment.ExternalStorageDirectory.AbsolutePath + "/" + split[1];
 
                     }
                 }
@@ -275,8 +277,10 @@ namespace ObvaVex.Commissioning.Mobile.Droid
                 else if (IsDownloadsDocument(uri))
                 {
                     var id = DocumentsContract.GetDocumentId(uri);
+                    if (!long.TryParse(id, out long downloadId))
+                        return null;
                     var contentUri = ContentUris.WithAppendedId(
-                        Android.Net.Uri.Parse("content://downloads/public_downloads"), long.Parse(id));
+                        Android.Net.Uri.Parse("content://downloads/public_downloads"), downloadId);
 
 
 
@@ -303,6 +307,8 @@ namespace ObvaVex.Commissioning.Mobile.Droid
                         contentUri = MediaStore.Audio.Media.ExternalContentUri;
                     }
 
+                    if (contentUri == null)
+                        return null;
                     var selection = "_id=?";
                     var selectionArgs = new[] { split[1] };
                     return GetDataColumn(context, contentUri, selection, selectionArgs);

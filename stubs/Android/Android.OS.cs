@@ -137,5 +137,9 @@ namespace Android.OS
 
     public static class Environment
     {
+        /// <summary>
+        /// The shared storage's root: the user's home folder
+        /// </summary>
+        public static Java.IO.File ExternalStorageDirectory => new Java.IO.File(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile));
     }
 }

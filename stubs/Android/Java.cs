@@ -196,6 +196,18 @@ namespace Java.IO
 
         public string AbsolutePath => Path.GetFullPath(path);
 
+        public bool Exists() => System.IO.File.Exists(path) || Directory.Exists(path);
+
+        public bool Delete()
+        {
+            if (!System.IO.File.Exists(path))
+            {
+                return false;
+            }
+            System.IO.File.Delete(path);
+            return true;
+        }
+
         /// <summary>
         /// Every file here is readable by its owner; other users are not the app's concern
         /// </summary>
