@@ -9,7 +9,7 @@ namespace ObvaVex.Commissioning.Mobile.Droid
         public override string GetSystemLanguage()
         {
             var locale = Java.Util.Locale.Default;
-            return locale.Language + "-" + locale.Country;
+            return string.IsNullOrEmpty(locale.Country) ? locale.Language : locale.Language + "-" + locale.Country;
         }
     }
 }
