@@ -25,6 +25,10 @@ namespace ObvaVex.Commissioning.Mobile.Droid
             {
                 emailIntent.PutExtra(Android.Content.Intent.ExtraText, (Java.Lang.ICharSequence)Html.FromHtml(body, FromHtmlOptions.SeparatorLineBreakParagraph));
             }
+            else
+            {
+                emailIntent.PutExtra(Android.Content.Intent.ExtraText, body ?? string.Empty);
+            }
 
             if (attachmentPaths != null)
             {
@@ -41,7 +45,13 @@ namespace ObvaVex.Commissioning.Mobile.Droid
                 }
                 emailIntent.PutParcelableArrayListExtra(Intent.ExtraStream, uris);
             }
-            CrossCurrentActivity.Current.Activity.StartActivity(emailIntent);
+            try
+            {
+                CrossCurrentActivity.Current.Activity.StartActivity(emailIntent);
+            }
+            catch (ActivityNotFoundException)
+            {
+            }
         }
     }
 }
