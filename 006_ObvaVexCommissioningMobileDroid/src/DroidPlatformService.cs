@@ -74,9 +74,12 @@ namespace ObvaVex.Commissioning.Mobile.Droid
                 asyncs.Add(async);
             }
 
-            // Wait for one task at least to finish
+            // Wait for one task to succeed or for all tasks to finish
             Task[] tasks = asyncs.ToArray();
-            Task.WaitAny(tasks, timeout);
+            var success = new TaskCompletionSource<bool>();
+            foreach (var a in asyncs)
+                a.ContinueWith(t => { if (t.Result) success.TrySetResult(true); }, TaskContinuationOptions.OnlyOnRanToCompletion);
+            Task.WaitAny(new Task[] { success.Task, Task.WhenAll(tasks) }, timeout);
 
             bool connected = false;
             foreach (Task<bool> task in asyncs)
