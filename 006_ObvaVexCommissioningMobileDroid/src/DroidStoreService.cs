@@ -11,7 +11,13 @@ namespace ObvaVex.Commissioning.Mobile.Droid
         public void NavigateToStore()
         {
             var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse("market://details?id=" + CrossCurrentActivity.Current.Activity.PackageName));
-            CrossCurrentActivity.Current.Activity.StartActivity(intent);
+            try
+            {
+                CrossCurrentActivity.Current.Activity.StartActivity(intent);
+            }
+            catch (ActivityNotFoundException)
+            {
+            }
         }
     }
 }
