@@ -45,7 +45,7 @@ namespace ObvaVex.Commissioning.Mobile.Droid.Receivers
             {                
                 foreach(Network network in networks)
                 {
-                    if (connectivityManager.GetNetworkCapabilities(network).HasCapability(NetCapability.Internet))
+                    if (connectivityManager.GetNetworkCapabilities(network)?.HasCapability(NetCapability.Internet) == true)
                     {
                         isConnected = true;
                     }
