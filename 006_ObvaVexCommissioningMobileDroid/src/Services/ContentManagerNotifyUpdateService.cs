@@ -29,12 +29,13 @@ namespace ObvaVex.Commissioning.Mobile.Droid.Services
         {
             Task.Run(() =>
             {
+                bool reschedule = false;
                 try
                 {
                     if (!IsConnected)
                     {
                         // Task finished
-                        JobFinished(args, true);
+                        reschedule = true;
                         return;
                     }
 
@@ -52,7 +53,7 @@ namespace ObvaVex.Commissioning.Mobile.Droid.Services
                 finally
                 {
                     // Task finished
-                    JobFinished(args, false);
+                    JobFinished(args, reschedule);
                 }
             });
 
