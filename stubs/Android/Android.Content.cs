@@ -43,6 +43,8 @@ namespace Android.Content
 
         public PackageManager PackageManager => packageManager;
 
+        public ApplicationInfo ApplicationInfo { get; } = new ApplicationInfo();
+
         public ContentResolver ContentResolver => contentResolver;
 
         public Resources Resources => resources;
@@ -371,6 +373,14 @@ namespace Android.Content.PM
         Landscape = 0,
         Portrait = 1,
         User = 2
+    }
+
+    /// <summary>
+    /// The manifest's application element: it names no icon here
+    /// </summary>
+    public class ApplicationInfo : Java.Lang.Object
+    {
+        public int Icon { get; internal set; }
     }
 
     public class PackageInfo : Java.Lang.Object

@@ -56,7 +56,7 @@ namespace ObvaVex.Commissioning.Mobile.Droid.Services
                 }
 
                 Notification notification = builder.SetContentTitle(ApplicationConstants.AppName)
-                                                   .SetLargeIcon(Android.Graphics.Drawables.Icon.CreateWithResource(ApplicationContext, Resource.Attribute.appIcon))
+                                                   .SetLargeIcon(Android.Graphics.Drawables.Icon.CreateWithResource(ApplicationContext, ApplicationContext.ApplicationInfo.Icon))
                                                    .SetContentText(ApplicaStrings.UpdateFirmware)
                                                    .Build();
 
