@@ -2,8 +2,8 @@
  * Describes a platform-neutral web view whose behaviour is supplied from outside. Another
  * component hands in actions through the Register methods, and callers run them through CleanUp
  * and ExecuteJavaScriptCode, which do nothing until an action is registered. Load outcomes travel
- * the other way: the notify methods raise PageContentLoaded or Error for subscribers. Uri is a
- * bindable property, while AllowZoom, IsDebuggable and Cookies keep private fields and announce
+ * the other way: the notify methods raise PageContentLoaded or Error for subscribers. Uri and
+ * IsDebuggable are bindable properties, while AllowZoom and Cookies keep private fields and announce
  * each set by name.
  */
 using System.Collections.Generic;
@@ -78,10 +78,10 @@ namespace ObvaVex.Commissioning.Mobile.UI.CustomControls
 
         public bool IsDebuggable
         {
-            get => isDebuggable;
+            get => (bool)GetValue(IsDebuggableProperty);
             set
             {
-                isDebuggable = value;
+                SetValue(IsDebuggableProperty, value);
                 OnPropertyChanged("IsDebuggable");
             }
         }
