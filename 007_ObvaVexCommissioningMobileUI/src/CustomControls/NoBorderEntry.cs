@@ -17,7 +17,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.CustomControls
         public static BindableProperty PlaceholderTextColorProperty = BindableProperty.Create(
             propertyName: "PlaceholderTextColor",
             returnType: typeof(Color),
-            declaringType: typeof(CustomImageEntry),
+            declaringType: typeof(NoBorderEntry),
             defaultValue: (Color)Application.Current.Resources["LabelColor2"]);
 
         #region Properties
