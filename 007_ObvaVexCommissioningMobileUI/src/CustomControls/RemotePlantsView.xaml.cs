@@ -32,8 +32,14 @@ namespace ObvaVex.Commissioning.Mobile.UI.CustomControls
                 if (!isPerformingAction)
                 {
                     isPerformingAction = true;
-                    adapter?.OnClick?.Invoke(adapter);
-                    isPerformingAction = false;
+                    try
+                    {
+                        adapter?.OnClick?.Invoke(adapter);
+                    }
+                    finally
+                    {
+                        isPerformingAction = false;
+                    }
                 }
             }, "OptionListView_ItemSelected");
         }
