@@ -8,7 +8,7 @@ namespace ObvaVex.Commissioning.WebServices.Atvise.DataAccessLayer.Converters {
     public override bool CanConvert(Type objectType) { return objectType == typeof(DateTime); }
 
     public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) {
-      long milliseconds = long.Parse((string)reader.Value);
+      long milliseconds = Convert.ToInt64(reader.Value);
       return DateAndTime.MinValue.AddMilliseconds(milliseconds);
     }
 
