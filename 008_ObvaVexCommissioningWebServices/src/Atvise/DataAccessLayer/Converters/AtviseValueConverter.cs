@@ -7,6 +7,7 @@ namespace ObvaVex.Commissioning.WebServices.Atvise.DataAccessLayer.Converters {
     public override bool CanConvert(Type objectType) { return true; }
 
     public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) {
+      if (reader.Value == null) { return reader.TokenType == JsonToken.Null ? null : JToken.Load(reader); }
       return ConvertAtviseBoolValue(reader.Value);
     }
 
