@@ -30,7 +30,8 @@ namespace ObvaVex.Commissioning.WebServices.Atvise.Services
 
         protected object GetVar(GetVarRequest request)
         {
-            if (!WorkspaceDesignerViewModel.AtviseVars.TryGetValue(request.varName, out object currentValue))
+            object currentValue = null;
+            if (request.varName == null || !WorkspaceDesignerViewModel.AtviseVars.TryGetValue(request.varName, out currentValue))
             {
                 return null;
             }
