@@ -54,8 +54,9 @@ namespace ObvaVex.Commissioning.WebServices.Atvise.Services
                     {
                         readResult.value = targetParameter.Value;
 
-                        if (targetParameter.DataKind.MatchWith(DataKind.BIT_TIME) ||
-                            targetParameter.DataKind.MatchWith(DataKind.BIT_DATE_AND_TIME))
+                        if ((targetParameter.DataKind.MatchWith(DataKind.BIT_TIME) ||
+                            targetParameter.DataKind.MatchWith(DataKind.BIT_DATE_AND_TIME)) &&
+                            targetParameter.ValueUnion.HasValue)
                         {
                             readResult.value =
                                 targetParameter.ValueUnion.Value.DATE.ToString(CultureInfo
