@@ -61,6 +61,11 @@ namespace ObvaVex.Commissioning.WebServices.Atvise.Services
 
                             writeResult.error = 0;
                         }
+                        else
+                        {
+                            writeResult.error = 1;
+                            writeResult.errorstring = "Unable to write variable value";
+                        }
                     }
                     catch
                     {
