@@ -65,11 +65,15 @@ namespace ObvaVex.Commissioning.WebServices.PriberoCGI.Services
                 foreach (string queryParam in queryParams)
                 {
                     ProfileParameter parameter = null;
+                    if (queryParam.IndexOf(VALUE_SEPARATOR) < 0)
+                    {
+                        continue;
+                    }
                     switch (queryParam.Substring(0, queryParam.IndexOf(VALUE_SEPARATOR)))
                     {
                         case NAME:
                             {
-                                string paramName = queryParam.Substring(queryParam.IndexOf(VALUE_SEPARATOR) + 1);
+                                string paramName = WebUtility.UrlDecode(queryParam.Substring(queryParam.IndexOf(VALUE_SEPARATOR) + 1));
                                 workspaceDesignerViewModel.ActiveProfile.TryGetParameter(paramName, out parameter);
                                 break;
                             }
