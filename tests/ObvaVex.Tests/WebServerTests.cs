@@ -145,8 +145,8 @@ namespace ObvaVex.Tests
             Assert.Equal("42", designer.ActiveProfile.GetParameter("Setpoint").Value.Split('.')[0]);
             Assert.Equal("3", designer.ActiveProfile.GetParameter("Mode").Value);
 
-            // A value out of the limits is rolled back (and still reported OK)
-            Assert.Equal("OK", Rows(Get("setvar.csv?Setpoint=500"))[1].Last());
+            // A value out of the limits is rolled back and reported as an error
+            Assert.Equal("Error", Rows(Get("setvar.csv?Setpoint=500"))[1].Last());
             Assert.Equal("42", designer.ActiveProfile.GetParameter("Setpoint").Value.Split('.')[0]);
         }
 

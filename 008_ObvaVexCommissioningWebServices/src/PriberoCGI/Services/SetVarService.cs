@@ -52,10 +52,14 @@ namespace ObvaVex.Commissioning.WebServices.PriberoCGI.Services
             foreach (string queryParam in queryParams)
             {
                 DataModels.Response.SetVarResult result;
-                string queryParamNewValue = queryParam.Substring(queryParam.IndexOf(VALUE_SEPARATOR) + 1);
+                if (queryParam.IndexOf(VALUE_SEPARATOR) < 0)
+                {
+                    continue;
+                }
+                string queryParamNewValue = WebUtility.UrlDecode(queryParam.Substring(queryParam.IndexOf(VALUE_SEPARATOR) + 1));
 
                 ProfileParameter parameter;
-                if (!workspaceDesigner.ActiveProfile.TryGetParameter(queryParam.Substring(0, queryParam.IndexOf(VALUE_SEPARATOR)), out parameter))
+                if (!workspaceDesigner.ActiveProfile.TryGetParameter(WebUtility.UrlDecode(queryParam.Substring(0, queryParam.IndexOf(VALUE_SEPARATOR))), out parameter))
                 {
                     int id = -1;
                     if (int.TryParse(queryParam.Substring(0, queryParam.IndexOf(VALUE_SEPARATOR)), out id))
@@ -74,6 +78,7 @@ namespace ObvaVex.Commissioning.WebServices.PriberoCGI.Services
                         if (!string.IsNullOrWhiteSpace(parameter.GetPropertyError("Value")))
                         {
                             parameter.Value = oldParamValue;
+                            status = 0;
                         }
                     }
 
