@@ -529,7 +529,7 @@ namespace ObvaVex.Communication
         private ushort NormalizeSize(ushort blockSize, ushort maxBlockSize, ushort multiply)
         {
             var res = blockSize % multiply;
-            blockSize += (ushort)(multiply - res);
+            blockSize += (ushort)((multiply - res) % multiply);
             if (blockSize > maxBlockSize)
             {
                 blockSize-= multiply;
