@@ -142,7 +142,7 @@ namespace ObvaVex.Communication
         {
             Err err;
             response = new byte[0];
-            var bytes = new byte[2048];
+            var bytes = new byte[MaxMsgLen];
 
             
             err = channel.Receive(bytes, 0, HeaderSize);
@@ -220,6 +220,7 @@ namespace ObvaVex.Communication
                     }
                     return Err.Ok;
                 }
+                err = Err.Boot_ReceivedInvalidMessage;
             }
             return err;
         }
