@@ -64,7 +64,7 @@ namespace ObvaVex.Communication
             {
                 return null;
             }
-            return Devices.OrderBy(d => d.ResponseTimeMs).LastOrDefault();
+            return Devices.OrderBy(d => d.ResponseTimeMs).FirstOrDefault();
         }
         public string Download(String binaryFile, Int32 deviceId, OnDownloadProcessDelegate onProgress = null, EncryptionType encryption = EncryptionType.None, string connectionPassword = "", string downloadPassword = "")
         {
@@ -94,7 +94,7 @@ namespace ObvaVex.Communication
                 }
             }
             // Set in "RespondingDevice" mode
-            error = master.SetRTOption(RTOptions.ReplyToBroadCast, true);
+            error = master.SetRTOption(RTOptions.ReplyToBroadCast, SetReset);
             return error;
         }
         private String BroadcastDownload(CommMaster master, String binaryFile, OnDownloadProcessDelegate onProgress = null, EncryptionType encryption = EncryptionType.None, Boolean doNotLoadApp = false, String downloadPassword = "")
