@@ -209,7 +209,7 @@ namespace ObvaVex.Communication
             frame = this.Box(this.currentSequenceId, FrameType.Config, configFrame);
 
             // Send configuration request
-            ret = this.Send(frame, 0, frame.Length);
+            ret = channel.Send(frame, 0, frame.Length);
             if (ret != Err.Ok)
             {
                 return ret;
@@ -634,12 +634,12 @@ namespace ObvaVex.Communication
                 count = receivedMsgBytes;
             }
 
-            if (buffer.Length < count)
+            if (buffer.Length - offset < count)
             {
                 return CommErr.SetErr(Err.Layer2ndLevel_ReceiveBufferTooSmall, buffer.Length, count);
             }
 
-            Buffer.BlockCopy(receiveMsgBuffer, offset, buffer, 0, count);
+            Buffer.BlockCopy(receiveMsgBuffer, 0, buffer, offset, count);
             return Err.Ok;
         }
 
@@ -864,7 +864,7 @@ namespace ObvaVex.Communication
         /// <returns></returns>
         public Err Receive(Byte[] buffer, Int32 count)
         {
-            return this.channel.Receive(buffer, count);
+            return this.Receive(buffer, 0, count);
         }
 
         /// <summary>
