@@ -348,6 +348,7 @@ namespace ObvaVex.Communication
                 StackTrace t = new StackTrace();
                 LogCOM.Append(GetTimeStamp() + "DISCONNECT " + t.ToString() + Environment.NewLine);
                 File.AppendAllText(fileName, LogCOM.ToString());
+                LogCOM = null;
             }
 
                        
@@ -432,9 +433,9 @@ namespace ObvaVex.Communication
         /// </summary>
         public Err Receive(byte[] buffer, int count)
         {
-            // Fills the whole buffer from offset 0; GetConfiguration uses this to read exactly
+            // Fills count bytes from offset 0; GetConfiguration uses this to read exactly
             // TargetExtraData.Length bytes.
-            return Receive(buffer, 0, buffer.Length);
+            return Receive(buffer, 0, count);
         }
 
         /// <summary>
