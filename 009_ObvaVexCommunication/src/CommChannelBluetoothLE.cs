@@ -213,6 +213,7 @@ namespace ObvaVex.Communication
             }
                                        
             cts.Token.WaitHandle.WaitOne();
+            cts.Dispose();
            
             return result;
         }
