@@ -182,7 +182,9 @@ namespace ObvaVex.Communication
 
                     byte[] targetExtraData = config.TargetExtraData;
 
-                    Receive(targetExtraData, targetExtraData.Length);
+                    err = Receive(targetExtraData, targetExtraData.Length);
+                    if (err != Err.Ok)
+                        return err;
 
                     Config = config;
 
