@@ -74,7 +74,7 @@ namespace ObvaVex.Communication
 
                 byte[] payload = base.UnBox(mod, out sequenceId, out frameType);
 
-                if (transactionID != this.transactionID - 1)
+                if (transactionID != (UInt16)(this.transactionID - 1))
                 {
                     return null;
                 }
@@ -96,7 +96,7 @@ namespace ObvaVex.Communication
 
                 byte[] payload = base.UnBox(mod, out sequenceId, out frameType);
 
-                if (transactionID != this.transactionID - 1)
+                if (transactionID != (UInt16)(this.transactionID - 1))
                 {
                     return null;
                 }
