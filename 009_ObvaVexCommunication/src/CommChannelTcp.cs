@@ -146,6 +146,7 @@ namespace ObvaVex.Communication
             try
             {
                 // Create TCP client
+                Tcp?.Close();
                 Tcp = new TcpClient();
                 Tcp.ReceiveTimeout = RECV_TIMEOUT;
                 Tcp.SendTimeout = SEND_TIMEOUT;
@@ -182,6 +183,10 @@ namespace ObvaVex.Communication
             catch (SocketException e)
             {
                 return CommErr.SetErr(Err.Tcp_Connect, e.Message);
+            }
+            catch (AggregateException e)
+            {
+                return CommErr.SetErr(Err.Tcp_Connect, e.GetBaseException().Message);
             }
 
             ConnectionStatusChanged?.Invoke(this, ConnectionStatus.Connected);
@@ -222,6 +227,7 @@ namespace ObvaVex.Communication
                 LogCOM.AppendLine(GetTimeStamp() + " DISCONNECT!");
                 File.AppendAllText(System.IO.Path.Combine(Constants.PathLogSerial, "TCPIP" + "-" + DateTime.Now.Year.ToString()
                         + DateTime.Now.Month.ToString() + DateTime.Now.Day.ToString()) + ".log", LogCOM.ToString());
+                LogCOM = null;
             }
 
             return Err.Ok;
@@ -331,6 +337,10 @@ namespace ObvaVex.Communication
             {
                 return CommErr.SetErr(Err.Tcp_ReceiveTimeout, Tcp.ReceiveTimeout);
             }
+            catch (IOException ex) when ((ex.InnerException as SocketException)?.SocketErrorCode == SocketError.TimedOut)
+            {
+                return CommErr.SetErr(Err.Tcp_ReceiveTimeout, Tcp.ReceiveTimeout);
+            }
             catch (Exception ex)
             {
                 return CommErr.SetErr(Err.Tcp_Receive, count, ex.Message);
@@ -370,7 +380,11 @@ namespace ObvaVex.Communication
                     var config = new CommConfiguration(buffer);
 
                     // Receive extra data following the configuration.
-                    Receive(config.TargetExtraData, config.TargetExtraData.Length);
+                    err = Receive(config.TargetExtraData, config.TargetExtraData.Length);
+                    if (err != Err.Ok)
+                    {
+                        return err;
+                    }
 
                     Config = config;
 
