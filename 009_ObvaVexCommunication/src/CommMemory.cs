@@ -27,7 +27,7 @@ namespace ObvaVex.Communication
         protected readonly List<CompositeSectionInfo> writeSections = new List<CompositeSectionInfo>();
         protected readonly List<MemorySectionInfo> monitorSections = new List<MemorySectionInfo>();
 
-        protected EventWaitHandle initializationCompletedEvent = new AutoResetEvent(false);
+        protected EventWaitHandle initializationCompletedEvent = new ManualResetEvent(false);
         #endregion
 
         #region Events
@@ -122,7 +122,12 @@ namespace ObvaVex.Communication
 
         public bool ReadSections()
         {
-            return ReadSections(readSections);
+            List<CompositeSectionInfo> sections;
+            lock (readSections)
+            {
+                sections = readSections.ToList();
+            }
+            return ReadSections(sections);
         }
 
         public bool ReadSections(IEnumerable<MemorySectionInfo> sections)
@@ -195,6 +200,21 @@ namespace ObvaVex.Communication
             if (string.IsNullOrEmpty(errMsg))
             {
                 errMsg = master.SetMemoryBitMulti(bitSections);
+            }
+
+            if (!string.IsNullOrEmpty(errMsg))
+            {
+                lock (writeSections)
+                {
+                    foreach (var section in currentSections)
+                    {
+                        foreach (var pending in section.Sections)
+                        {
+                            AddSection(writeSections, pending, true, 0);
+                        }
+                    }
+                }
+                return errMsg;
             }
 
             var time = DateTime.Now;
@@ -346,8 +366,9 @@ namespace ObvaVex.Communication
 
         virtual protected void DoMonitoring()
         {
+            var monitoringCts = cTokenDoMonitoring;
             initializationCompletedEvent.Set();
-            while (!cTokenDoMonitoring.IsCancellationRequested)
+            while (!monitoringCts.IsCancellationRequested)
             {
                 lock (readSections)
                 {
@@ -376,7 +397,7 @@ namespace ObvaVex.Communication
                     }
                 }
                 OnFirstMonitoringCompleted();
-                TaskUtils.Delay(MONITORING_INTERVAL, cTokenDoMonitoring.Token);
+                TaskUtils.Delay(MONITORING_INTERVAL, monitoringCts.Token);
             }
         }
 
