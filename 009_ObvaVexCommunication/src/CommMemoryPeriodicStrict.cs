@@ -60,7 +60,7 @@ namespace ObvaVex.Communication
         {
             var prv = taskCounter;
             var errMsg = master.GetMemoryStatusForPeriodic(out taskCounter);
-            if (taskCounter > prv)
+            if (taskCounter != prv)
             {
                 InSync++;
             }
@@ -114,7 +114,7 @@ namespace ObvaVex.Communication
                 }
             } while (taskCounter == previousTaskCounter);
 
-            if (taskCounter - previousTaskCounter > 1)
+            if ((ushort)(taskCounter - previousTaskCounter) > 1)
             {
                 InSync++;
             }
