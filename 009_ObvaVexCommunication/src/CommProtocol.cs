@@ -195,11 +195,18 @@ namespace ObvaVex.Communication
         public void ExectuteSafeAction(Action action)
         {
             startSafeActionEvent = new ManualResetEvent(false);
+            cmdReadyEvent.Set();
             startSafeActionEvent.WaitOne();
-            if (action != null)
-                action.Invoke();
-            startSafeActionEvent = null;
-            endSafeActionEvent.Set();
+            try
+            {
+                if (action != null)
+                    action.Invoke();
+            }
+            finally
+            {
+                startSafeActionEvent = null;
+                endSafeActionEvent.Set();
+            }
         }
         #endregion //Public methods
         //=====================================================================================================================
@@ -454,14 +461,17 @@ namespace ObvaVex.Communication
 
                 /* Commands still in the queue must be completed with error */
                 TaskUtils.Delay(50);    //give to receiver for outpending calls
-                foreach (var c in commands)
+                lock (commands)
                 {
-                    c.Error = PROTO_ERR_ENGINE_STOPPED;
-                    c.Executed.Set();
-                    c.Executing = false;
+                    foreach (var c in commands)
+                    {
+                        c.Error = PROTO_ERR_ENGINE_STOPPED;
+                        c.Executed.Set();
+                        c.Executing = false;
 
-                    string descr = $"CommProtocol. Command {c.Id.ToString()} was in queue but engine has been stopped before executed -> Command is set completed with error 0x{PROTO_ERR_ENGINE_STOPPED:x}";
-                    CommTrace.Trace(this, descr);
+                        string descr = $"CommProtocol. Command {c.Id.ToString()} was in queue but engine has been stopped before executed -> Command is set completed with error 0x{PROTO_ERR_ENGINE_STOPPED:x}";
+                        CommTrace.Trace(this, descr);
+                    }
                 }
             }
             catch (Exception exc)
@@ -473,14 +483,17 @@ namespace ObvaVex.Communication
                     c.Error = PROTO_ERR_CMD_RECEIVED_UNEXPECTED_DATA;
                     c.ResultSize = 0;
                 }
-                foreach (var c in commands)
+                lock (commands)
                 {
-                    c.Executed.Set();
-                    c.Error = PROTO_ERR_CMD_RECEIVED_UNEXPECTED_DATA;
-                    c.ResultSize = 0;
+                    foreach (var c in commands)
+                    {
+                        c.Executed.Set();
+                        c.Error = PROTO_ERR_CMD_RECEIVED_UNEXPECTED_DATA;
+                        c.ResultSize = 0;
+                    }
+                    commands.Clear();
                 }
                 cmdExecuting.Clear();
-                commands.Clear();
                 keepRunning = false; //Stop Protocol
                 string msg = "Command executor thread has generated an exception. It will be closed without crash but protocol will not be operative until a reconnection.";
                 CommException.Manage(this, exc, false, msg);
@@ -558,6 +571,8 @@ namespace ObvaVex.Communication
                     cmd.Error = (int)PROTO_ERR_CMD_RECEIVED_HEADER_MISSING;
                     string descr2 = $"CommProtocol. Command header missing (less than 4 bytes) Cmd:{cmd.Id.ToString()} Error:{cmd.Error.ToString()}";
                     CommTrace.Trace(this, descr2);
+                    cmd.Executed.Set();
+                    cmd.Executing = false;
                     return;
                 }
 
@@ -577,6 +592,8 @@ namespace ObvaVex.Communication
                         cmd.Error = PROTO_ERR_CMD_RECEIVED_ID_INVALID;
                         String descr = $"CommProtocol. Command execution invalid response Cmd:{cmd.Id.ToString()} Error:{cmd.Error.ToString("X")}";
                         CommTrace.Trace(this, descr);
+                        cmd.Executed.Set();
+                        cmd.Executing = false;
                         return;
                     }
                 }
