@@ -53,7 +53,9 @@ namespace ObvaVex.Communication
             CommChannelModbus channel = channel2 as CommChannelModbus;
             if (channel == null) return CommErr.GetErrDescr(Err.Master_GenericError);
 
-            if (channel.Connect() == Err.Ok)
+            var connErr = channel.Connect();
+            if (connErr != Err.Ok) return CommErr.GetErrDescr(connErr);
+            if (connErr == Err.Ok)
             {
                 for (int i = startNode; i <= endNode; i++)
                 {
