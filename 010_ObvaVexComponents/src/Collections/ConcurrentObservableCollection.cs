@@ -15,6 +15,7 @@ using System.Collections.Immutable;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Threading;
 
 namespace ObvaVex.Components.Collections
@@ -185,6 +186,7 @@ namespace ObvaVex.Components.Collections
         /// <summary>
         /// Occurs when an item is added, removed, changed, moved, or the entire list is refreshed.
         /// </summary>
+        [field: NonSerialized]
         public event NotifyCollectionChangedEventHandler CollectionChanged;
 
         /// <summary>
@@ -287,16 +289,16 @@ namespace ObvaVex.Components.Collections
         {
             DoRead(() =>
                 {
-                    // When the destination is shorter than Count, nothing is copied and a message
-                    // goes to standard output instead of an exception; otherwise the inner CopyTo
-                    // checks the range and throws as usual.
+                    // When the destination is shorter than Count, nothing is copied and an
+                    // ArgumentException is thrown; otherwise the inner CopyTo checks the range and
+                    // throws as usual.
                     if (array.Length >= collection.Count)
                     {
                         collection.CopyTo(array, arrayIndex);
                     }
                     else
                     {
-                        Console.Out.WriteLine("ConcurrentObservableCollection attempting to copy into wrong sized array (array.Count < ReadCollection.Count)");
+                        throw new ArgumentException("ConcurrentObservableCollection attempting to copy into wrong sized array (array.Count < ReadCollection.Count)", nameof(array));
                     }
                 }
             );
@@ -397,9 +399,11 @@ namespace ObvaVex.Components.Collections
         /// CollectionChanged handler that reads this collection does so while the write lock of the
         /// raising write is still held.
         /// </summary>
-        private readonly ReaderWriterLockSlim collectionLock = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
+        [NonSerialized]
+        private ReaderWriterLockSlim collectionLock = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
 
-        private readonly IDispatcherService dispatcher;
+        [NonSerialized]
+        private IDispatcherService dispatcher;
         /// <summary>
         /// Starts true so the first enumeration builds a snapshot; every write sets it again.
         /// </summary>
@@ -408,7 +412,18 @@ namespace ObvaVex.Components.Collections
         /// Holds the items as of the last rebuild; it keeps its default value until the first
         /// GetSnapshot call.
         /// </summary>
+        [NonSerialized]
         private ImmutableArray<T> snapshot;
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            collectionLock = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
+            dispatcher = IoC.Instance.Resolve<IDispatcherService>();
+            collection.CollectionChanged -= OnCollectionChanged;
+            collection.CollectionChanged += OnCollectionChanged;
+            newSnapshotRequired = true;
+        }
 
         /// <summary>
         /// Atomically executes a given operation.
@@ -512,11 +527,11 @@ namespace ObvaVex.Components.Collections
                             // Example: Add(1) and Add(2) set the flag; the next enumeration copies
                             // [1, 2] and clears it, and later enumerations reuse that array until
                             // a write such as Remove(1) sets the flag again.
-                            newSnapshotRequired = false;
-
                             // ToImmutableArray copies the items, so later writes to the inner
                             // collection do not change this snapshot.
                             snapshot = collection.ToImmutableArray();
+
+                            newSnapshotRequired = false;
                         }
                     }
                 );
