@@ -367,8 +367,8 @@ namespace ObvaVex.Components.Descriptors.Properties
         /// </summary>
         ~DynamicPropertyDescriptor()
         {
-            // Runs the same cleanup as Dispose when the object is collected without having been
-            // disposed.
+            // Only marks the object as disposed when it is collected without having been
+            // disposed; managed cleanup runs only through Dispose.
             Dispose(false);
         }
 
@@ -448,7 +448,10 @@ namespace ObvaVex.Components.Descriptors.Properties
             if (isDisposed == false)
             {
                 isDisposed = true;
-                OnDispose();
+                if (disposing)
+                {
+                    OnDispose();
+                }
             }
         }
 
