@@ -35,7 +35,7 @@ namespace ObvaVex.Components.Entities
         /// Gets the properties errors.
         /// </summary>
         public IEnumerable<KeyValuePair<string, string>> PropertiesErrors
-            => propertiesErrors;
+            => propertiesErrors ?? new Dictionary<string, string>();
 
         /// <summary>
         /// Gets property error if there is any.
@@ -91,7 +91,7 @@ namespace ObvaVex.Components.Entities
             {
                 if (propertiesErrors == null)
                 {
-                    // Created on the first non-empty error only, so PropertiesErrors stays null
+                    // Created on the first non-empty error only, so the field stays null
                     // and ObjectHasErrors reads false until then.
                     propertiesErrors = new Dictionary<string, string>();
                 }
