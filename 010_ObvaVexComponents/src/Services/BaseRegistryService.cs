@@ -85,7 +85,7 @@ namespace ObvaVex.Components.Services
             int count = 0;
             // Returns how many of the given keys existed and were removed. Unknown keys are
             // ignored.
-            keys.ForEach(k => { if (values.Remove(k)) count++; });
+            keys.ForEach(k => { if (values.Remove(k)) { count++; modified = true; } });
             EndEdit();
             return count;
         }
