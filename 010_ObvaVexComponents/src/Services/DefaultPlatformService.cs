@@ -58,7 +58,7 @@ namespace ObvaVex.Components.Services
 		/// <summary>
 		/// Gets the assembly name of the running assembly
 		/// </summary>
-		public virtual string AssemblyName => Assembly.GetEntryAssembly().GetName().Name;
+		public virtual string AssemblyName => (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Name;
 		/// <summary>
 		/// Gets the assembly version of the running assembly
 		/// </summary>
