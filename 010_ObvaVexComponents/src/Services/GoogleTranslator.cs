@@ -92,9 +92,21 @@ namespace ObvaVex.Components.Services
 				return text;
 			}
 
-			htmlResult = htmlResult.Substring(htmlResult.IndexOf("<span title=\"") + "<span title=\"".Length);
+			var startIndex = htmlResult.IndexOf("<span title=\"");
+			if (startIndex < 0)
+			{
+				return text;
+			}
+
+			htmlResult = htmlResult.Substring(startIndex + "<span title=\"".Length);
 			htmlResult = htmlResult.Substring(htmlResult.IndexOf(">") + 1);
-			htmlResult = htmlResult.Substring(0, htmlResult.IndexOf("</span>"));
+			var endIndex = htmlResult.IndexOf("</span>");
+			if (endIndex < 0)
+			{
+				return text;
+			}
+
+			htmlResult = htmlResult.Substring(0, endIndex);
 			return WebUtility.HtmlDecode(htmlResult);
 		}
 	}
