@@ -165,6 +165,7 @@ namespace ObvaVex.Components.ViewModels
                     desc.Deinitialize();
                 Properties = null;
             }
+            Resettable = null;
             if (component != null)
             {
                 // A provider hands back the object to show. Reset support and the descriptor are
