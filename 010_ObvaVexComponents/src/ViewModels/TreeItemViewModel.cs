@@ -21,6 +21,7 @@ namespace ObvaVex.Components.ViewModels
         /// Nodes start expanded.
         /// </summary>
         private bool isExpanded = true;
+        private string key;
         private string name;
 
         #endregion
@@ -52,10 +53,10 @@ namespace ObvaVex.Components.ViewModels
 
         public virtual string Key
         {
-            // Builds a new GUID on every read, so two reads of the same node give different keys
-            // unless a subclass overrides this. For example, it returns the type name, an
-            // underscore, then a fresh GUID.
-            get => $"{GetType().Name}_{Guid.NewGuid().ToString()}";
+            // Builds a GUID on the first read and keeps it, so every read of the same node gives
+            // the same key unless a subclass overrides this. For example, it returns the type
+            // name, an underscore, then a GUID.
+            get => key ?? (key = $"{GetType().Name}_{Guid.NewGuid().ToString()}");
         }
 
         public string Name
