@@ -7,7 +7,10 @@ namespace ObvaVex.Services
     {
         public async Task<GeolocationPosition> TryGetPositionAsync(int timeout)
         {
-            return await TryGetPositionAsync(new CancellationTokenSource(timeout).Token);
+            using (var cts = new CancellationTokenSource(timeout))
+            {
+                return await TryGetPositionAsync(cts.Token);
+            }
         }
 
         public virtual async Task<GeolocationPosition> TryGetPositionAsync(CancellationToken? token)
