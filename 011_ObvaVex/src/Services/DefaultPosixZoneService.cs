@@ -19,7 +19,7 @@ namespace ObvaVex.Services
                 LoadPosixZoneInfo();
             }
 
-            if (posixZoneInfos.TryGetValue(timeZoneInfo.DisplayName, out PosixZoneInfo posixZoneInfo))
+            if (posixZoneInfos.TryGetValue(timeZoneInfo.Id, out PosixZoneInfo posixZoneInfo))
             {
                 return posixZoneInfo.Posix;
             }
