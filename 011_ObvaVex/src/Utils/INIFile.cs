@@ -284,7 +284,7 @@ namespace ObvaVex.Utils
                     continue;
                 }
 
-                string[] data = line.Split('=');
+                string[] data = line.Split(new[] { '=' }, 2);
                 for (int i = 0; i < data.Count(); i++)
                 {
                     data[i] = data[i].Trim();
@@ -355,6 +355,7 @@ namespace ObvaVex.Utils
             // add all sections
             foreach (var section in sections)
             {
+                instance.Add(section.Key);
                 // add fields
                 foreach (var field in section.Value)
                 {
