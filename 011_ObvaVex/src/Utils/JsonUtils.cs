@@ -60,7 +60,7 @@ namespace ObvaVex.Utils
         /// <param name="instance">Object instance</param>
         public static void ToJson<T>(T instance, Stream stream)
         {
-            using (StreamWriter stringWriter = new StreamWriter(stream))
+            using (StreamWriter stringWriter = new StreamWriter(stream, new UTF8Encoding(false), 1024, true))
             {
                 // serialize the JSON to the stream
                 Serialize(instance, stringWriter);
@@ -76,11 +76,11 @@ namespace ObvaVex.Utils
         {
             JsonSerializer serializer = new JsonSerializer
             {
-                Culture = CultureInfo.DefaultThreadCurrentUICulture,
+                Culture = CultureInfo.DefaultThreadCurrentUICulture ?? CultureInfo.CurrentUICulture,
                 Formatting = Formatting.None,
                 NullValueHandling = NullValueHandling.Ignore,
                 TypeNameHandling = TypeNameHandling.Auto,
-                DateFormatString = CultureInfo.DefaultThreadCurrentUICulture.DateTimeFormat.FullDateTimePattern
+                DateFormatString = (CultureInfo.DefaultThreadCurrentUICulture ?? CultureInfo.CurrentUICulture).DateTimeFormat.FullDateTimePattern
             };
             serializer.Converters.Add(new Newtonsoft.Json.Converters.JavaScriptDateTimeConverter());
 
