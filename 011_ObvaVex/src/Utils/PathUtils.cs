@@ -231,7 +231,7 @@ namespace ObvaVex.Utils
             subPath = subPath.Trim(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
             var subPathNodes = subPath.Split(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
 
-            for (int i = 0; i < subPathNodes.Length; i++)
+            for (int i = 0; i < Math.Min(pathNodes.Length, subPathNodes.Length); i++)
             {
                 if (string.Compare(pathNodes[i], subPathNodes[i], StringComparison.CurrentCultureIgnoreCase) != 0)
                 {
@@ -460,7 +460,11 @@ namespace ObvaVex.Utils
         /// <param name="obj">Object</param>
         public int GetHashCode(string obj)
         {
-            return obj.GetHashCode();
+            if (string.IsNullOrWhiteSpace(obj))
+            {
+                return 0;
+            }
+            return StringComparer.CurrentCultureIgnoreCase.GetHashCode(Path.GetFullPath(obj).TrimEnd(Path.DirectorySeparatorChar));
         }
     }
 }
