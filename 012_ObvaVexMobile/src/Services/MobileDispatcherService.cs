@@ -53,6 +53,7 @@ namespace ObvaVex.Mobile.Services
                 }
             });
             handle.WaitOne();
+            handle.Dispose();
         }
 
         #endregion
@@ -99,6 +100,7 @@ namespace ObvaVex.Mobile.Services
             // The result is assigned on the main thread and read only after WaitOne returns. If
             // the action throws, the caller gets default(T), for example 0 for int.
             handle.WaitOne();            
+            handle.Dispose();
 
             return result;
         }
