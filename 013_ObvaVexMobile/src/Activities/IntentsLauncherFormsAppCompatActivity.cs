@@ -45,7 +45,9 @@ namespace ObvaVex.Mobile.Activities {
             StartSyncIntentRequest request = new StartSyncIntentRequest(intent);
 
             // 2) store the request using the request code as key
-            syncActivityRequests.Add(request.RequestCode, request);
+            lock (syncActivityRequests) {
+                syncActivityRequests.Add(request.RequestCode, request);
+            }
 
             // 3) Start activity waiting for result
             StartActivityForResult(intent, request.RequestCode);
@@ -87,9 +89,14 @@ namespace ObvaVex.Mobile.Activities {
             // Entries are removed before completion, so each request completes at most once.
             // Unlike the sync path, the async callback receives every resultCode, Canceled
             // included, together with data.
-            if (syncActivityRequests.TryGetValue(requestCode, out StartSyncIntentRequest syncRequest)) {
+            StartSyncIntentRequest syncRequest;
+            bool isSync;
+            lock (syncActivityRequests) {
+                isSync = syncActivityRequests.TryGetValue(requestCode, out syncRequest);
+                if (isSync) syncActivityRequests.Remove(requestCode);
+            }
+            if (isSync) {
                 //StartSync request on hold
-                syncActivityRequests.Remove(requestCode);
                 
                 // Do not trigger callback when result is negative
                 if (resultCode == Result.Ok) syncRequest.ResultData = data;
@@ -143,10 +150,10 @@ namespace ObvaVex.Mobile.Activities.Utils
         {
             if (intent == null) throw new ArgumentNullException(nameof(intent));
             this.Intent = intent;
-            // The upper 16 bits of the Intent's hash code, cast to short. For example, a hash of
+            // The upper 16 bits of the Intent's hash code, kept non-negative. For example, a hash of
             // 0x12345678 gives 0x1234, which is 4660. Intents whose hashes share those bits get
             // the same code.
-            this.RequestCode = (short)(Intent.GetHashCode() >> 16);
+            this.RequestCode = (Intent.GetHashCode() >> 16) & 0xFFFF;
         }
     }
 }
