@@ -178,7 +178,8 @@ namespace ObvaVex.Mobile.NFC
                 data = data.Skip(bytesToSkip).Take(bytesCount).ToArray();
             else
             {
-                msg = string.Format(Resources.MobileStrings.ByteReadError, data.Length, totBytes);
+                if (string.IsNullOrEmpty(msg))
+                    msg = string.Format(Resources.MobileStrings.ByteReadError, data?.Length ?? 0, totBytes);
                 data = new byte[0];
             }
 
@@ -217,7 +218,7 @@ namespace ObvaVex.Mobile.NFC
                 return Resources.MobileStrings.NfcVTagNotConnectedError;
 
             int startBlock = byteOffset.GetBlockNumber();
-            int endBlock = (byteOffset + bytesCount).GetBlockNumber();
+            int endBlock = (byteOffset + bytesCount - 1).GetBlockNumber();
             int bytesToSkip = 0;
             if ((byteOffset % 4) != 0)
                 bytesToSkip = byteOffset % 4;
@@ -246,14 +247,14 @@ namespace ObvaVex.Mobile.NFC
                   
                     byte[] before = new byte[byteOffset % 4];
                     before.Fill(0);
-                    data.Prepend(before);//add empty bytes
+                    data = before.Concat(data).ToArray();//add empty bytes
                 }
 
                 if ((data.Length % 4) != 0)
                 {
                     byte[] after = new byte[4 - (data.Length % 4)];
                     after.Fill(0);
-                    data.Append(after);
+                    data = data.Concat(after).ToArray();
                 }
 
                 int block = byteOffset.GetBlockNumber();
@@ -319,14 +320,14 @@ namespace ObvaVex.Mobile.NFC
                 {
                     byte[] before = new byte[byteOffset % 4];
                     before.Fill(0);
-                    data.Prepend(before);
+                    data = before.Concat(data).ToArray();
                 }
 
                 if ((data.Length % 4) != 0)
                 {
                     byte[] after = new byte[4 - (data.Length % 4)];
                     after.Fill(0);
-                    data.Append(after);
+                    data = data.Concat(after).ToArray();
                 }
 
                 int page = NXP.NTAGI2C.GetPageAddress(byteOffset);
@@ -381,6 +382,13 @@ namespace ObvaVex.Mobile.NFC
 
         public void OnTagDiscovered(Tag tag)
         {
+            try
+            {
+                this.basicTag?.Close();
+            }
+            catch { }
+            this.basicTag = null;
+
             this.Tag = tag;
             string[] techList = tag.GetTechList();
 
