@@ -142,19 +142,23 @@ namespace ObvaVex.Mobile.NFC.Extensions {
         /// </remarks>
         public static void WriteEEPROM(this NfcV nfcv, int startBlock, byte[] data, Action<int> onProgress = default(Action<int>)) {
             // Calculate block count based on data length
-            int blockCount = (data.Length / BLOCK_SIZE);
+            int blockCount = ((data.Length + BLOCK_SIZE - 1) / BLOCK_SIZE);
 
-            // blockCount rounds down: a 10-byte array gives 2 blocks, and its last 2 bytes are not
-            // sent. onProgress gets the bytes written so far: 4, 8 and so on.
+            // blockCount rounds up: a 10-byte array gives 3 blocks, and the last block keeps the
+            // tag's current bytes past the data. onProgress gets the bytes written so far: 4, 8 and so on.
             for (int currentStartBlock = startBlock; currentStartBlock < (startBlock + blockCount); currentStartBlock++) {
                 byte[] dataToWrite = new byte[BLOCK_SIZE];
+                int length = Math.Min(BLOCK_SIZE, data.Length - ((currentStartBlock - startBlock) * BLOCK_SIZE));
+                if (length < BLOCK_SIZE) {
+                    dataToWrite = nfcv.ReadEEPROM(currentStartBlock, 1).Take(BLOCK_SIZE).ToArray();
+                }
                 // Copies block n from byte offset n * 4 of data into a fresh array, because
                 // WriteBlock requires exactly BLOCK_SIZE bytes.
-                Array.Copy(data, (currentStartBlock - startBlock) * BLOCK_SIZE, dataToWrite, 0, BLOCK_SIZE);
+                Array.Copy(data, (currentStartBlock - startBlock) * BLOCK_SIZE, dataToWrite, 0, length);
                 WriteBlock(nfcv, currentStartBlock, dataToWrite);
 
                 // Notify about progress
-                onProgress?.Invoke(((currentStartBlock - startBlock) + 1) * BLOCK_SIZE);
+                onProgress?.Invoke(((currentStartBlock - startBlock) * BLOCK_SIZE) + length);
             }
         }
 
