@@ -220,9 +220,8 @@ namespace ObvaVex.Mobile.NFC.NXP {
             this.Command[4] = data[2];
             this.Command[5] = data[3];
 
-            // Tries up to MAXIMUM_RETRY times, with a TaskUtils.Delay(100) pause after each
-            // exception. After five failed attempts the loop ends and Write returns normally, so
-            // no exception reaches the caller.
+            // Tries up to MAXIMUM_RETRY times, with a TaskUtils.Delay(100) pause between
+            // attempts. After five failed attempts the last exception reaches the caller.
             int retry = 0;
             while(retry < MAXIMUM_RETRY) {
                 try {
@@ -230,6 +229,8 @@ namespace ObvaVex.Mobile.NFC.NXP {
                 }catch(Exception wrEx) {
                     // If something occurs on the I2C transmission (like I2C Lock) retry to send command.
                     ++retry;
+                    if (retry >= MAXIMUM_RETRY)
+                        throw;
                     TaskUtils.Delay(100);
                     continue;
                 }
@@ -431,8 +432,10 @@ namespace ObvaVex.Mobile.NFC.NXP {
 
                 // Unable to use LINQ for some reason
                 byte[] result = FastRead((byte)(CurrentStartAddress & 0x00FF), (byte)(CurrentEndAddress & 0x00FF));
-                // result is the empty array when FastRead used up its retries; it is appended
-                // anyway and the loop moves on.
+                // result is the empty array when FastRead used up its retries; the read then
+                // stops with an exception.
+                if (result.Length == 0)
+                    throw new System.IO.IOException("Fast read returned no data.");
                 data.AddRange(result);
                 // Progress counts bytes gathered so far, not pages.
                 onProgress?.Invoke(data.Count);
