@@ -91,9 +91,9 @@ namespace ObvaVex.Commissioning.Services
 
             // 3. Converts the value in base units, considering multiplier 1.
             if (dataKind.MatchWith(DataKind.SHORT_INT_Full))
-                return new ValueUnion((long)((valueToConvert.LINT * mu1 * converter.Factor + converter.Offset) * mu2));
+                return new ValueUnion((long)Math.Round((valueToConvert.LINT * mu1 * converter.Factor + converter.Offset) * mu2));
             else if (dataKind.MatchWith(DataKind.UNSIGNED_INT_Full))
-                return new ValueUnion((ulong)((valueToConvert.ULINT * mu1 * converter.Factor + converter.Offset) * mu2));
+                return new ValueUnion((ulong)Math.Round((valueToConvert.ULINT * mu1 * converter.Factor + converter.Offset) * mu2));
             else if (dataKind.MatchWith(DataKind.REAL))
                 return new ValueUnion((float)((valueToConvert.REAL * mu1 * converter.Factor + converter.Offset) * mu2));
             else if (dataKind.MatchWith(DataKind.LREAL))
