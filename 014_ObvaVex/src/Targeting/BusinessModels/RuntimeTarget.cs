@@ -677,7 +677,7 @@ namespace ObvaVex.Targeting.BusinessModels
                     if (askToContinue)
                     {
                         severe = false;
-                        result += res;
+                        failureList.Add(res);
                     }
                     else
                     {
