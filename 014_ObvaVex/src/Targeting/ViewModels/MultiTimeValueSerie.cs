@@ -47,7 +47,7 @@ namespace ObvaVex.Targeting.ViewModels
             set { SetProperty(ref maxVisibleTime, value); }
         }
 
-        private DateTime minVisibleTime;
+        private DateTime minVisibleTime = DEFAULT_MIN_TIME;
         /// <summary>
         /// Gets or sets the minimum visible time for this serie
         /// </summary>
