@@ -232,7 +232,16 @@ namespace ObvaVex.Targeting.DataLogs
             if (!string.IsNullOrEmpty(error))
                 return false;
 
-            return Logs.Any(log => log.TryCheckForUpdates(readDataFunc, TimeAdjustment + TimeStampOffset, out var logError));
+            foreach (var log in Logs)
+            {
+                if (log.TryCheckForUpdates(readDataFunc, TimeAdjustment + TimeStampOffset, out var logError))
+                    return true;
+
+                if (string.IsNullOrEmpty(error))
+                    error = logError;
+            }
+
+            return false;
         }
         
 
@@ -453,6 +462,7 @@ namespace ObvaVex.Targeting.DataLogs
 
             var length = header.HeaderLength - startIndex - 2;
             header.SpareBytes = new byte[length];
+            Array.Copy(data, startIndex, header.SpareBytes, 0, length);
             startIndex += header.SpareBytes.Length;
 
             header.CRC = BitConverter.ToUInt16(data, startIndex);
