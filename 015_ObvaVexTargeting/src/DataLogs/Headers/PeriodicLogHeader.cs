@@ -16,6 +16,7 @@ namespace ObvaVex.Targeting.DataLogs.Headers
 
         public PeriodicLogHeader( EventLogHeader header ) : this()
         {
+            this.Info = header.Info;
             this.LogID = header.LogID;
             this.SamplesCount = header.SamplesCount;
             this.SampleLength = header.SampleLength;
