@@ -90,6 +90,9 @@ namespace ObvaVex.Targeting.DataLogs
 
                     switch (byteSize)
                     {
+                        case 1:
+                            union = new ValueUnion((float)((sbyte)data[0] * Factor + Increment));
+                            break;
                         case 2:
                             union = new ValueUnion((float)(BitConverter.ToInt16(data, 0) * Factor + Increment));
                             break;
