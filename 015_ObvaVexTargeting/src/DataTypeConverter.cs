@@ -48,7 +48,7 @@ namespace ObvaVex.Targeting
           result = new ValueUnion(BitConverter.ToUInt64(bytes, 0));
           break;
         case DataKind.SINT:
-          result = new ValueUnion((long)bytes[0]);
+          result = new ValueUnion((long)(sbyte)bytes[0]);
           break;
         case DataKind.INT:
           result = new ValueUnion((long)BitConverter.ToInt16(bytes, 0));
@@ -197,7 +197,7 @@ namespace ObvaVex.Targeting
       var result = string.Empty;
       if (formatter is DataTypeFormatterDump)
       {
-        var bytes = ConvertValue(value, dataKind, 0);
+        var bytes = ConvertValue(value, dataKind, 1);
         switch (dataKind)
         {
           case DataKind.STRING:
@@ -334,7 +334,7 @@ namespace ObvaVex.Targeting
         {
           case DataKind.STRING:
             var bytesStr = bytes;
-            var length = 0;
+            var length = bytesStr.Length;
             for (int i = 0; i < bytesStr.Length; i++)
             {
               if (bytesStr[i] == 0) { length = i; break; }
@@ -345,8 +345,8 @@ namespace ObvaVex.Targeting
             break;
           case DataKind.WSTRING:
             var bytesWStr = bytes;
-            var length2 = 0;
-            for (int i = 0; i < bytesWStr.Length; i += 2)
+            var length2 = bytesWStr.Length - bytesWStr.Length % 2;
+            for (int i = 0; i + 1 < bytesWStr.Length; i += 2)
             {
               if (bytesWStr[i] == 0 && bytesWStr[i + 1] == 0) { length2 = i; break; }
             }
@@ -357,7 +357,7 @@ namespace ObvaVex.Targeting
             Buffer.BlockCopy(bytesWStr, 0, bytes, WSTRING_HEADER_SIZE, length2);
             break;
         }
-        value = ConvertBytes(bytes, dataKind, 0);
+        value = ConvertBytes(bytes, dataKind, 1);
         return parseResult;
       }
       switch (dataKind)
@@ -403,7 +403,7 @@ namespace ObvaVex.Targeting
           result = formatter.TryParse(textValue, out value.LREAL);
           break;
         case DataKind.STRING:
-          if (textValue.StartsWith("'") && textValue.EndsWith("'"))
+          if (textValue.Length > 1 && textValue.StartsWith("'") && textValue.EndsWith("'"))
           {
             value.STRING = textValue.Substring(1, textValue.Length - 2);
           }
@@ -427,7 +427,7 @@ namespace ObvaVex.Targeting
           result = formatter.TryParse(textValue, out value.CHAR);
           break;
         case DataKind.WSTRING:
-          if (textValue.StartsWith("\"") && textValue.EndsWith("\""))
+          if (textValue.Length > 1 && textValue.StartsWith("\"") && textValue.EndsWith("\""))
           {
             value.STRING = textValue.Substring(1, textValue.Length - 2);
           }
