@@ -59,7 +59,7 @@ namespace ObvaVex.Targeting
         /// <returns>String representing the value.</returns>
         public override string ToString(sbyte value)
         {
-            return string.Format("2#{0}", Convert.ToString((short)value, 2).PadLeft(8, '0'));
+            return string.Format("2#{0}", Convert.ToString(unchecked((byte)value), 2).PadLeft(8, '0'));
         }
 
         /// <summary>
