@@ -1,7 +1,7 @@
 /*
  * Converts single-byte CHAR values to and from text. Parsing accepts either one literal character
- * or a dollar sign followed by two more characters, which are read as a hex byte and decoded with
- * the ASCII encoding. Formatting writes printable characters as they are and control characters in
+ * or a dollar sign followed by two hex digits, which are read as a byte and taken as the character
+ * with that code. Formatting writes printable characters as they are and control characters in
  * that dollar form, always inside single quotes. One lazily created instance is shared.
  */
 using System;
@@ -51,8 +51,8 @@ namespace ObvaVex.Targeting
 		public override string TryParse(string text, out char result)
 		{
 			// Test for a hexa character
-			if (Regex.IsMatch(text, "^[$][A-Za-z0-9]{2}$"))
-				text = Encoding.ASCII.GetString(new byte[] { Convert.ToByte(text.Substring(1, 2), 16) });
+			if (Regex.IsMatch(text, "^[$][A-Fa-f0-9]{2}$"))
+				text = ((char)Convert.ToByte(text.Substring(1, 2), 16)).ToString();
 
 			// Try to parse the character
 			if (text.Length == 1)
