@@ -31,7 +31,7 @@ namespace ObvaVex.Targeting
 		/// </summary>
 		public override string Description
 		{
-			get { return Resources.TargetingStrings.DateAndTime; }
+			get { return Resources.TargetingStrings.Date; }
 		}
 
 		/// <summary>
