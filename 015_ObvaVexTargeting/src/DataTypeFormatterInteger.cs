@@ -80,6 +80,7 @@ namespace ObvaVex.Targeting
                 // accepted. In base 10, 1 gives true, 2 parses but reaches the InvalidValue
                 // message, and abc throws into the catch. In base 16, the text 10 is sixteen and
                 // is rejected the same way as 2.
+                text = TryConvertBaseHex(text, this.ValueBase);
                 int v = Convert.ToInt16(text, this.ValueBase);
                 if (v == 0)
                 {
