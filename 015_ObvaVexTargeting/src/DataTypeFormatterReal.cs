@@ -193,7 +193,7 @@ namespace ObvaVex.Targeting
             {
                 // The cast drops the fractional part toward zero, so 2.9 gives 2, -2.9 gives -2
                 // and 1e2 gives 100.
-                result = (sbyte)double.Parse(text, CultureInfo.InvariantCulture);
+                result = checked((sbyte)double.Parse(text, CultureInfo.InvariantCulture));
                 return null;
             }
             catch
@@ -214,7 +214,7 @@ namespace ObvaVex.Targeting
         {
             try
             {
-                result = (byte)double.Parse(text, CultureInfo.InvariantCulture);
+                result = checked((byte)double.Parse(text, CultureInfo.InvariantCulture));
                 return null;
             }
             catch
@@ -234,7 +234,7 @@ namespace ObvaVex.Targeting
         {
             try
             {
-                result = (short)double.Parse(text, CultureInfo.InvariantCulture);
+                result = checked((short)double.Parse(text, CultureInfo.InvariantCulture));
                 return null;
             }
             catch
@@ -254,7 +254,7 @@ namespace ObvaVex.Targeting
         {
             try
             {
-                result = (ushort)double.Parse(text, CultureInfo.InvariantCulture);
+                result = checked((ushort)double.Parse(text, CultureInfo.InvariantCulture));
                 return null;
             }
             catch
@@ -274,7 +274,7 @@ namespace ObvaVex.Targeting
         {
             try
             {
-                result = (int)double.Parse(text, CultureInfo.InvariantCulture);
+                result = checked((int)double.Parse(text, CultureInfo.InvariantCulture));
                 return null;
             }
             catch
@@ -294,7 +294,7 @@ namespace ObvaVex.Targeting
         {
             try
             {
-                result = (uint)double.Parse(text, CultureInfo.InvariantCulture);
+                result = checked((uint)double.Parse(text, CultureInfo.InvariantCulture));
                 return null;
             }
             catch
@@ -314,7 +314,7 @@ namespace ObvaVex.Targeting
         {
             try
             {
-                result = (long)double.Parse(text, CultureInfo.InvariantCulture);
+                result = checked((long)double.Parse(text, CultureInfo.InvariantCulture));
                 return null;
             }
             catch
@@ -334,7 +334,7 @@ namespace ObvaVex.Targeting
         {
             try
             {
-                result = (ulong)double.Parse(text, CultureInfo.InvariantCulture);
+                result = checked((ulong)double.Parse(text, CultureInfo.InvariantCulture));
                 return null;
             }
             catch
