@@ -1,6 +1,6 @@
 /*
  * Converts WCHAR values to and from text. Parsing accepts either one literal character or a dollar
- * sign followed by four more characters, which are read as a 16-bit hex code and cast to a UTF-16
+ * sign followed by four hex digits, which are read as a 16-bit hex code and cast to a UTF-16
  * char. Formatting writes control characters in that dollar form and everything else as is, always
  * inside double quotes. One lazily created instance is shared.
  */
@@ -50,7 +50,7 @@ namespace ObvaVex.Targeting
 		public override string TryParse(string text, out char result)
 		{
 			// Test for a hexa character
-			if (Regex.IsMatch(text, "^[$][A-Za-z0-9]{4}$"))
+			if (Regex.IsMatch(text, "^[$][A-Fa-f0-9]{4}$"))
 				text = ((char)Convert.ToUInt16(text.Substring(1, 4), 16)).ToString();
 
 			// Try to parse the character
