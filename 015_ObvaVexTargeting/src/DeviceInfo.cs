@@ -33,7 +33,7 @@ namespace ObvaVex.Targeting
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (Family.GetHashCode() * 397) ^ LocalTimeOnly.GetHashCode();
         }
 
         public bool Equals(DeviceInfo other)
