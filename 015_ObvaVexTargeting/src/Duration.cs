@@ -127,6 +127,8 @@ namespace ObvaVex.Targeting
 			// Division truncates toward zero, so the sign stays on the milliseconds and the
 			// remainder is made positive. For example -1500 µs gives -1 ms and 500 µs, which is
 			// written "-1.500ms".
+			if (microseconds < 0 && microseconds > -MicroPerMilli)
+				return "-" + MillisecondsToString(0, -microseconds);
 			return MillisecondsToString(microseconds / MicroPerMilli, Math.Abs(microseconds % MicroPerMilli));
 		}
 
@@ -294,6 +296,8 @@ namespace ObvaVex.Targeting
 						lastLetterAmountValue = letterAmount;
 
 						// Parse the count and add it to the total milliseconds
+						if (countValue == -1)
+							return false;
 						totalMilliseconds += (long)(countValue * letterAmount);
 						// Resetting both markers shows that the number has been used and that the
 						// next character starts a new token.
