@@ -234,8 +234,8 @@ namespace ObvaVex.Targeting
                 if (block != null)
                 {
 
-                    smartPacket.RemoveBlock(block);
-                    res.AddFwOrBoot(block.Data);
+                    if (res.AddFwOrBoot(block.Data))
+                        smartPacket.RemoveBlock(block);
                 }
             }
 
@@ -246,8 +246,8 @@ namespace ObvaVex.Targeting
                 if (block != null)
                 {
 
-                    smartPacket.RemoveBlock(block);
-                    res.AddFwOrBoot(block.Data);
+                    if (res.AddFwOrBoot(block.Data))
+                        smartPacket.RemoveBlock(block);
                 }
             }
 
