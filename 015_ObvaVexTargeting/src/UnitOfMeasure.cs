@@ -85,7 +85,7 @@ namespace ObvaVex.Targeting
       {
         BasicUnitOfMeasure u1 = (BasicUnitOfMeasure) UnitOfMeasure.Parse(text.Substring(0, start));
         int startIndex = start + UnitOfMeasure.PerSeparator.Length;
-        BasicUnitOfMeasure u2 = (BasicUnitOfMeasure) UnitOfMeasure.Parse(text.Substring(startIndex, text.Length - startIndex));
+        BasicUnitOfMeasure u2 = UnitOfMeasure.Parse(text.Substring(startIndex, text.Length - startIndex)) as BasicUnitOfMeasure;
         if (u1 != null && u2 != null)
           unit = (UnitOfMeasure) new CompositeUnitOfMeasure(new BasicUnitOfMeasure[2]
           {
@@ -367,7 +367,7 @@ namespace ObvaVex.Targeting
       foreach (BasicUnitOfMeasure u in unitOfMeasure.units)
       {
         BasicUnitOfMeasure unit = u;
-        if (this.units.FirstOrDefault<BasicUnitOfMeasure>((Func<BasicUnitOfMeasure, bool>) (item => item.MatchBase((UnitOfMeasure) unit))) == null)
+        if (this.units.FirstOrDefault<BasicUnitOfMeasure>((Func<BasicUnitOfMeasure, bool>) (item => item.Equals((UnitOfMeasure) unit))) == null)
           return false;
       }
       return true;
@@ -416,8 +416,8 @@ namespace ObvaVex.Targeting
         {
           flag = true;
           int num = Math.Min(u.Degree, unit.Degree);
-          if (num != u.Degree)
-            units.Add((BasicUnitOfMeasure) u.Clone(num));
+          if (num != unit.Degree)
+            units.Add((BasicUnitOfMeasure) unit.Clone(unit.Degree - num));
         }
         else
           units.Add(unit);
