@@ -71,7 +71,7 @@ namespace ObvaVex.Commissioning.WebServices.Atvise.Services
                     .OrderBy(a => a.TimeStamp.Value)
                     .FirstOrDefault(a => a.Code.Value == alarm.Code.Value &&
                                          string.Compare(a.TimeStamp.Value, alarm.TimeStamp.Value) >= 1 &&
-                                         a.Status.ValueUnion.Value.INT == 1)?
+                                         a.Status?.ValueUnion?.INT == 1)?
                     .TimeStamp.ValueUnion.Value.DATE ?? DateAndTime.MinValue,
                 start = alarm.TimeStamp.ValueUnion.Value.DATE
             };
