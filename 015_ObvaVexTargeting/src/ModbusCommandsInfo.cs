@@ -45,7 +45,8 @@ namespace ObvaVex.Targeting
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return ReadCoils ^ (ReadInputStatus << 2) ^ (ReadHoldingRegisters << 4) ^ (ReadInputRegisters << 6)
+                ^ (WriteSingleCoil << 8) ^ (WriteSingleRegister << 10) ^ (WriteMultipleCoils << 12) ^ (WriteMultipleRegisters << 14);
         }
 
         public override bool Equals(object obj)
