@@ -20,6 +20,8 @@ namespace ObvaVex.Commissioning.Mobile.Droid.CustomRenderers
         {
             base.OnElementChanged(e);
 
+            if (e.NewElement == null) return;
+
             if (Control != null && Element.FontFamily != null)
             {
                 AssetManager assetManager = CrossCurrentActivity.Current.Activity.Assets;

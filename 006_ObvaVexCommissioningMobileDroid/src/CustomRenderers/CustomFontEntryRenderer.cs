@@ -23,6 +23,8 @@ namespace ObvaVex.Commissioning.Mobile.Droid.CustomRenderers
         {
             base.OnElementChanged(e);
 
+            if (e.NewElement == null) return;
+
             if (Control != null && this.Element.FontFamily != null)
             {
                 this.Control.Typeface = Typeface.CreateFromAsset(CrossCurrentActivity.Current.Activity.Assets, this.Element.FontFamily);

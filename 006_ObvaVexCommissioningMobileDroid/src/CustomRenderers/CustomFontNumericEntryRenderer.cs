@@ -29,6 +29,8 @@ namespace ObvaVex.Commissioning.Mobile.Droid.CustomRenderers
         {
             base.OnElementChanged(e);
 
+            if (e.NewElement == null) return;
+
             var editText = Control;
 
             var control = Element as NumericEntry;
