@@ -104,6 +104,13 @@ namespace ObvaVex.Tests
             var read = new CCFileManager { Password = "pw" };
             read.ReadFile(path);
             Assert.Equal(new byte[] { 9, 9 }, read.GetBlock(5).Data);
+
+            // A new password is used by the next save
+            manager.Password = "other";
+            Assert.Null(manager.SaveFile(OutputType.File));
+            read = new CCFileManager { Password = "other" };
+            read.ReadFile(path);
+            Assert.Equal(new byte[] { 9, 9 }, read.GetBlock(5).Data);
             File.Delete(path);
         }
     }

@@ -20,6 +20,7 @@ namespace ObvaVex.Tests
 
             Assert.Equal(70.7, service.ConvertValueFrom(new ValueUnion(21.5), DataKind.LREAL, celsius).LREAL, 6);
             Assert.Equal(21.5, service.ConvertValueTo(new ValueUnion(70.7), DataKind.LREAL, celsius).LREAL, 6);
+            Assert.Equal(70, service.ConvertValueFrom(new ValueUnion(21L), DataKind.DINT, celsius).LINT);
             Assert.Equal(14.503773773, service.ConvertValueFrom(new ValueUnion(1000.0), DataKind.LREAL, bars).LREAL, 6);
             Assert.Equal("°F", service.GetSymbol(celsius));
         }
