@@ -358,7 +358,7 @@ namespace ObvaVex.Communication
             do
             {
                 var bytes = new byte[blockLen];
-                err2 = ReadFlashGeneric(cmd, (uint) (offset + cntRead), blockLen, out bytes);
+                err2 = ReadFlashGeneric(cmd, offset + cntRead, blockLen, out bytes);
                 if (err2 != Err.Ok)
                 {
                     break;
@@ -465,7 +465,6 @@ namespace ObvaVex.Communication
                 return err;
             }
 
-            var maxBlockLen = maxDataLen;
             var blockLen = maxDataLen;
             ushort cnt = 0;
             bin = new byte[size];

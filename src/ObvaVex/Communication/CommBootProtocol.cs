@@ -312,7 +312,7 @@ namespace ObvaVex.Communication
             if (response.Length != 0)
             {
 
-                var code = (byte)response[0];
+                var code = response[0];
                 if (Enum.IsDefined(typeof(CommBootErr), (CommBootErr)(code)))
                 {
                     return (CommBootErr)code;

@@ -36,7 +36,7 @@ namespace ObvaVex.Communication
     public class CommChannelTcp : DisposableEntity, ICommChannel
     {
         private const int SPEED_BPS     = 5 * 1024 * 1024;
-        private const int MIN_TIMEOUT   = 2500/* @NOTE@ Adicionado, #729 */;
+        private const int MIN_TIMEOUT   = 2500;
         private const int SEND_TIMEOUT  = 2500;
         private const int RECV_TIMEOUT  = 2500;
         private const int CONNECT_TIMEOUT = 2500;

@@ -915,7 +915,7 @@ namespace ObvaVex.Communication
 
                         //prepares the request for rest of memory
                         if ((size - rcvSize) < maxsize)
-                            reqSize = (uint)(size - rcvSize);
+                            reqSize = size - rcvSize;
                     }
                 } while (err == Err.Ok && rcvSize < size);
             }
@@ -1629,7 +1629,7 @@ namespace ObvaVex.Communication
             //Prepares the callout
             int bufferId = 0;
             string err = null;
-            ushort maxTasksInfo = (ushort)((GetMaxReceiveSize(6) - 2) / 170);
+            ushort maxTasksInfo = (ushort)((GetMaxReceiveSize(6) - 2) / TaskInfoEx.TaskInfoSize);
             ushort nTasksRequested = 0;
             var tfs = new List<TaskInfoEx>();
             do
@@ -1643,7 +1643,7 @@ namespace ObvaVex.Communication
                 Buffer.BlockCopy(BitConverter.GetBytes(maxTasksInfo), 0, req, 0, 2);
                 Buffer.BlockCopy(BitConverter.GetBytes(nTasksRequested), 0, req, 2, 2);
 
-                var resultSize = 2 + maxTasksInfo * 170;
+                var resultSize = 2 + maxTasksInfo * TaskInfoEx.TaskInfoSize;
                 var result = new byte[resultSize];
 
                 err = ExecuteCommand(Commands.GetTasksInfo, req, true, result, ref resultSize, GetTimeout());
@@ -1665,11 +1665,11 @@ namespace ObvaVex.Communication
                 {
                     //Parses the tasks
                     var bufferIndex = 2;
-                    var buffer = new byte[170];
+                    var buffer = new byte[TaskInfoEx.TaskInfoSize];
                     var n = 0;
-                    for (bufferIndex = 2; bufferIndex < resultSize; bufferIndex += 170)
+                    for (bufferIndex = 2; bufferIndex < resultSize; bufferIndex += TaskInfoEx.TaskInfoSize)
                     {
-                        Buffer.BlockCopy(result, bufferIndex, buffer, 0, 170);
+                        Buffer.BlockCopy(result, bufferIndex, buffer, 0, TaskInfoEx.TaskInfoSize);
                         tfs.Add(new TaskInfoEx(bufferId++, buffer));
                         n++;
                     }
@@ -2171,7 +2171,7 @@ namespace ObvaVex.Communication
             var resp = new byte[sizeof(Int32)];
             var respsize = resp.Length;
 
-            var err = Proto.ExecuteCommand(Commands.ClearApp, null, false, resp, ref respsize, GetTimeout(4500));
+            var err = Proto.ExecuteCommand(Commands.ClearApp, null, false, resp, ref respsize, GetTimeout(Constants.TIMEOUT_REQUEST_CLEARAPP));
 
             memoryInfoIsValid = false;
 
@@ -3170,7 +3170,7 @@ namespace ObvaVex.Communication
             offset += dataReceived.Length;
             if (offset > filecontent.Length)
                 offset = filecontent.Length;
-            Err err = Proto.ExecuteCommand(Commands.FullDownloadBegin, req, false, resp, ref respSize, GetTimeout(2500));
+            Err err = Proto.ExecuteCommand(Commands.FullDownloadBegin, req, false, resp, ref respSize, GetTimeout(Constants.TIMEOUT_REQUEST_DOWNLOAD));
             startTime = DateTime.Now;
             if (err == Err.Ok)
             {
@@ -3227,7 +3227,7 @@ namespace ObvaVex.Communication
                 offset = filecontent.Length;
 
             //Sends the command
-            var err = Proto.ExecuteCommand(Commands.FullDownloadTransfer, req, false, resp, ref respSize, GetTimeout(2500));
+            var err = Proto.ExecuteCommand(Commands.FullDownloadTransfer, req, false, resp, ref respSize, GetTimeout(Constants.TIMEOUT_REQUEST_DOWNLOAD));
             if (err == Err.Ok)
             {
                 return CommErrorCodes.ToString(BitConverter.ToInt32(resp, 0));
@@ -3252,8 +3252,7 @@ namespace ObvaVex.Communication
             //Ends sending
             var respSize = 4;
             var resp = new byte[respSize];
-            var err = Proto.ExecuteCommand(Commands.FullDownloadEnd, null, false, resp, ref respSize, GetTimeout(2500));
-            var downloadTime = DateTime.Now - startTime;
+            var err = Proto.ExecuteCommand(Commands.FullDownloadEnd, null, false, resp, ref respSize, GetTimeout(Constants.TIMEOUT_REQUEST_DOWNLOAD));
             if (err == Err.Ok)
             {
                 return CommErrorCodes.ToString(BitConverter.ToInt32(resp, 0));
@@ -3472,7 +3471,7 @@ namespace ObvaVex.Communication
                 reqOffset = 0;
 
                 //Parses the result
-                var resCode = (Int32)BitConverter.ToInt32(result, reqOffset);
+                var resCode = BitConverter.ToInt32(result, reqOffset);
                 err = CommErrorCodes.ConvertTargetErr(resCode);
                 reqOffset += sizeof(UInt32);
 
@@ -3634,7 +3633,7 @@ namespace ObvaVex.Communication
                             err = CommErr.GetErrDescr(Err.Master_UserAbort);
                             break;
                         }
-                        err = OnLineChangesAddPou((short)item.Id, item.Content, DownloadProcess, index);
+                        err = OnLineChangesAddPou(item.Id, item.Content, DownloadProcess, index);
                         index += item.Content.Length;
                         if (!String.IsNullOrEmpty(err))
                             break;

@@ -361,7 +361,7 @@ namespace ObvaVex.Communication
                     {
                         if (cmd._priority > node.Value._priority)
                         {
-                            if (IsRunning) //Added #1120
+                            if (IsRunning)
                             {
                                 commands.AddBefore(node, cmd);
                                 cmdReadyEvent.Set();
@@ -528,7 +528,7 @@ namespace ObvaVex.Communication
                 }
                 else
                 {
-                    //#988 - Immediatly Disconnect
+                    //Immediatly Disconnect
                     DisconnectProto();
                 }
 
@@ -568,7 +568,7 @@ namespace ObvaVex.Communication
                 if (receiveMessageSize < pos + 4)
                 {
                     /* Response of command header missing (less than 4 bytes) */
-                    cmd.Error = (int)PROTO_ERR_CMD_RECEIVED_HEADER_MISSING;
+                    cmd.Error = PROTO_ERR_CMD_RECEIVED_HEADER_MISSING;
                     string descr2 = $"CommProtocol. Command header missing (less than 4 bytes) Cmd:{cmd.Id.ToString()} Error:{cmd.Error.ToString()}";
                     CommTrace.Trace(this, descr2);
                     cmd.Executed.Set();

@@ -565,8 +565,8 @@ namespace ObvaVex.Communication.CommMasterTypes
             {
                 int offset = 0;
 
-                Signature = Encoding.ASCII.GetString(data.Slice(0, 8));
-                offset += 8;
+                Signature = Encoding.ASCII.GetString(data.Slice(0, SnapshotHeaderSignatureSize));
+                offset += SnapshotHeaderSignatureSize;
 
                 Version = BitConverter.ToUInt16(data, offset);
                 offset += 2;
@@ -795,34 +795,34 @@ namespace ObvaVex.Communication.CommMasterTypes
         private void DecodeVersion3(byte[] bin, byte[] compiledBinary, ref int offSetData)
         {
             //DeviceID
-            this.DeviceID = new DevID(bin.Slice(offSetData, 14));
-            offSetData += 14;
+            this.DeviceID = new DevID(bin.Slice(offSetData, DevID.DevIDSize));
+            offSetData += DevID.DevIDSize;
 
             //Device Version
-            this.DeviceVer = new DevVer(bin.Slice(offSetData, 12));
-            offSetData += 12;
+            this.DeviceVer = new DevVer(bin.Slice(offSetData, DevVer.DevVerSize));
+            offSetData += DevVer.DevVerSize;
 
             //Device Flags
             this.DeviceFlags = (DevFlags)BitConverter.ToUInt32(bin, offSetData);
             offSetData += 4;
 
             //Device Info
-            this.DeviceInfo = new DevInfo(bin.Slice(offSetData, 48));
-            offSetData += 48;
+            this.DeviceInfo = new DevInfo(bin.Slice(offSetData, DevInfo.DevInfoSize));
+            offSetData += DevInfo.DevInfoSize;
 
-            this.Project = new ProjectInfo(bin.Slice(offSetData, 56));
-            offSetData += 56;
+            this.Project = new ProjectInfo(bin.Slice(offSetData, ProjectInfo.ProjectInfoSize));
+            offSetData += ProjectInfo.ProjectInfoSize;
 
-            this.ProjectUser = new ProjectUserInfo(bin.Slice(offSetData, 72));
-            offSetData += 72;
+            this.ProjectUser = new ProjectUserInfo(bin.Slice(offSetData, ProjectUserInfo.ProjectUserInfoSize));
+            offSetData += ProjectUserInfo.ProjectUserInfoSize;
 
             ushort tasksCount = BitConverter.ToUInt16(bin, offSetData);
             offSetData += 2;
-            this.Tasks = new TaskInfoEx[CheckedCount(bin, offSetData, tasksCount, 170)];
+            this.Tasks = new TaskInfoEx[CheckedCount(bin, offSetData, tasksCount, TaskInfoEx.TaskInfoSize)];
             for (int i = 0; i < this.Tasks.Length; i++)
             {
-                this.Tasks[i] = new TaskInfoEx(i, bin.Slice(offSetData, 170));
-                offSetData += 170;
+                this.Tasks[i] = new TaskInfoEx(i, bin.Slice(offSetData, TaskInfoEx.TaskInfoSize));
+                offSetData += TaskInfoEx.TaskInfoSize;
             }
 
             int pouCount = BitConverter.ToInt32(bin, offSetData);
@@ -890,11 +890,11 @@ namespace ObvaVex.Communication.CommMasterTypes
                 offSetData += 1;
             }
 
-            var pous = new PouProfile[CheckedCount(bin, offSetData, profileCount, 12)];
+            var pous = new PouProfile[CheckedCount(bin, offSetData, profileCount, PouProfile.PouProfileSize)];
             for (int i = 0; i < profileCount; i++)
             {
-                pous[i] = new PouProfile(bin.Slice(offSetData, 12));
-                offSetData += 12;
+                pous[i] = new PouProfile(bin.Slice(offSetData, PouProfile.PouProfileSize));
+                offSetData += PouProfile.PouProfileSize;
             }
             this.ProfilingPous = pous;
 
@@ -914,22 +914,22 @@ namespace ObvaVex.Communication.CommMasterTypes
             TaskContexts = new TaskContext[CheckedCount(bin, offSetData, taskCount, 28)][];
             for (int i = 0; i < taskCount; i++)
             {
-                TaskContext top = new TaskContext(bin.Slice(offSetData, 24));
-                offSetData += 24;
+                TaskContext top = new TaskContext(bin.Slice(offSetData, TaskContext.TaskContextSize));
+                offSetData += TaskContext.TaskContextSize;
 
                 int backupCount = BitConverter.ToInt32(bin, offSetData);
                 offSetData += 4;
 
                 //toal numer of savedcontext;
-                backupCount = CheckedCount(bin, offSetData, backupCount, 24) + 1;
+                backupCount = CheckedCount(bin, offSetData, backupCount, TaskContext.TaskContextSize) + 1;
                 TaskContext[] taskcontext = new TaskContext[backupCount];
 
                 taskcontext[0] = top;
 
                 for (int j = 1; j < backupCount; j++)
                 {
-                    taskcontext[j] = new TaskContext(bin.Slice(offSetData, 24));
-                    offSetData += 24;
+                    taskcontext[j] = new TaskContext(bin.Slice(offSetData, TaskContext.TaskContextSize));
+                    offSetData += TaskContext.TaskContextSize;
                 }
 
                 TaskContexts[i] = taskcontext;
@@ -984,8 +984,8 @@ namespace ObvaVex.Communication.CommMasterTypes
             offSetData += entryCount;
             this.SysErrLog = new SysErrLog(sysErr);
 
-            this.CommissioningInfo = new CommissioningCrcInfo(bin.Slice(offSetData, 22));
-            offSetData += 22;
+            this.CommissioningInfo = new CommissioningCrcInfo(bin.Slice(offSetData, CommissioningCrcInfo.CommissioningCrcInfoSize));
+            offSetData += CommissioningCrcInfo.CommissioningCrcInfoSize;
         }
 
         public enum MemoryLocation
