@@ -69,7 +69,6 @@ namespace ObvaVex.Commissioning.Mobile.Droid
                             try
                             {
                                 int nameIndex = cursor.GetColumnIndex(OpenableColumns.DisplayName);
-                                int sizeIndex = cursor.GetColumnIndex(OpenableColumns.Size);
                                 cursor.MoveToFirst();
                                 fileName = cursor.GetString(nameIndex);
                             }
@@ -142,7 +141,6 @@ namespace ObvaVex.Commissioning.Mobile.Droid
                         try
                         {
                             int nameIndex = cursor.GetColumnIndex(OpenableColumns.DisplayName);
-                            int sizeIndex = cursor.GetColumnIndex(OpenableColumns.Size);
                             cursor.MoveToFirst();
                             fileName = cursor.GetString(nameIndex);
                         }

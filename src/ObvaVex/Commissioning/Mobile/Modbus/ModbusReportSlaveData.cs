@@ -79,7 +79,6 @@ namespace ObvaVex.Commissioning.Mobile.Modbus
             {
                 byte length = NetworkBytes[pos];
                 byte type = NetworkBytes[pos + 1];
-                byte version = NetworkBytes[pos + 2];
 
                 // Check if length is valid
                 if (pos + length > ByteCount)

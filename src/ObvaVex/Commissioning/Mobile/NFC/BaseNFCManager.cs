@@ -272,7 +272,7 @@ namespace ObvaVex.Commissioning.Mobile.NFC
             }
 
             byte[] rawCrc;
-            pendingRequest.Error = NFCSource.Read((int)NFCHeader.Size + this.dataSize, (int)NFC_CRC_SIZE, null, out rawCrc);
+            pendingRequest.Error = NFCSource.Read(NFCHeader.Size + this.dataSize, (int)NFC_CRC_SIZE, null, out rawCrc);
             if (!string.IsNullOrEmpty(pendingRequest.Error))
             {
                 ShowError(pendingRequest.Error);
@@ -356,7 +356,7 @@ namespace ObvaVex.Commissioning.Mobile.NFC
             foreach (NFCMemorySection section in writeSections)
             {
                 uint startOffset = section.BitOffset / 8;
-                uint sectionSizeBytes = (uint)((section.BitSize % 8 == 0) ? (section.BitSize / 8) : 1);
+                uint sectionSizeBytes = (section.BitSize % 8 == 0) ? (section.BitSize / 8) : 1;
 
                 if (startOffset % 4 != 0)
                 {
@@ -462,8 +462,8 @@ namespace ObvaVex.Commissioning.Mobile.NFC
                 ShowError(ApplicaStrings.NoDataReceived);
                 return false;
             }
-            byte[] data = readPendingRequest.NFCData.Data.Skip((int)NFCHeader.Size).Take(dataSize).ToArray();
-            byte[] quantityCrc = readPendingRequest.NFCData.Data.Skip((int)NFCHeader.Size + dataSize).Take(2).ToArray();
+            byte[] data = readPendingRequest.NFCData.Data.Skip(NFCHeader.Size).Take(dataSize).ToArray();
+            byte[] quantityCrc = readPendingRequest.NFCData.Data.Skip(NFCHeader.Size + dataSize).Take(2).ToArray();
 
             Crc16 crc = new Crc16();
             byte[] calculatedCrc = crc.ComputeChecksumBytes(data);
@@ -770,7 +770,7 @@ namespace ObvaVex.Commissioning.Mobile.NFC
                             NFCReadMessage readPendingRequest = (NFCReadMessage)pendingRequest;
                             if (loadingOperation != null)
                                 loadingOperation.Title = ApplicaStrings.Reading;
-                            pendingRequest.Error = NFCSource.Read(0, (int)NFCHeader.Size, (progress) => loadingOperation?.UpdateProgress(progress, (double)NFCHeader.Size), out readPendingRequest.NFCData.Data);
+                            pendingRequest.Error = NFCSource.Read(0, NFCHeader.Size, (progress) => loadingOperation?.UpdateProgress(progress, (double)NFCHeader.Size), out readPendingRequest.NFCData.Data);
 
                             if (string.IsNullOrEmpty(pendingRequest.Error))
                             {
@@ -793,7 +793,7 @@ namespace ObvaVex.Commissioning.Mobile.NFC
                             NFCReadMessage readPendingRequest = (NFCReadMessage)pendingRequest;
                             if (loadingOperation != null)
                                 loadingOperation.Title = ApplicaStrings.Reading;
-                            pendingRequest.Error = NFCSource.Read((int)readPendingRequest.Offset, (int)readPendingRequest.DataLen, progress => loadingOperation?.UpdateProgress(progress, (double)readPendingRequest.DataLen), out readPendingRequest.NFCData.Data);
+                            pendingRequest.Error = NFCSource.Read(readPendingRequest.Offset, (int)readPendingRequest.DataLen, progress => loadingOperation?.UpdateProgress(progress, (double)readPendingRequest.DataLen), out readPendingRequest.NFCData.Data);
 
                             if (string.IsNullOrEmpty(pendingRequest.Error))
                             {

@@ -44,9 +44,7 @@ namespace ObvaVex.Commissioning.Mobile.Pgdx
 
             try
             {
-                var response = await client.SendAsync(message, HttpCompletionOption.ResponseContentRead);
-
-                return response;
+                return await client.SendAsync(message, HttpCompletionOption.ResponseContentRead);
             }
             catch
             {
@@ -68,9 +66,7 @@ namespace ObvaVex.Commissioning.Mobile.Pgdx
 
             try
             {
-                var response = await client.SendAsync(message, HttpCompletionOption.ResponseContentRead);
-
-                return response;
+                return await client.SendAsync(message, HttpCompletionOption.ResponseContentRead);
             }
             catch
             {
@@ -91,9 +87,7 @@ namespace ObvaVex.Commissioning.Mobile.Pgdx
             var message = new HttpRequestMessage(method, uri);
             try
             {
-                var response = await client.SendAsync(message, HttpCompletionOption.ResponseContentRead);
-
-                return response;
+                return await client.SendAsync(message, HttpCompletionOption.ResponseContentRead);
             }
             catch
             {
@@ -123,9 +117,7 @@ namespace ObvaVex.Commissioning.Mobile.Pgdx
 
             try
             {
-                var response = await client.SendAsync(message, HttpCompletionOption.ResponseContentRead);
-
-                return response;
+                return await client.SendAsync(message, HttpCompletionOption.ResponseContentRead);
             }
             catch
             {
@@ -155,9 +147,7 @@ namespace ObvaVex.Commissioning.Mobile.Pgdx
 
             try
             {
-                var response = await client.SendAsync(message, HttpCompletionOption.ResponseContentRead);
-
-                return response;
+                return await client.SendAsync(message, HttpCompletionOption.ResponseContentRead);
             }
             catch
             {
@@ -187,9 +177,7 @@ namespace ObvaVex.Commissioning.Mobile.Pgdx
 
             try
             {
-                var response = await client.SendAsync(message, HttpCompletionOption.ResponseContentRead);
-
-                return response;
+                return await client.SendAsync(message, HttpCompletionOption.ResponseContentRead);
             }
             catch
             {
@@ -219,9 +207,7 @@ namespace ObvaVex.Commissioning.Mobile.Pgdx
 
             try
             {
-                var response = await client.SendAsync(message, HttpCompletionOption.ResponseContentRead);
-
-                return response;
+                return await client.SendAsync(message, HttpCompletionOption.ResponseContentRead);
             }
             catch
             {
@@ -250,9 +236,7 @@ namespace ObvaVex.Commissioning.Mobile.Pgdx
 
             try
             {
-                var response = await client.SendAsync(message, HttpCompletionOption.ResponseContentRead);
-
-                return response;
+                return await client.SendAsync(message, HttpCompletionOption.ResponseContentRead);
             }
             catch
             {
@@ -274,9 +258,7 @@ namespace ObvaVex.Commissioning.Mobile.Pgdx
 
             try
             {
-                var response = await client.SendAsync(message, HttpCompletionOption.ResponseContentRead);
-
-                return response;
+                return await client.SendAsync(message, HttpCompletionOption.ResponseContentRead);
             }
             catch
             {

@@ -29,8 +29,7 @@ namespace ObvaVex.Commissioning.Mobile.Utils
 
                 try
                 {
-                    HttpResponseMessage httpResponse = await client.SendAsync( httpRequest, HttpCompletionOption.ResponseContentRead );
-                    return httpResponse;
+                    return await client.SendAsync( httpRequest, HttpCompletionOption.ResponseContentRead );
                 }
                 catch
                 {

@@ -107,9 +107,7 @@ namespace ObvaVex.Commissioning.Mobile.DataModels.NFC
         public static byte[] CalculateHeaderCrc(byte[] headerData)
         {
             Crc16 crc16 = new Crc16();
-            var calculatedCrc = crc16.ComputeChecksumBytes(headerData, 0);
-
-            return calculatedCrc;
+            return crc16.ComputeChecksumBytes(headerData, 0);
         }
     }
 

@@ -88,8 +88,7 @@ namespace ObvaVex.Commissioning.Mobile.Services.Contracts
 			}
 
 			var convertedValue = isai_uom.HasValue ? ISAIConversionService.ConvertValueFrom((ValueUnion)value, dataKind, isai_uom) : ConversionService.ConvertValueFrom((ValueUnion)value, dataKind, uom);
-			var result = GetDoubleValue(convertedValue, dataKind);
-			return result;
+			return GetDoubleValue(convertedValue, dataKind);
 		}
 
 		private static double? GetDoubleValue(ValueUnion? value, DataKind dataKind)
@@ -100,19 +99,19 @@ namespace ObvaVex.Commissioning.Mobile.Services.Contracts
 			}
 			else if (dataKind.MatchWith(DataKind.SINT | DataKind.INT | DataKind.DINT | DataKind.LINT))
 			{
-				return (double?)(((ValueUnion?)value)?.LINT);
+				return (double?)(value?.LINT);
 			}
 			else if (dataKind.MatchWith(DataKind.BYTE | DataKind.WORD | DataKind.DWORD | DataKind.LWORD | DataKind.USINT | DataKind.UINT | DataKind.UDINT | DataKind.ULINT))
 			{
-				return (double?)(((ValueUnion?)value)?.ULINT);
+				return (double?)(value?.ULINT);
 			}
 			else if (dataKind.MatchWith(DataKind.REAL))
 			{
-				return (double?)(((ValueUnion?)value)?.REAL);
+				return (double?)(value?.REAL);
 			}
 			else if (dataKind.MatchWith(DataKind.LREAL))
 			{
-				return (double?)(((ValueUnion?)value)?.LREAL);
+				return (double?)(value?.LREAL);
 			}
 			else
 			{

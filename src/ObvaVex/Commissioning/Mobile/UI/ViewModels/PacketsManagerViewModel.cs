@@ -147,7 +147,6 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
             }
             catch (Exception e)
             {
-                string stackTrace = e.StackTrace;
                 this.DialogService.ShowMessageAsync(new DialogMessageSettings(e.Message, DialogMessageType.Warning, DialogButton.OK), 2000);
             }
             finally

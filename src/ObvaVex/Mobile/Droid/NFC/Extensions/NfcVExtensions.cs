@@ -63,17 +63,17 @@ namespace ObvaVex.Mobile.NFC.Extensions {
                 // to read the remaining 7 blocks, from this request.
                 // Max responce size per request is 0x1F (31) or 32 blocks.
                 // OPT  READ MULTIPLE BLOCK command can return more blocks than the IC can send back in one reply
-                if((startBlock % 32) == 0 && bytesLeft > 32) {
+                if((startBlock % BLOCKS_ALIGNMENT) == 0 && bytesLeft > BLOCKS_ALIGNMENT) {
                     // Aligned start with more than 32 blocks left, so it asks for all 32 (count
                     // byte 0x1F, which is blocks minus one). For example, start 0 with 40 blocks
                     // reads 32 and then 8.
                     blockQuantityRequest = 0x1F;
                 }
-                else if((startBlock % 32) + bytesLeft > 32) {
+                else if((startBlock % BLOCKS_ALIGNMENT) + bytesLeft > BLOCKS_ALIGNMENT) {
                     // The request would cross a 32-block boundary, so it reads up to that
                     // boundary. For example, start 57 gives 57 % 32 = 25, and 32 - 25 - 1 = 6 asks
                     // for 7 blocks, 57 to 63.
-                    blockQuantityRequest = (byte)((32 - (startBlock % 32)) - 1);
+                    blockQuantityRequest = (byte)((BLOCKS_ALIGNMENT - (startBlock % BLOCKS_ALIGNMENT)) - 1);
                 }
                 else {
                     // The rest fits before the boundary, so it asks for exactly what is left; 3

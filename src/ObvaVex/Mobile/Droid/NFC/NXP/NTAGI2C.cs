@@ -351,7 +351,7 @@ namespace ObvaVex.Mobile.NFC.NXP {
             int _startPageAddr = FixPageAddress(startPageAddr, true);
             // Example: start 0xE0 with 16 bytes gives 0xE0 + 4 - 1 = 0xE3, which is above 0xE1 and
             // becomes 0xE3 + 30 = 0x101. Its high byte 0x100 passes the sector test below.
-            int _endPageAddr = FixPageAddress(startPageAddr + data.Length / 4 - 1, true);// Absolute address.
+            int _endPageAddr = FixPageAddress(startPageAddr + data.Length / BLOCK_SIZE - 1, true);// Absolute address.
             // On Class 1 and Class 2 there is only one Memory Sector which is "0". The following checking only applies to Class 2 Plus.
             if((_startPageAddr & 0xFF00) > 0x0100 || (_endPageAddr & 0xFF00) > 0x0100)
                 throw new System.FormatException(Mobile.Resources.MobileStrings.SectorNotSupportedException);
@@ -369,7 +369,7 @@ namespace ObvaVex.Mobile.NFC.NXP {
             // Walks one block per four bytes and splits each absolute page into a sector (high
             // byte) and a block (low byte). For example, 0x101 gives sector 1, block 0x01.
             int CurrentPageAddress = _startPageAddr;
-            for (int i = 0; i < data.Length; i += 4) {
+            for (int i = 0; i < data.Length; i += BLOCK_SIZE) {
                 byte[] SubData = data.Slice(i, BLOCK_SIZE);
                 byte Sector = (byte)((CurrentPageAddress & 0xFF00) >> 8);
                 byte BlockAddress = (byte)(CurrentPageAddress & 0x00FF);
