@@ -332,9 +332,7 @@ namespace File2CFHelper.HighLevel
                 this.thrownEx = null;
                 File2CFHelper.LowLevel.File2CF.File2CF file2cf = new File2CFHelper.LowLevel.File2CF.File2CF();
                 File2CFHelper.LowLevel.File2CF.Serialize_2cf serializer = new File2CFHelper.LowLevel.File2CF.Serialize_2cf();
-                DateTime now = DateTime.Now;
                 serializer.ReadFile(filename, ref file2cf);
-                TimeSpan elapsed = now.Subtract(DateTime.Now);
                 result = this.ExtractRawData(file2cf);
             }
             catch (Exception ex)
@@ -651,14 +649,14 @@ namespace File2CFHelper.HighLevel
         private void ManageVarList(ref File2CT file2ct, string line)
         {
             string[] fields = this.SplitValues(line, ';');
-            string name = fields[0];
+            string name = fields[IdxVarName];
             if (!this.sv.Variables.ContainsKey(name))
             {
                 this.sv.Variables.Add(name, new SVVariable(name));
             }
             SVVariable variable = this.sv.Variables[name];
             variable.Name = name;
-            string typeCode = fields[1];
+            string typeCode = fields[IdxVType];
             switch (typeCode)
             {
                 case "0":
@@ -829,30 +827,30 @@ namespace File2CFHelper.HighLevel
                         "Variable ",
                         name,
                         " is type ",
-                        fields[1],
+                        fields[IdxVType],
                         ". This type is not supported. Variable will be skipped."
                     }));
                     return;
             }
-            if (fields.Length > 3)
+            if (fields.Length > IdxRW)
             {
-                variable.RW = (SVVarRW)int.Parse(fields[3]);
+                variable.RW = (SVVarRW)int.Parse(fields[IdxRW]);
             }
             variable.BitPosition = 0;
-            variable.DescriptionKey = fields[0];
-            variable.Index = int.Parse(fields[2]);
-            variable.IndexWrite = int.Parse(fields[2]);
-            if (fields.Length > 7)
+            variable.DescriptionKey = fields[IdxVarName];
+            variable.Index = int.Parse(fields[IdxVAddr]);
+            variable.IndexWrite = int.Parse(fields[IdxVAddr]);
+            if (fields.Length > IdxDefaultVal)
             {
-                variable.Default = this.GetUnformattedValue(fields[7], variable.FieldFormat);
+                variable.Default = this.GetUnformattedValue(fields[IdxDefaultVal], variable.FieldFormat);
             }
-            if (fields.Length > 6)
+            if (fields.Length > IdxMaxVal)
             {
-                variable.MaxRifName = fields[6].Trim();
+                variable.MaxRifName = fields[IdxMaxVal].Trim();
             }
-            if (fields.Length > 5)
+            if (fields.Length > IdxMinVal)
             {
-                variable.MinRifName = fields[5].Trim();
+                variable.MinRifName = fields[IdxMinVal].Trim();
             }
             if (variable.Type == SVVarType.Alarm)
             {
@@ -860,41 +858,41 @@ namespace File2CFHelper.HighLevel
             }
             else
             {
-                if (fields.Length > 9)
+                if (fields.Length > IdxGroup)
                 {
-                    variable.Category = this.GetCategory2CFFromVAR(fields[9]);
+                    variable.Category = this.GetCategory2CFFromVAR(fields[IdxGroup]);
                 }
             }
             variable.Priority = 1;
             variable.Relay = false;
-            if (fields.Length > 8)
+            if (fields.Length > IdxMeasUnit)
             {
-                variable.Unit = this.GetUnit2CFFromVAR(fields[8]);
+                variable.Unit = this.GetUnit2CFFromVAR(fields[IdxMeasUnit]);
             }
             variable.Visibility = "NONE";
             variable.History = false;
             variable.HACCP = false;
-            Key key = new Key(fields[0]);
+            Key key = new Key(fields[IdxVarName]);
             Translation translation = new Translation(0);
-            if (fields.Length > 10)
+            if (fields.Length > IdxShortDescr)
             {
-                translation.ShortDescription = fields[10];
+                translation.ShortDescription = fields[IdxShortDescr];
             }
-            if (fields.Length > 4)
+            if (fields.Length > IdxDescr)
             {
-                translation.Description = fields[4];
+                translation.Description = fields[IdxDescr];
             }
-            if (fields.Length > 11)
+            if (fields.Length > IdxDetailedDescr)
             {
-                translation.LongDescription = fields[11];
+                translation.LongDescription = fields[IdxDetailedDescr];
             }
             key.Translations.Add(0, translation);
-            if (file2ct.LanguagesDefinition.Languages["EN"].Keys.ContainsKey(fields[0]))
+            if (file2ct.LanguagesDefinition.Languages["EN"].Keys.ContainsKey(fields[IdxVarName]))
             {
-                file2ct.LanguagesDefinition.Languages["EN"].Keys[fields[0]] = key;
+                file2ct.LanguagesDefinition.Languages["EN"].Keys[fields[IdxVarName]] = key;
                 return;
             }
-            file2ct.LanguagesDefinition.Languages["EN"].Keys.Add(fields[0], key);
+            file2ct.LanguagesDefinition.Languages["EN"].Keys.Add(fields[IdxVarName], key);
         }
 
         private int GetUnit2CFFromVAR(string measureUnitString)
@@ -1131,8 +1129,7 @@ namespace File2CFHelper.HighLevel
             int validFreqIndex = this.GetValidFreqIndex(freq);
             if (this.availability[depthIndex, validFreqIndex])
             {
-                int result = this.availableDepths[depthIndex];
-                return result;
+                return this.availableDepths[depthIndex];
             }
             while (depthIndex > 0)
             {
@@ -1169,8 +1166,7 @@ namespace File2CFHelper.HighLevel
             int freqIndex = this.GetValidFreqIndex(freq);
             if (this.availability[validDepthIndex, freqIndex])
             {
-                int result = this.availableFreq[freqIndex];
-                return result;
+                return this.availableFreq[freqIndex];
             }
             while (freqIndex > 0)
             {
@@ -1794,8 +1790,8 @@ namespace File2CFHelper.HighLevel
                 Force = (var.VAR_FORCE == 1),
                 IO = (VarIO)var.VAR_INPUT_OUTPUT,
                 Length = var.VAR_LENGTH,
-                Max = (double)var.VAR_MAX,
-                Min = (double)var.VAR_MIN,
+                Max = var.VAR_MAX,
+                Min = var.VAR_MIN,
                 MaxRif = var.VAR_MAX_RIF_NAME,
                 MinRif = var.VAR_MIN_RIF_NAME,
                 Order = var.VAR_ORDER,

@@ -285,8 +285,7 @@ namespace ObvaVex.Targeting
     {
       var value = ConvertBytes(bytes, dataKind, bitMask);
       var formater = DataTypeFormatter.GetDefaultFormatter(dataKind);
-      var result = FormatValue(value, dataKind, formater);
-      return result;
+      return FormatValue(value, dataKind, formater);
     }
 
     #endregion

@@ -56,7 +56,7 @@ namespace ObvaVex.Targeting
 		public static MemorySegment GetSegment(int code)
 		{
 			// A code outside 0 to 9 throws IndexOutOfRangeException from the array access.
-			return (MemorySegment)Segments[code];
+			return Segments[code];
 		}
 
 		/// <summary>

@@ -394,8 +394,7 @@ namespace ObvaVex.Utils
             const RegexOptions regexOptions = RegexOptions.IgnoreCase;
 
             var regex = fixedMask.Replace(x, xReplace).Replace(y, yReplace) + finalMask;
-            var isMatch = Regex.IsMatch(fileName, regex, regexOptions);
-            return isMatch;
+            return Regex.IsMatch(fileName, regex, regexOptions);
         }
 
         /// <summary>

@@ -457,7 +457,7 @@ namespace Zalmerio.CCFile
             // Version, flags, compression
             result.Add(FileBlockVersion); result.Add(1); result.Add(0);
             // Attributes
-            result.Add((byte) fileShortAttributes);
+            result.Add(fileShortAttributes);
             // File time and date (8)
             result.AddRange(BitConverter.GetBytes(fileShortLastWriteDate));
             result.AddRange(BitConverter.GetBytes(fileShortLastWriteTime));

@@ -1320,7 +1320,7 @@ namespace ObvaVex.Targeting.BusinessModels
             SerialDataBits = element.ElementValue(XmlTag_SerialDataBits, CommMasterTypes.Bits.BITS_8);
             SerialParity = element.ElementValue(XmlTag_SerialParity, Parity.None);
             SerialStopBits = element.ElementValue(XmlTag_SerialStopBits, StopBits.One);
-            SerialModbusNode = element.ElementValue(XmlTag_SerialModbusNode, (byte)248);
+            SerialModbusNode = element.ElementValue(XmlTag_SerialModbusNode, DefaultSerialModbusNode);
             Encryption = element.ElementValue(XmlTag_EncryptionMode, CommMasterTypes.EncryptionType.Plain);
             PasswordBinary = element.ElementValue(XmlTag_EncryptionPassword, string.Empty);
         }
