@@ -1,7 +1,7 @@
-// The listeners of 006's NFC and network state receivers, which no folder defines.
+// The listeners of the Android part's NFC and network state receivers, which no folder defines.
 namespace ObvaVex.Commissioning.Mobile.Droid.Receivers
 {
-    public interface INFCStateReceiverListner
+    public interface INFCStateReceiverListener
     {
         void NFCAvailable();
         void NFCUnavailable();

@@ -3489,10 +3489,10 @@ namespace ObvaVex.Communication
                     reqOffset += sizeof(int);
 
                     //Gets the content
-                    var callamble = Math.Min(contentSize, maxBodySize);
+                    var receivedSize = Math.Min(contentSize, maxBodySize);
                     filecontent = new byte[contentSize];
-                    Buffer.BlockCopy(result, reqOffset, filecontent, 0, callamble);
-                    offset = callamble;
+                    Buffer.BlockCopy(result, reqOffset, filecontent, 0, receivedSize);
+                    offset = receivedSize;
 
                     if (uploadType == UploadTypes.Snapshot)
                     {

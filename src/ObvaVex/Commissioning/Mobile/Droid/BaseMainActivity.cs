@@ -43,7 +43,7 @@ using ObvaVex.Utils;
 
 namespace ObvaVex.Commissioning.Mobile.Droid
 {
-    public class BaseMainActivity : IntentsLauncherFormsAppCompatActivity, INFCStateReceiverListner
+    public class BaseMainActivity : IntentsLauncherFormsAppCompatActivity, INFCStateReceiverListener
     {
         public const string ROOT_PAGE_KEY = "com.pribero.rootpage";
         public const string ACTION_SHOW_PAGE = "ShowPageAction";
@@ -331,7 +331,7 @@ namespace ObvaVex.Commissioning.Mobile.Droid
             ObvaVex.IoC.Instance.Register<INotificationsUtility, NotificationsUtility>(true);
             ObvaVex.IoC.Instance.Register<ObvaVex.Commissioning.Contracts.IStoreService, DroidStoreService>();
             ObvaVex.IoC.Instance.Register<ObvaVex.Services.IGeolocationService, ObvaVex.Commissioning.Mobile.Services.MobileGeolocationService>(true);
-            ObvaVex.IoC.Instance.Register<ObvaVex.Commissioning.Mobile.Services.Contracts.IBluetootService, DroidBluetootService>(true);
+            ObvaVex.IoC.Instance.Register<ObvaVex.Commissioning.Mobile.Services.Contracts.IBluetoothService, DroidBluetoothService>(true);
             ObvaVex.IoC.Instance.Register<IUpdateService, DroidUpdateService>(true);
             ObvaVex.IoC.Instance.Register<IContextMenuService, DroidContextMenuService>(true);
             ObvaVex.IoC.Instance.Register<IIdiomService, DefaultIdiomService>();

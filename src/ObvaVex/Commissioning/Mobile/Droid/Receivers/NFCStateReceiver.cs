@@ -8,7 +8,7 @@ namespace ObvaVex.Commissioning.Mobile.Droid.Receivers
     public class NFCStateReceiver : BroadcastReceiver
     {
         protected bool? active;
-        protected List<INFCStateReceiverListner> Listeners { get; } = new List<INFCStateReceiverListner>();
+        protected List<INFCStateReceiverListener> Listeners { get; } = new List<INFCStateReceiverListener>();
 
         public NFCStateReceiver()
         {
@@ -36,13 +36,13 @@ namespace ObvaVex.Commissioning.Mobile.Droid.Receivers
         private void NotifyStateToAll()
         {
 
-            foreach (INFCStateReceiverListner listener in Listeners)
+            foreach (INFCStateReceiverListener listener in Listeners)
             {
                 NotifyState(listener);
             }
         }
 
-        private void NotifyState(INFCStateReceiverListner listener)
+        private void NotifyState(INFCStateReceiverListener listener)
         {
             if (!active.HasValue || listener == null)
             {
@@ -59,13 +59,13 @@ namespace ObvaVex.Commissioning.Mobile.Droid.Receivers
             }
         }
 
-        public void AddListener(INFCStateReceiverListner listener)
+        public void AddListener(INFCStateReceiverListener listener)
         {
             Listeners.Add(listener);
             NotifyState(listener);
         }
 
-        public void RemoveListener(INFCStateReceiverListner listener)
+        public void RemoveListener(INFCStateReceiverListener listener)
         {
             Listeners.Remove(listener);
         }

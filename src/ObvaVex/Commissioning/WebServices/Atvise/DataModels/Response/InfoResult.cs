@@ -5,7 +5,7 @@ using Newtonsoft.Json.Converters;
 namespace ObvaVex.Commissioning.WebServices.Atvise.DataModels.Response {
   public class InfoResult {
     public InfoResult() {
-      certificationlevel = CertficiationLevel.basic;
+      certificationlevel = CertificationLevel.basic;
       vendorinfo = "PRIBERO Industries S.p.A.";
       loginmethod = LoginMethod.none;
       securitysupport = false;
@@ -22,7 +22,7 @@ namespace ObvaVex.Commissioning.WebServices.Atvise.DataModels.Response {
     public string encryptionexponent { get; set; }
 
     [JsonConverter(typeof(StringEnumConverter))]
-    public CertficiationLevel certificationlevel { get; set; }
+    public CertificationLevel certificationlevel { get; set; }
 
     public bool longpollsupport { get; set; }
 

@@ -8,7 +8,7 @@ using ObvaVex.Commissioning.Mobile.Services.Contracts;
 
 namespace ObvaVex.Commissioning.Mobile.Droid
 {
-    public class DroidBluetootService : IBluetootService
+    public class DroidBluetoothService : IBluetoothService
     {
         public void Enable()
         {

@@ -1,6 +1,6 @@
 namespace ObvaVex.Commissioning.Mobile.Services.Contracts
 {
-    public interface IBluetootService
+    public interface IBluetoothService
     {
         void Enable();
     }

@@ -2,11 +2,11 @@ using System;
 
 namespace ObvaVex.Communication
 {
-    internal class CommChannePassthrough : DisposableEntity, ICommChannel2ndLevel
+    internal class CommChannelPassthrough : DisposableEntity, ICommChannel2ndLevel
     {
         private ICommChannel channel;
 
-        public CommChannePassthrough(ICommChannel innerChannel)
+        public CommChannelPassthrough(ICommChannel innerChannel)
         {
             channel = innerChannel;
         }
