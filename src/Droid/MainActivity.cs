@@ -1,4 +1,4 @@
-// The brand's main activity: Rendarel's constants and App on 006's BaseMainActivity.
+// The brand's main activity: Rendarel's constants and App on the Android part's BaseMainActivity.
 
 namespace ObvaVex.Commissioning.Mobile.Droid
 {

@@ -1,4 +1,4 @@
-// The brand's launcher activity: 006's splash screen, then MainActivity.
+// The brand's launcher activity: the Android part's splash screen, then MainActivity.
 using Android.Content;
 
 namespace ObvaVex.Commissioning.Mobile.Droid

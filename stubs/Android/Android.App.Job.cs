@@ -1,4 +1,4 @@
-// Part of the Android host stand-in: Android.App.Job types that 006 uses; jobs run in this process on pool threads.
+// Part of the Android host stand-in: Android.App.Job types that the Android part uses; jobs run in this process on pool threads.
 using System;
 using System.Collections.Generic;
 using System.Threading;

@@ -1,4 +1,4 @@
-// Part of the Android host stand-in: Android.App types that 006/013 use, and AndroidHost, the hook to the phone stand-in.
+// Part of the Android host stand-in: Android.App types that the Android part uses, and AndroidHost, the hook to the phone stand-in.
 using System;
 using System.IO;
 using System.Reflection;

@@ -1,4 +1,4 @@
-// Part of the Android host stand-in: Android.Bluetooth types that 006/013 use; the BLE link is the Plugin.BluetoothLE stand-in's.
+// Part of the Android host stand-in: Android.Bluetooth types that the Android part uses; the BLE link is the Plugin.BluetoothLE stand-in's.
 namespace Android.Bluetooth
 {
     public class BluetoothAdapter : Java.Lang.Object

@@ -1,4 +1,4 @@
-// Part of the Android host stand-in: Android.Content, .Content.PM and .Content.Res types that 006/013 use.
+// Part of the Android host stand-in: Android.Content, .Content.PM and .Content.Res types that the Android part uses.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Part of the Android host stand-in: Android.Database types that 006 uses.
+// Part of the Android host stand-in: Android.Database types that the Android part uses.
 using System;
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-// Part of the Android host stand-in: Android.Graphics and Android.Graphics.Drawables types that 006/013 use.
+// Part of the Android host stand-in: Android.Graphics and Android.Graphics.Drawables types that the Android part uses.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,4 +1,4 @@
-// Part of the Android host stand-in: Android.Media types that 013 uses; tones are printed.
+// Part of the Android host stand-in: Android.Media types that the Android part uses; tones are printed.
 using System;
 
 namespace Android.Media

@@ -1,4 +1,4 @@
-// Part of the Android host stand-in: Android.Net and Android.Net.Wifi types that 006 uses, over this machine's network interfaces.
+// Part of the Android host stand-in: Android.Net and Android.Net.Wifi types that the Android part uses, over this machine's network interfaces.
 using System;
 using System.Linq;
 using System.Net.NetworkInformation;

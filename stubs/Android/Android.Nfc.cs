@@ -1,4 +1,4 @@
-// Part of the Android host stand-in: Android.Nfc and Android.Nfc.Tech types that 006/013 use. A tag is a byte image
+// Part of the Android host stand-in: Android.Nfc and Android.Nfc.Tech types that the Android part uses. A tag is a byte image
 // of its memory that the phone stand-in brings to the reader; the tag technologies answer the NTAG I2C (NFC-A) and
 // ISO 15693 (NFC-V) commands on those bytes.
 using System;

@@ -1,4 +1,4 @@
-// Part of the Android host stand-in: Android.OS types that 006/013 use, with this machine's values.
+// Part of the Android host stand-in: Android.OS types that the Android part uses, with this machine's values.
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;

@@ -1,4 +1,4 @@
-// Part of the Android host stand-in: Android.Provider names that 006 uses.
+// Part of the Android host stand-in: Android.Provider names that the Android part uses.
 namespace Android.Provider
 {
     public static class Settings

@@ -1,4 +1,4 @@
-// Part of the Android host stand-in: the framework's resource ids (android.R) that 006/013 use, as in framework-res.
+// Part of the Android host stand-in: the framework's resource ids (android.R) that the Android part uses, as in framework-res.
 namespace Android
 {
     public sealed class Resource

@@ -1,4 +1,4 @@
-// Part of the Android host stand-in: Android.Runtime types that 006/013 use.
+// Part of the Android host stand-in: Android.Runtime types that the Android part uses.
 using System;
 using Java.Interop;
 

@@ -1,4 +1,4 @@
-// Part of the Android host stand-in: Android.Speech.Tts types that 006 uses; speech is printed.
+// Part of the Android host stand-in: Android.Speech.Tts types that the Android part uses; speech is printed.
 using System;
 using Android.App;
 using Android.Content;

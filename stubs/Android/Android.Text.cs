@@ -1,4 +1,4 @@
-// Part of the Android host stand-in: Android.Text, .Text.Style and .Text.Method types that 006/013 use.
+// Part of the Android host stand-in: Android.Text, .Text.Style and .Text.Method types that the Android part uses.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Part of the Android host stand-in: Android.Util types that 006/013 use.
+// Part of the Android host stand-in: Android.Util types that the Android part uses.
 namespace Android.Util
 {
     public enum ComplexUnitType

@@ -1,4 +1,4 @@
-// Part of the Android host stand-in: Android.Views types that 006/013 use. Nothing is drawn: views keep their state.
+// Part of the Android host stand-in: Android.Views types that the Android part uses. Nothing is drawn: views keep their state.
 using System;
 using System.Collections.Generic;
 using Android.Content;

@@ -1,4 +1,4 @@
-// Part of the Android host stand-in: Android.Webkit types that 013 uses; no system web view is installed here.
+// Part of the Android host stand-in: Android.Webkit types that the Android part uses; no system web view is installed here.
 namespace Android.Webkit
 {
     public class WebView : Java.Lang.Object

@@ -1,4 +1,4 @@
-// Part of the Android host stand-in: Android.Widget types that 006/013 use. Nothing is drawn: widgets keep their
+// Part of the Android host stand-in: Android.Widget types that the Android part uses. Nothing is drawn: widgets keep their
 // state, and what a person would see pop up (toasts, menus) is printed as one line.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Part of the Android host stand-in: the AndroidX types that 006 uses.
+// Part of the Android host stand-in: the AndroidX types that the Android part uses.
 using System.IO;
 using Android.App;
 using Android.Content;

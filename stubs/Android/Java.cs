@@ -1,4 +1,4 @@
-// Part of the Android host stand-in: Java.Lang, Java.Lang.Reflect, Java.IO, Java.Util and Java.Interop types that 006/013 use.
+// Part of the Android host stand-in: Java.Lang, Java.Lang.Reflect, Java.IO, Java.Util and Java.Interop types that the Android part uses.
 using System;
 using System.Globalization;
 using System.IO;

@@ -1,4 +1,4 @@
-// Part of the Android host stand-in: Plugin.CurrentActivity (not served by NuGet here), the members 006 calls.
+// Part of the Android host stand-in: Plugin.CurrentActivity (not served by NuGet here), the members the Android part calls.
 using Android.App;
 using Android.Content;
 using Android.OS;

@@ -1,4 +1,4 @@
-// Part of the Android host stand-in: Xamarin.Forms' Android layer that 006/013 use (Forms.Init, the activity,
+// Part of the Android host stand-in: Xamarin.Forms' Android layer that the Android part uses (Forms.Init, the activity,
 // renderer bases, colour and font extensions) over the renderer stand-in (stubs/Forms.Host). Nothing is drawn:
 // a renderer keeps a native view in step with its element's text.
 using System;

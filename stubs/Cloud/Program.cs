@@ -1,4 +1,4 @@
-// Stand-in for the Welsalia/Tera cloud, written from what the app sends and reads (005 Welsalia/WelsaliaAPI.cs,
+// Stand-in for the Welsalia/Tera cloud, written from what the app sends and reads (Mobile/Welsalia/WelsaliaAPI.cs,
 // WelsaliaManager.cs, WelsaliaWatch.cs, UI/ViewModels/RemotePlantsViewModel.cs, MobileWorkspace.WelsaliaLogin):
 // the base-URL calls on http://127.0.0.1:<port>/api (the app's settings.ini [WELSALIA] BaseURL points there)
 // and the tenant calls on https://127.0.0.1:<tls>/api (the tenant the user types is "127.0.0.1:<tls>"), the

@@ -1,4 +1,4 @@
-// Stand-in for the content-manager web service the app downloads product packages from (004 ContentManagerApi).
+// Stand-in for the content-manager web service the app downloads product packages from (ContentManagerApi).
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Stand-in for the controller's bootloader, written from the frames of 005 Modbus/*Request.cs and
+// Stand-in for the controller's bootloader, written from the frames of Mobile/Modbus/*Request.cs and
 // *Response.cs: [function code][command][data], answered with the same function code and command.
 // The function code is fixed by BootLoaderManager alone, so in boot mode every
 // function code but 17 is taken as a bootloader frame; command 0 (remain in bootload) enters boot mode,

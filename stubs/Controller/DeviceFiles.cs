@@ -1,6 +1,6 @@
 // Stand-in for the controller's files read with FC20 (Read File Record), written from what the app reads:
 // LegacyManager.ReadDataBlocks (file 11: the .stc then the language .tar, each behind its 40-byte
-// CompressionHeader) and 015 DataLogs/DeviceLogs (file 1000: the periodic logs of the .stc's Log layouts;
+// CompressionHeader) and Targeting/DataLogs/DeviceLogs (file 1000: the periodic logs of the .stc's Log layouts;
 // file 3000: the alarm history), each a CompressionHeader of type None, then the log area.
 // The logs are real: every SampleTime seconds each Log layout records the parameters' current values, and
 // each change of an active-alarm parameter (CI ACS entries) records an alarm event; at start the trend

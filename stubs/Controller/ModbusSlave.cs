@@ -1,5 +1,5 @@
 // Stand-in for the building-automation controller (a Modbus slave), written from what the app sends and
-// reads (005 Legacy/LegacyManager.cs, Services/MobileWorkspace*.cs, Modbus/*.cs): the parameter memory
+// reads (Mobile/Legacy/LegacyManager.cs, Services/MobileWorkspace*.cs, Modbus/*.cs): the parameter memory
 // built from the product's .stc, FC 1-6, 15, 16, 17 (report slave id), 20 (read file record, see
 // DeviceFiles) and 105 (date-time); the bootloader frames go to BootLoader. Writing the alarm reset clears the
 // active alarms, writing the log reset empties the alarm history and the data logs.

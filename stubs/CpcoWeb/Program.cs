@@ -1,6 +1,6 @@
-// Stand-in for a cpCO controller's web server, written from what the app sends and reads (005 CpcoWeb/CpcoWebManager.cs,
+// Stand-in for a cpCO controller's web server, written from what the app sends and reads (Mobile/CpcoWeb/CpcoWebManager.cs,
 // CpcoWebWatch.cs, Services/MobileWorkspace.cs LoadWorkspaceCpcoWeb, UI/ViewModels/ConnectionViewModel.cs), answering
-// as 008's PriberoCGI serves the same pages:
+// as the in-app web server's PriberoCGI serves the same pages:
 //   getvar.csv  (GET query or POST body: name=<n>&name=<n>..., id=<id>, all=1; nothing at all gives every variable)
 //               -> CSV name,id,desc,type,access,val, one row per variable found
 //   setvar.csv  (GET query or POST body: <name or id>=<value>&...) -> CSV name,id,desc,type,access,val,status
@@ -46,7 +46,7 @@ namespace CpcoWeb
             public string Value;
         }
 
-        /// <summary>A row of getvar.csv (the columns of 008's GetVarResult)</summary>
+        /// <summary>A row of getvar.csv (the columns of the in-app web server's GetVarResult)</summary>
         private class GetVarRow
         {
             [Index(0)] public string name { get; set; }
@@ -57,7 +57,7 @@ namespace CpcoWeb
             [Index(5)] public string val { get; set; }
         }
 
-        /// <summary>A row of setvar.csv (the columns of 008's SetVarResult)</summary>
+        /// <summary>A row of setvar.csv (the columns of the in-app web server's SetVarResult)</summary>
         private class SetVarRow : GetVarRow
         {
             [Index(6)] public string status { get; set; }
@@ -164,7 +164,7 @@ namespace CpcoWeb
                 return;
             }
 
-            // As 008: the pairs come from the POST body or the GET query
+            // As the in-app web server: the pairs come from the POST body or the GET query
             string pairs = request.HttpMethod == "POST"
                 ? new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd()
                 : request.Url.Query.TrimStart('?');

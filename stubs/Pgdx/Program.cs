@@ -1,4 +1,4 @@
-// Stand-in for the pGDx display's CGI, written from what the app sends and reads (005 Pgdx/PgdxApi.cs,
+// Stand-in for the pGDx display's CGI, written from what the app sends and reads (Mobile/Pgdx/PgdxApi.cs,
 // PgdxManager.cs, PgdxWatch.cs): login (named user or the default user) gives the IDALToken cookie the
 // other calls need; one group, AppGrp, holds the parameters of the product's .stc, kept in memory (writes
 // stay for the next read); readGroups.json answers {"gs":[{"tgs":[{name,code,value,type,quality,ts}]}]}.

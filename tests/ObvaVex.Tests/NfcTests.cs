@@ -20,8 +20,8 @@ using Xunit;
 namespace ObvaVex.Tests
 {
     /// <summary>
-    /// The NFC tag (005 BaseNFCManager through DefaultNFCManager, NFCWatch) over a tag image in a file
-    /// (012 NFCFileSource): the 200-byte header, then the data area laid out by the NFC layout of the
+    /// The NFC tag (BaseNFCManager through DefaultNFCManager, NFCWatch) over a tag image in a file
+    /// (NFCFileSource): the 200-byte header, then the data area laid out by the NFC layout of the
     /// commissioning info and its CRC16.
     /// </summary>
     [Collection("IoC")]
@@ -354,7 +354,7 @@ namespace ObvaVex.Tests
             Assert.Empty(dialog.Messages);
         }
 
-        /// <summary>013's NFC adapter with no request of its own pending: the test makes them</summary>
+        /// <summary>The Android part's NFC adapter with no request of its own pending: the test makes them</summary>
         private class NtagAdapter : ObvaVex.Mobile.NFC.BaseNFCAdapter
         {
             protected override void ProcessNfcPendigRequests() { }

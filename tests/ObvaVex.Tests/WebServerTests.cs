@@ -16,13 +16,13 @@ using Xunit;
 namespace ObvaVex.Tests
 {
     /// <summary>
-    /// The in-app server (008) answering PriberoCGI, atvise webMI and static file requests over the
+    /// The in-app server answering PriberoCGI, atvise webMI and static file requests over the
     /// workspace held by the <see cref="WorkspaceDesignerViewModel"/> singleton.
     /// </summary>
     [Collection("IoC")]
     public class WebServerTests : IDisposable
     {
-        /// <summary>Designer that opens a workspace the way 004 does once the device has answered.</summary>
+        /// <summary>Designer that opens a workspace the way the commissioning core does once the device has answered.</summary>
         public class Designer : WorkspaceDesignerViewModel
         {
             public void Open(WorkspaceData data, string profile, string appFolder)

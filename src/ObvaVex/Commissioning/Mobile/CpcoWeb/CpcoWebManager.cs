@@ -1,7 +1,7 @@
 /*
  * Stands in for the missing cpCO web server manager: reads and writes the controller's variables
  * through its CGI pages getvar.csv (name=...&name=... gives one CSV row per variable, columns
- * name,id,desc,type,access,val) and setvar.csv (name=value&...), as the 008 PriberoCGI services serve them.
+ * name,id,desc,type,access,val) and setvar.csv (name=value&...), as the in-app web server's PriberoCGI services serve them.
  */
 using CsvHelper;
 using ObvaVex.Commissioning.Mobile.Http;
