@@ -54,7 +54,6 @@ namespace ObvaVex.Communication
             if (channel == null) return CommErr.GetErrDescr(Err.Master_GenericError);
 
             var connErr = channel.Connect();
-            if (connErr != Err.Ok) return CommErr.GetErrDescr(connErr);
             if (connErr == Err.Ok)
             {
                 for (int i = startNode; i <= endNode; i++)
@@ -76,7 +75,7 @@ namespace ObvaVex.Communication
                 }
                 channel.Disconnect();
             }
-            return CommErr.GetErrDescr(Err.Ok);
+            return CommErr.GetErrDescr(connErr);
         }
 
         /// <summary>

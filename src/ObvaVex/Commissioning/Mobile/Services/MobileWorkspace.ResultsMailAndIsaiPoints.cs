@@ -42,10 +42,11 @@ namespace ObvaVex.Commissioning.Mobile.Services
                         string savePath = PathUtils.Combine(CommissioningConstants.ApplicationDataDir, "Configuration Exports");
                         Directory.CreateDirectory(savePath);
 
-                        FileUtils.CopySafe(zipFilePath, PathUtils.Combine(savePath, Path.GetFileName(zipFilePath)), true);
+                        string savedFilePath = PathUtils.Combine(savePath, Path.GetFileName(zipFilePath));
+                        FileUtils.CopySafe(zipFilePath, savedFilePath, true);
 
                         //check the file existance
-                        if (File.Exists(PathUtils.Combine(savePath, Path.GetFileName(zipFilePath))))
+                        if (File.Exists(savedFilePath))
                         {
                             int indexOfAndroid = savePath.IndexOf("/Android/");
 

@@ -57,12 +57,13 @@ namespace ObvaVex.Commissioning.WebServices.PriberoCGI.Services
                     continue;
                 }
                 string queryParamNewValue = WebUtility.UrlDecode(queryParam.Substring(queryParam.IndexOf(VALUE_SEPARATOR) + 1));
+                string queryParamName = WebUtility.UrlDecode(queryParam.Substring(0, queryParam.IndexOf(VALUE_SEPARATOR)));
 
                 ProfileParameter parameter;
-                if (!workspaceDesigner.ActiveProfile.TryGetParameter(WebUtility.UrlDecode(queryParam.Substring(0, queryParam.IndexOf(VALUE_SEPARATOR))), out parameter))
+                if (!workspaceDesigner.ActiveProfile.TryGetParameter(queryParamName, out parameter))
                 {
                     int id = -1;
-                    if (int.TryParse(queryParam.Substring(0, queryParam.IndexOf(VALUE_SEPARATOR)), out id))
+                    if (int.TryParse(queryParamName, out id))
                     {
                         parameter = workspaceDesigner.ActiveProfile.Parameters.Where(param => PriberoCGIUtilities.GetParameterGeneratedId(param) == id).FirstOrDefault();
                     }
