@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using ObvaVex.Commissioning;
+using ObvaVex.Commissioning.DataModels;
 using ObvaVex.Commissioning.Mobile.Services;
 using ObvaVex.Commissioning.Mobile.Services.Contracts;
 using ObvaVex.Commissioning.Mobile.UI.ViewModels;
@@ -104,6 +105,30 @@ namespace ObvaVex.Tests
             FormsHost.OnMainThread(() => { entry.Text = "Boiler"; ((IButtonController)ok).SendClicked(); });
             Assert.Equal("Boiler", answer.Result);
             Assert.True(WaitFor(() => app.MainPage.Navigation.ModalStack.Count == 0));
+        }
+
+        [Fact]
+        public void ParameterDialogShowsTheValueAndWritesItBackWhole()
+        {
+            IoC.Instance.Register<ObvaVex.Commissioning.ViewModels.WorkspaceDesignerViewModel, MobileWorkspace>(true);
+            var delay = new Parameter(new ParameterData("Delay") { DataKind = ObvaVex.Targeting.DataKind.TIME }) { Value = "1d2h30m" };
+
+            var dialog = new CustomParameterDialogViewModel(delay, new ManualResetEvent(false));
+            Assert.Equal((2, 30, 0), (dialog.ValueHourPosition, dialog.ValueMinutePosition, dialog.ValueSecondPosition));
+            dialog.Hour = "03";
+            dialog.SetVariableFromView();
+            Assert.True(WaitFor(() => delay.Value == "1d3h30m"), delay.Value);
+            delay.Value = "45s";
+            Assert.Equal(45, new CustomParameterDialogViewModel(delay, new ManualResetEvent(false)).ValueSecondPosition);
+
+            // A multistate value that none of its states names is written back as it is
+            Directory.CreateDirectory(appFolder);
+            File.WriteAllText(Path.Combine(appFolder, "vars.csv"), "Mode;Modes\n");
+            File.WriteAllText(Path.Combine(appFolder, "enums.csv"), "Modes;0;Off\nModes;1;On\n");
+            IoC.Instance.Resolve<ObvaVex.Commissioning.Services.MultistateService>().Load(appFolder);
+            var mode = new Parameter(new ParameterData("Mode") { DataKind = ObvaVex.Targeting.DataKind.INT }) { Value = "5" };
+            new CustomParameterDialogViewModel(mode, new ManualResetEvent(false)).SetVariableFromView();
+            Assert.Equal("5", mode.Value);
         }
 
         [Fact]

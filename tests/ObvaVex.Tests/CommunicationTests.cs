@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using ObvaVex.Communication;
 using ObvaVex.Communication.CommMasterTypes;
@@ -11,6 +12,35 @@ namespace ObvaVex.Tests
 {
     public class CommunicationTests
     {
+        /// <summary>A master that takes the periodic areas in messages of two areas and keeps where each message starts.</summary>
+        public class AreasMaster : DispatchProxy
+        {
+            public readonly List<(ushort Index, int Count)> Sets = new List<(ushort, int)>();
+
+            protected override object Invoke(MethodInfo method, object[] args)
+            {
+                if (method.Name == nameof(ICommMaster.GetMaxSendSize)) return 16;
+                if (method.Name == nameof(ICommMaster.GetMaxReceiveSize)) return 1000;
+                if (method.Name == nameof(ICommMaster.SetMemoryAreasForPeriodic)) Sets.Add(((ushort)args[0], ((List<MemorySectionInfo>)args[1]).Count));
+                return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+            }
+        }
+
+        private class Periodic : CommMemoryPeriodic
+        {
+            public Periodic(ICommMaster master, IEnumerable<MemorySectionInfo> sections) : base(master) => monitorSections.AddRange(sections);
+            public string SetAreas() => SetMemoryAreasForPeriodic();
+        }
+
+        [Fact]
+        public void PeriodicAreasSplitOverMessagesKeepTheirIndices()
+        {
+            var master = DispatchProxy.Create<ICommMaster, AreasMaster>();
+
+            Assert.Null(new Periodic(master, new[] { 0u, 100u, 200u }.Select(address => new MemorySectionInfo(address, 4u))).SetAreas());
+            Assert.Equal(new[] { ((ushort)0, 2), ((ushort)2, 1) }, ((AreasMaster)(object)master).Sets);
+        }
+
         [Fact]
         public void OemInfoFrameIsBuiltParsedAndRefusedWhenDamaged()
         {

@@ -51,6 +51,9 @@ namespace ObvaVex.Tests
             var file = new File2CF();
             Assert.False(file.Load(path));
             Assert.NotNull(file.ThrownEx);
+            // So is a broken log description, as the other low-level readers do
+            var logs = new File2CFHelper.LowLevel.FileLEF.FileLEF();
+            Assert.ThrowsAny<InvalidOperationException>(() => File2CFHelper.LowLevel.FileLEF.fileLEFIO.ReadFile(path, ref logs));
         }
 
         [Fact]

@@ -264,6 +264,9 @@ namespace ObvaVex.Tests
             // The value written is the saved one from then on
             Assert.False(setpoint.IsModified);
             Assert.Equal(23f, setpoint.SavedValue?.REAL);
+            // A write that starts past the end of the tag is refused and leaves it whole
+            Assert.NotNull(new NFCFileSource(tagFile).Write(after.Length + 4, new byte[] { 1 }, null));
+            Assert.Equal(after, File.ReadAllBytes(tagFile));
         }
 
         [Fact]

@@ -301,6 +301,7 @@ namespace ObvaVex.Tests
         [InlineData(DataKind.STRING, "0002486900", "'Hi'", "'Hi'")]
         [InlineData(DataKind.WSTRING, "0000020048006900" + "0000", "\"Hi\"", "\"Hi\"")]
         [InlineData(DataKind.TIME, "C5079705", "1d2h3m4s5ms", "1d2h3m4s5ms")]
+        [InlineData(DataKind.LTIME, "C507970500000000", "1d2h3m4s5ms", "1d2h3m4s5ms")]
         [InlineData(DataKind.DATE, "801D3866", "2024-05-06", "2024-05-06")]
         [InlineData(DataKind.DT, "D9813866", "2024-05-06-07:08:09", "2024-05-06-07:08:09")]
         [InlineData(DataKind.TOD, "59640000", "07:08:09", "07:08:09")]

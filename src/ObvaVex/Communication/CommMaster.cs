@@ -1743,6 +1743,10 @@ namespace ObvaVex.Communication
                 //Prepare the request and executes the command (the response could be in different messages)
                 while (currentTaskOffset < nTasks)
                 {
+                    //The last subset asks only for the tasks that are left
+                    currentTaskCount = Math.Min(maxTasksInfo, nTasks - currentTaskOffset);
+                    currentMaxTasksResponse = groupTaskStatusResponseHeadSize + (currentTaskCount * singleTaskStatusResponseSize);
+
                     //Prepare the request
                     req = new byte[4];
 

@@ -113,8 +113,8 @@ namespace ObvaVex.Communication
                         sectionsChunk = new List<MemorySectionInfo>();
                         sectionsChunk.Add(section);
                         end += 8;
-                        index++;
                         firstSectionIndex = index;
+                        index++;
                     }
                     else
                     {

@@ -166,7 +166,7 @@ namespace ObvaVex.Targeting
           bytes = BitConverter.GetBytes((int)value.TIME.TotalMilliseconds);
           break;
         case DataKind.LTIME:
-          bytes = BitConverter.GetBytes((Double)value.TIME.TotalMilliseconds);
+          bytes = BitConverter.GetBytes(value.TIME.TotalMilliseconds);
           break;
         case DataKind.DATE:
         case DataKind.DT:

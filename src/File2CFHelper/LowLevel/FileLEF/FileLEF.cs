@@ -123,6 +123,7 @@ namespace File2CFHelper.LowLevel.FileLEF
 			}
 			catch (System.Exception)
 			{
+				throw;
 			}
 		}
 	}

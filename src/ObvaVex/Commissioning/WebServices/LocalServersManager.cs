@@ -51,6 +51,7 @@ namespace ObvaVex.Commissioning.WebServices
 		public event EventHandler ListenStop;
 		protected void NotifyListenStop() => ListenStop?.Invoke(this, EventArgs.Empty);
 
+		private const int MaxStartAttempts = 3;
 		private static string localIpAddress = null;
 		private static int currentPort = -1;
 
@@ -152,6 +153,8 @@ namespace ObvaVex.Commissioning.WebServices
 			RegisterRequestManagers(IoC.Instance.Resolve<AtviseRequestManager>());
 			RegisterRequestManagers(IoC.Instance.Resolve<PriberoCGIRequestManager>());
 
+			// A start that keeps failing on fresh addresses is not a taken port: its error is thrown
+			int attempts = 0;
 			while (!IsActive)
 			{
 				try
@@ -159,7 +162,7 @@ namespace ObvaVex.Commissioning.WebServices
 					Listener.Start();
 					IsActive = true;
 				}
-				catch (Exception)
+				catch (Exception) when (++attempts < MaxStartAttempts)
 				{
 					localIpAddress = null;
 					currentPort = -1;

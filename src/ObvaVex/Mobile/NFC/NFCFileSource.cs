@@ -113,26 +113,26 @@ namespace ObvaVex.Mobile.NFC
                 // StreamWriter on the path truncates it. An error from ReadAll is ignored and
                 // leaves actualValue null.
                 ReadAll(progress, out actualValue);
+                // When there is no prior content or data is longer than the file, the file's
+                // new content is exactly data.
+                if (actualValue == null || actualValue.Length < data.Length)
+                {
+                    actualValue = data;
+                }
+                else
+                {
+                    // Data that would run past the end is trimmed so the file length never
+                    // changes. For example, with a 10-byte file, offset 8 and 5 bytes of data,
+                    // only the first 2 bytes are written at positions 8 and 9.
+                    if (actualValue.Length < (offset + data.Length))
+                    {
+                        data = data.Take(actualValue.Length - offset).ToArray();
+                    }
+                    data.CopyTo(actualValue, offset);
+                }
+
                 using (var bw = new BinaryWriter(new StreamWriter(sourcePath).BaseStream))
                 {
-                    // When there is no prior content or data is longer than the file, the file's
-                    // new content is exactly data.
-                    if (actualValue == null || actualValue.Length < data.Length)
-                    {
-                        actualValue = data;
-                    }
-                    else
-                    {
-                        // Data that would run past the end is trimmed so the file length never
-                        // changes. For example, with a 10-byte file, offset 8 and 5 bytes of data,
-                        // only the first 2 bytes are written at positions 8 and 9.
-                        if (actualValue.Length < (offset + data.Length))
-                        {
-                            data = data.Take(actualValue.Length - offset).ToArray();
-                        }
-                        data.CopyTo(actualValue, offset);
-                    }
-
                     bw.Write(actualValue);
                 }
             }

@@ -150,7 +150,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
         public string PlaceholderTextLabel => RendarelStrings.InsertText;
 
         public bool IsDuration { get; set; }
-		private string[] durationArray => Regex.Split(Value, "\\D+") ?? new string[4];
+		private string[] durationArray => Duration.TryParse(Value, out Duration duration) ? TimeSpan.FromMilliseconds(duration.TotalMilliseconds).ToString(@"d\:h\:m\:s").Split(':') : new string[4];
 
 		public int ValueHourPosition
 		{
@@ -363,11 +363,6 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
                     Value = Value.Trim(new char[]{'\''});
                 }
 
-				if (IsDuration)
-				{
-					SetDurationPickers();
-				}
-
                 if (IsDateTime)
 				{
 					if (DateTime.TryParseExact(Value, DateUtils.DateTimeFormat,
@@ -432,12 +427,12 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
 
             if (IsSelect)
 			{
-				strValue = MultistateService.GetValueFromEnum(Parameter.Name, ValueList.FirstOrDefault(i => i.IsSelected).Text);
+				strValue = MultistateService.GetValueFromEnum(Parameter.Name, ValueList.FirstOrDefault(i => i.IsSelected)?.Text ?? Value);
 			}
 
 			if (IsDuration && Hour != null && Minute != null && Second != null)
 			{
-				TimeSpan durationTime = new TimeSpan((int)Convert.ToInt16(Hour), (int)Convert.ToInt16(Minute), (int)Convert.ToInt16(Second));
+				TimeSpan durationTime = new TimeSpan(Convert.ToInt32(durationArray[0] ?? "0"), (int)Convert.ToInt16(Hour), (int)Convert.ToInt16(Minute), (int)Convert.ToInt16(Second));
 				strValue = $"{durationTime.Days}d{durationTime.Hours}h{durationTime.Minutes}m{durationTime.Seconds}s{durationTime.Milliseconds}ms";
 			}
 
@@ -483,6 +478,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
 				else if (Parameter.DataKind.MatchWith(DataKinds.Duration))
 				{
 					IsDuration = true;
+					SetDurationPickers();
 					ValueHourPosition = HourList.IndexOf(Hour);
 					ValueMinutePosition = MinuteList.IndexOf(Minute);
 					ValueSecondPosition = SecondList.IndexOf(Second);

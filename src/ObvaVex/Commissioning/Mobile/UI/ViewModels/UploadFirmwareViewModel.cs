@@ -56,7 +56,7 @@ namespace ObvaVex.Commissioning.Mobile.UI.ViewModels
 				}
 
 				if (messageResult.Length == 1 && messageResult[0] != ApplicaStrings.Browse)
-					file = File.ReadAllBytes(files.First(f => f.EndsWith(messageResult[0])));
+					file = File.ReadAllBytes(files.First(f => Path.GetFileName(f) == messageResult[0]));
 			}
 			else if (DialogService.ShowMessage(
 				new DialogMessageSettings(ApplicaStrings.PleaseSelectFirmware, null, DialogMessageType.Question, DialogButton.YesNo)) == DialogResult.No)
