@@ -1723,13 +1723,13 @@ namespace ObvaVex.Communication
                 {
                     maxTasksInfo = (maxSendSize - maxStatusInfo - groupTaskStatusResponseHeadSize) / singleTaskStatusResponseSize;
                 }
-                int currentMaxTasksResponse = groupTaskStatusResponseHeadSize + (maxTasksInfo * singleTaskStatusResponseSize);
+                int currentMaxTasksResponse;
 
                 //Track the task offset we need to handle
                 int currentTaskOffset = 0;
 
                 //Track the task count in each subset
-                int currentTaskCount = maxTasksInfo;
+                int currentTaskCount;
 
                 //Buffer to storage everything
                 var buff = new byte[maxResponseToHandle];
